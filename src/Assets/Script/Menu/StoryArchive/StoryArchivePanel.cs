@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class StoryArchivePanel : MonoBehaviour {
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,97 @@
+using UnityEngine;
+
+public class EggPanel : MonoBehaviour {
+	[SerializeField] UILabel lbName;
+	[SerializeField] UILabel lbPriceCube;
+	[SerializeField] UILabel lbPriceChip;
+	[SerializeField] UILabel lbPriceItem;
+	[SerializeField] UILabel lbAbout;
+	[SerializeField] UIButtonMessage uibm;
+	[SerializeField] string cube = "cube";
+	[SerializeField] string chip = "xhip";
+	[SerializeField] GameObject targetObj;
+
+	public enum Kind {
+		Pratinum,
+		Pure,
+	}
+
+	public Kind kind {
+		get {
+			if (lbPriceCube.gameObject.activeInHierarchy)
+				return Kind.Pratinum;
+			return Kind.Pure;
+		}
+		set {
+			if (value == Kind.Pratinum) {
+				lbPriceChip.gameObject.SetActive(false);
+				lbPriceCube.gameObject.SetActive(true);
+			} else {
+				lbPriceChip.gameObject.SetActive(true);
+				lbPriceCube.gameObject.SetActive(false);
+			}
+		}
+	}
+
+	public string about {
+		get{
+			return lbAbout.text;
+		}
+		set {
+			lbAbout.text = value;
+		}
+	}
+
+	public int price {
+		get{
+			if (kind == Kind.Pratinum) {
+				string st = lbPriceCube.text.Replace(cube, string.Empty);
+				return int.Parse(st);
+			}
+			string st2 = lbPriceChip.text.Replace(chip, string.Empty);
+			return int.Parse(st2);
+		}
+		set {
+			if (kind == Kind.Pratinum) {
+				string text = value.ToString() + cube;
+				lbPriceCube.text = text;
+			} else {
+				string text = value.ToString() + chip;
+				lbPriceChip.text = text;
+			}
+		}
+	}
+
+	public GameObject buttonTarget {
+		get {
+			return targetObj;
+		}
+		set {
+			targetObj = value;
+		}
+	}
+
+	void Start () {
+		switch (targetObj.GetComponent<EggShop>().priceType) {
+
+		case EggShop.PriceType.CUBE:
+			lbPriceCube.gameObject.SetActive (true);
+			break;
+
+		case EggShop.PriceType.CHIP:
+			lbPriceChip.gameObject.SetActive (true);
+			break;
+
+		case EggShop.PriceType.ITEM:
+			lbPriceItem.gameObject.SetActive (true);
+			break;
+
+		default:
+			break;
+		}
+	}
+
+	void ButtonBuy() {
+		targetObj.SendMessage (uibm.functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DontDestroyObject : Beldarel.SingletonMonoBehaviour<DontDestroyObject> {
+	new void Awake() {
+		base.Awake();
+		DontDestroyOnLoad ( this );
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CheckPopup : MonoBehaviour
+{
+    public GameObject pfCheckText;
+
+    public void OpenPopup()
+    {
+        PopupManager.OpenPopup( Popup.Kind.Simple, pfCheckText, null, null );
+    }
+}

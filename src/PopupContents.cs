@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PopupContents : MonoBehaviour {
+	[HideInInspector]
+	public Popup pp;
+	public float height;
+}

@@ -1,0 +1,14 @@
+public class Data_spPanel
+{
+	public ulong id { get; private set; }
+	public string name { get; private set; }
+	public string sprite { get; private set; }
+	
+	public Data_spPanel(ulong id, string name, string sprite)
+	{
+		this.id = id;
+		this.name = name;
+		this.sprite = sprite;
+	}
+
+}
