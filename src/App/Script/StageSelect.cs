@@ -4,7 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Data;
+using static Data;
 
 public class StageSelect : MonoBehaviour
 {

@@ -6,7 +6,6 @@ using System.Text;
 using MiniJSON;
 using UnityEngine;
 using Beldarel;
-using Beldarel.Json;
 
 
 public class ServerAccess

@@ -8,7 +8,7 @@ using SpecialPanel = Global.SpecialPanel;
 using ColorId = Global.ColorId;
 using AnimalId = Global.AnimalId;
 using RestricType = Global.RestricType;
-using Data;
+using static Data;
 
 /// <summary>
 /// ぷにゅ

@@ -6,6 +6,8 @@ public class SingletonMonoBehaviour<T> : MonoBehaviour where T : MonoBehaviour {
 
 	private static T instance;
 
+	public static bool isInstance { get { return Instance != null; } }
+
 	public static T Instance {
 		get {
 			if ( instance == null ) {

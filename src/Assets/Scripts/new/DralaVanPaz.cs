@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Network;
 using Taltenia;
 using UnityEngine;
 using ISoundHandle = SoundManager.ISoundHandle;

@@ -1,5 +1,5 @@
 using System.IO;
-using Data;
+using static Data;
 
 public class AreaStatus
 {

@@ -1,16 +1,13 @@
-using LF2;
 
 using System;
 using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using PresentBox;
 using AnimationOrTween;
 #if UNITY_IOS || UNITY_ANDROID
 using Tapjoy;
 #endif
-using JellyFrog;
 
 
 public partial class DralaVanPaz : MonoBehaviour

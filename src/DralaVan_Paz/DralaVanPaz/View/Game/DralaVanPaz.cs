@@ -102,7 +102,7 @@ public partial class DralaVanPaz : MonoBehaviour
             seSparkToWaitDataList = new SoundManager.ISoundHandle[8];
             for (int i = 0; i < seSparkToWaitDataList.Length; i++)
             {
-                seSparkToWaitDataList[i] = AddSoundList(SoundManager.RequestLoadSE((SoundManager.eSeResource)((int)SoundManager.eSeResource.SparkContinue1 + i)));
+                seSparkToWaitDataList[i] = AddSoundList(SoundManager.RequestLoadSE((SoundManager.eSeResource)((int)SoundManager.eSeResource.SparkToWait1 + i)));
             }
         }
         AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.Critical));

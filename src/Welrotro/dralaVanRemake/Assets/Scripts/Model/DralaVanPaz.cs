@@ -4,7 +4,7 @@ using System.Collections;
 
 using System.Collections.Generic;
 using System.Linq;
-using Data;
+using static Data;
 
 public partial class DralaVanPaz : MonoBehaviour
 {

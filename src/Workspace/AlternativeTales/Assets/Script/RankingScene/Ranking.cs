@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Data;
+using static Data;
 
 public class Ranking : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using ApplicationConst;
 
 public class ItemSelect: MonoBehaviour, IStatusEvent
 {

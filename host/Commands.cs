@@ -1,0 +1,83 @@
+// A player's hand: the commands the host reads from standard input, one a line (tap, touch, drag, wait, show).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+public static class Commands
+{
+	/// <summary>Game time the host lets pass after each command.</summary>
+	public const float SettleSeconds = 1f;
+
+	/// <summary>Runs one command line; false for quit.</summary>
+	public static bool Run(string line) {
+		string[] words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0) {
+			return true;
+		}
+		switch (words[0]) {
+		case "quit":
+			return false;
+		case "tap":
+			Tap(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
+			break;
+		case "touch":
+		case "drag":
+			Drag(words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray());
+			break;
+		case "wait":
+			Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+			return true;
+		case "show":
+			Console.Write(Show());
+			return true;
+		default:
+			Console.WriteLine("unknown command: " + words[0]);
+			return true;
+		}
+		Engine.RunSeconds(SettleSeconds);
+		return true;
+	}
+
+	/// <summary>Sends Method to the active object holding a Type component, as a tapped NGUI button does.</summary>
+	public static void Tap(string typeAndMethod, string arg = null) {
+		int dot = typeAndMethod.LastIndexOf('.');
+		string typeName = typeAndMethod.Substring(0, dot), method = typeAndMethod.Substring(dot + 1);
+		Component target = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+		if (target == null) {
+			Console.WriteLine("tap: no active " + typeName);
+			return;
+		}
+		target.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
+	}
+
+	/// <summary>Feeds one finger through the points (x y pairs) over the next frames, and runs them.</summary>
+	public static void Drag(params float[] xy) {
+		Vector2[] points = new Vector2[xy.Length / 2];
+		for (int i = 0; i < points.Length; i++) {
+			points[i] = new Vector2(xy[2 * i], xy[2 * i + 1]);
+		}
+		Input.Feed(points);
+		Engine.RunUntil(() => !Input.pending);
+	}
+
+	/// <summary>The screen of a headless engine: the loaded scene and its visible labels and sprites.</summary>
+	public static string Show() {
+		StringBuilder sb = new StringBuilder("scene " + Application.loadedLevel + "\n");
+		foreach (UIWidget w in UnityEngine.Object.FindObjectsOfType<UIWidget>()) {
+			if (!w.enabled || w.alpha <= 0f) {
+				continue;
+			}
+			if (w is UILabel && ((UILabel)w).text != "") {
+				sb.Append("  label " + Path(w.transform) + ": " + ((UILabel)w).text + "\n");
+			} else if (w is UISprite && ((UISprite)w).spriteName != "") {
+				sb.Append("  sprite " + Path(w.transform) + ": " + ((UISprite)w).spriteName + "\n");
+			}
+		}
+		return sb.ToString();
+	}
+
+	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+}

@@ -1,0 +1,35 @@
+// Stand-in for NGUI's button components: UIButtonScale and UIButtonColor hold their tween settings; UIButtonMessage forwards a click
+// to target.SendMessage(functionName), its own object when no target is set.
+using UnityEngine;
+
+public class UIButtonScale : MonoBehaviour
+{
+	public Transform tweenTarget;
+	public Vector3 hover;
+	public Vector3 pressed;
+	public float duration;
+}
+
+public class UIButtonColor : MonoBehaviour
+{
+	public GameObject tweenTarget;
+	public Color hover;
+	public Color pressed;
+	public float duration;
+}
+
+public class UIButtonMessage : MonoBehaviour
+{
+	public enum Trigger { OnClick, OnMouseOver, OnMouseOut, OnPress, OnRelease, OnDoubleClick }
+
+	public GameObject target;
+	public string functionName;
+	public Trigger trigger = Trigger.OnClick;
+	public bool includeChildren;
+
+	void OnClick() {
+		if (enabled && trigger == Trigger.OnClick && !string.IsNullOrEmpty(functionName)) {
+			(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+}

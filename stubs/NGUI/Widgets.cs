@@ -1,0 +1,48 @@
+// Stand-in for NGUI's widgets (UIWidget, UISprite, UILabel, UIAtlas): components that hold what the game sets. Nothing is drawn.
+using UnityEngine;
+
+public class UIWidget : MonoBehaviour
+{
+	public enum Pivot { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+
+	public Color color { get; set; } = Color.white;
+	public float alpha {
+		get { return color.a; }
+		set { Color c = color; c.a = value; color = c; }
+	}
+	public Pivot pivot { get; set; } = Pivot.Center;
+	public int depth { get; set; }
+	public virtual Vector2 relativeSize { get { return new Vector2(1f, 1f); } }
+	public void MarkAsChanged() { }
+}
+
+public class UISprite : UIWidget
+{
+	public UIAtlas atlas { get; set; }
+	public string spriteName { get; set; } = "";
+	public float fillAmount { get; set; } = 1f;
+	public void MakePixelPerfect() { }
+}
+
+public class UILabel : UIWidget
+{
+	public string text { get; set; } = "";
+	public override Vector2 relativeSize { get { return new Vector2(text.Length, 1f); } }
+}
+
+public class UITexture : UIWidget
+{
+	public Texture mainTexture { get; set; }
+}
+
+/// <summary>An atlas is art: every sprite name resolves to a blank sprite.</summary>
+public class UIAtlas : MonoBehaviour
+{
+	public class Sprite
+	{
+		public string name;
+		public Rect outer = new Rect(0f, 0f, 1f, 1f);
+	}
+
+	public Sprite GetSprite(string name) { return new Sprite { name = name }; }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the Tapjoy SDK: the connect events are held and never raised (no network to Tapjoy here).
+namespace TapjoyUnity
+{
+	public static class Tapjoy
+	{
+		public delegate void OnConnectSuccessHandler();
+		public delegate void OnConnectFailureHandler();
+
+		public static event OnConnectSuccessHandler OnConnectSuccess;
+		public static event OnConnectFailureHandler OnConnectFailure;
+	}
+}
