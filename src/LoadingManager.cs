@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using MiniJSON;
 
-public class LoadingManager : MonoBehaviour
+public partial class LoadingManager : MonoBehaviour
 {
 	private const string CONST_TIPS_MASTER_PATH = "Assets/master/mst_tips";
 
@@ -83,7 +83,7 @@ public class LoadingManager : MonoBehaviour
 		StartCoroutine(SelectTipsCoroutine(showTips));
 	}
 
-	public static YieldInstruction StartFadeIn(System.Action callback) {
+	public static YieldInstruction StartFadeIn(System.Action callback = null) {
 		return instance.StartCoroutine(instance.FadeInCoroutine(callback));
 	}
 

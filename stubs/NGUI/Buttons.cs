@@ -33,3 +33,8 @@ public class UIButtonMessage : MonoBehaviour
 		}
 	}
 }
+
+public class UIButton : UIButtonColor
+{
+	public bool isEnabled { get; set; } = true;
+}

@@ -46,3 +46,26 @@ public class UIAtlas : MonoBehaviour
 
 	public Sprite GetSprite(string name) { return new Sprite { name = name }; }
 }
+
+public class UISlider : MonoBehaviour
+{
+	public float sliderValue { get; set; }
+}
+
+/// <summary>Typed text arrives as NGUI's OnInput message and is added to the label.</summary>
+public class UIInput : MonoBehaviour
+{
+	public UILabel label;
+
+	public string text {
+		get { return Label().text; }
+		set { Label().text = value; }
+	}
+	UILabel Label() {
+		if (label == null) {
+			label = GetComponentInChildren<UILabel>();
+		}
+		return label;
+	}
+	void OnInput(string input) { text += input; }
+}

@@ -48,6 +48,7 @@ namespace UnityEngine
 		}
 
 		public void Dispose() { }
+		public static string EscapeURL(string s) { return Uri.EscapeDataString(s); }
 	}
 
 	public sealed class WWWForm

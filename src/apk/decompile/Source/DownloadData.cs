@@ -35,10 +35,10 @@ public class DownloadData
 
 	public void SetData(object obj, Downloader downloader)
 	{
-		JsonData jsonData = new JsonData(obj);
-		download_cd = jsonData.GetNum<ulong>("download_cd");
-		download_url = jsonData.GetStr("download_url");
-		encryption_flag = jsonData.GetNum<int>("encryption_flag");
+		Data_base jsonData = new Data_base(obj);
+		download_cd = jsonData.GetULong("download_cd");
+		download_url = jsonData.GetString("download_url");
+		encryption_flag = jsonData.GetInt("encryption_flag");
 		m_SaveName = UrlToRelativePath(download_url);
 		m_Downloader = downloader;
 	}

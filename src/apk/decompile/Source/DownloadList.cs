@@ -12,13 +12,13 @@ public class DownloadList
 
 	public void SetData(object obj, Downloader downloader)
 	{
-		JsonData jsonData = new JsonData(obj);
-		if (jsonData.GetData("download_list") == null)
+		Data_base jsonData = new Data_base(obj);
+		if (jsonData.getData("download_list") == null)
 		{
 			return;
 		}
 		datas = new List<DownloadData>();
-		List<object> list = jsonData.GetData("download_list") as List<object>;
+		List<object> list = jsonData.getData("download_list") as List<object>;
 		foreach (object item in list)
 		{
 			DownloadData downloadData = new DownloadData();

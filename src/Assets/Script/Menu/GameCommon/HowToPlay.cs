@@ -37,7 +37,7 @@ public class HowToPlay : MonoBehaviour
     private System.Action noneLastPageCallBack;
     private System.Action backButtonCallBack;
 
-    public void Init(System.Action lastPage, System.Action noneLastPage, System.Action backButton)
+    public void Init(System.Action lastPage = null, System.Action noneLastPage = null, System.Action backButton = null)
     {
         lastPageCallBack = lastPage;
         noneLastPageCallBack = noneLastPage;
