@@ -18,6 +18,9 @@ public class UIWidget : MonoBehaviour
 
 public class UISprite : UIWidget
 {
+	public enum Type { Simple, Sliced, Tiled, Filled }
+
+	public Type type { get; set; }
 	public UIAtlas atlas { get; set; }
 	public string spriteName { get; set; } = "";
 	public float fillAmount { get; set; } = 1f;
@@ -26,6 +29,11 @@ public class UISprite : UIWidget
 
 public class UILabel : UIWidget
 {
+	public enum Effect { None, Shadow, Outline }
+
+	public Effect effectStyle { get; set; }
+	public Color effectColor { get; set; } = new Color(0f, 0f, 0f);
+	public int lineWidth { get; set; }
 	public string text { get; set; } = "";
 	public override Vector2 relativeSize { get { return new Vector2(text.Length, 1f); } }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy SDK: the connect events are held and never raised (no network to Tapjoy here).
+// Stand-in for the Tapjoy SDK: the connect events are held and never raised (no network to Tapjoy here); a purchase is printed.
 namespace TapjoyUnity
 {
 	public static class Tapjoy
@@ -8,5 +8,9 @@ namespace TapjoyUnity
 
 		public static event OnConnectSuccessHandler OnConnectSuccess;
 		public static event OnConnectFailureHandler OnConnectFailure;
+
+		public static void TrackPurchase(string productId, string currencyCode, double price) {
+			UnityEngine.Debug.Log("[Tapjoy] purchase " + productId + " " + price + " " + currencyCode);
+		}
 	}
 }

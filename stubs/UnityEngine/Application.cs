@@ -118,9 +118,20 @@ namespace UnityEngine
 		public static string deviceModel { get { return "Headless"; } }
 	}
 
+	/// <summary>What the build's Resources folders hold: only what the host registers; anything else is absent.</summary>
 	public static class Resources
 	{
-		public static Object Load(string path) { return new GameObject(path); }
+		static readonly Dictionary<string, Func<Object>> s_Assets = new Dictionary<string, Func<Object>>();
+
+		public static void Register(string path, Func<Object> make) { s_Assets[path] = make; }
+		public static Object Load(string path) {
+			Func<Object> make;
+			return s_Assets.TryGetValue(path, out make) ? make() : null;
+		}
+		public static Object Load(string path, Type type) {
+			Object o = Load(path);
+			return o != null && type.IsInstanceOfType(o) ? o : null;
+		}
 	}
 
 	public static class Debug

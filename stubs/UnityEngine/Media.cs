@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine's animation, sound, particle and art types. Nothing is drawn or heard: art is a blank
 // placeholder, and a played clip counts as playing for its length (0 s for a blank clip).
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -25,7 +26,7 @@ namespace UnityEngine
 		internal bool playing { get { return enabled && (wrapMode == WrapMode.Loop || Time.time < m_Until); } }
 	}
 
-	public class Animation : Behaviour
+	public class Animation : Behaviour, IEnumerable
 	{
 		readonly Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 
@@ -76,6 +77,7 @@ namespace UnityEngine
 			}
 		}
 		public void Sample() { }
+		public IEnumerator GetEnumerator() { return new List<AnimationState>(m_States.Values).GetEnumerator(); }
 		public bool IsPlaying(string name) { return m_States.ContainsKey(name) && m_States[name].playing; }
 		public bool isPlaying {
 			get {
@@ -89,15 +91,17 @@ namespace UnityEngine
 		}
 	}
 
-	public struct AnimatorStateInfo
+	public struct AnimationInfo
 	{
-		public int nameHash { get; internal set; }
+		public AnimationClip clip { get; internal set; }
+		public float weight { get; internal set; }
 	}
 
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_Params = new Dictionary<int, object>();
 		int m_State;
+		string m_StateName = "";
 
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 		public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
@@ -105,7 +109,14 @@ namespace UnityEngine
 		public void SetInteger(int id, int value) { m_Params[id] = value; }
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
 		public void CrossFade(int stateNameHash, float transitionDuration) { m_State = stateNameHash; }
-		public void CrossFade(string stateName, float transitionDuration) { m_State = StringToHash(stateName); }
+		public void CrossFade(string stateName, float transitionDuration) {
+			m_State = StringToHash(stateName);
+			m_StateName = stateName;
+		}
+		/// <summary>The clip of the current state: a blank clip named after the state.</summary>
+		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex) {
+			return new[] { new AnimationInfo { clip = new AnimationClip { name = m_StateName }, weight = 1f } };
+		}
 	}
 
 	public class AudioClip : Object

@@ -102,5 +102,6 @@ namespace UnityEngine
 		}
 		public void Translate(Vector3 v) { position += v; }
 		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 	}
 }
