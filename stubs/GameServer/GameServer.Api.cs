@@ -1,0 +1,160 @@
+// Stand-in for the game's server, which is not part of this project: the APIs. Each takes the form the game posts and returns
+// the "result" the game reads (see the callers of ServerAccess.Request and the Data_* classes); an ApiError answers an error code.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+public partial class GameServer
+{
+	/// <summary>Creates a registered player with the starting values of data.json's "new_player".</summary>
+	public Player NewPlayer(string name) {
+		JsonNode start = Master["new_player"];
+		Player player = new Player {
+			UserId = Players.Count == 0 ? 1 : Players.Keys.Max() + 1,
+			LoginHash = Guid.NewGuid().ToString("N"),
+			Name = name,
+			Chip = Int(start, "user_chip"),
+			Cube = Int(start, "user_cube"),
+			Life = Int(start, "stored_life"),
+			LifeMax = Int(start, "life_max"),
+			RegainTime = Int(start, "regain_time"),
+			RegainTimeSchedule = Int(start, "regain_time_schedule"),
+			LifeItemNum = Int(start, "life_item_num"),
+		};
+		player.UniqueId = 10000000 + player.UserId;
+		foreach (JsonNode item in start["items"].AsArray()) {
+			player.Items[Int(item, "mst_item_id")] = Int(item, "item_num");
+		}
+		Players[player.UserId] = player;
+		return player;
+	}
+
+	/// <summary>The player named by the form's user_id or usr_user_id.</summary>
+	Player FindPlayer(Dictionary<string, string> form) {
+		int id = form.ContainsKey("usr_user_id") ? Int(form, "usr_user_id") : Int(form, "user_id");
+		Player player;
+		if (!Players.TryGetValue(id, out player)) {
+			throw new ApiError(1001, "ユーザーが見つかりません");
+		}
+		return player;
+	}
+
+	/// <summary>first_flag 1: the minimum list; else every file newer than the game's master_version.</summary>
+	object DownloadList(Dictionary<string, string> form) {
+		bool first = Int(form, "first_flag") != 0;
+		int version = Int(form, "master_version");
+		List<object> list = new List<object>();
+		foreach (DownloadFile file in Files()) {
+			if (first ? file.First : file.Version > version) {
+				list.Add(new Dictionary<string, object> {
+					{ "download_cd", file.Cd },
+					{ "download_url", m_BaseUrl + "download/" + file.Path },
+					{ "encryption_flag", file.Crypt },
+				});
+			}
+		}
+		return new Dictionary<string, object> { { "download_list", list } };
+	}
+
+	object Regist(Dictionary<string, string> form) {
+		Player player = NewPlayer(Str(form, "user_name"));
+		return new Dictionary<string, object> {
+			{ "usr_user_id", player.UserId },
+			{ "user_name", player.Name },
+			{ "user_chip", player.Chip },
+			{ "user_cube", player.Cube },
+			{ "user_login_hash", player.LoginHash },
+		};
+	}
+
+	/// <summary>Data_login. No market_url: the game would open it.</summary>
+	object Login(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		if (player.LoginHash != Str(form, "user_login_hash")) {
+			throw new ApiError(1002, "ログインに失敗しました");
+		}
+		return new Dictionary<string, object> {
+			{ "usr_user_id", player.UserId },
+			{ "user_name", player.Name },
+			{ "user_cube", player.Cube },
+			{ "user_chip", player.Chip },
+			{ "user_login_hash", player.LoginHash },
+			{ "regain_time_schedule", player.RegainTimeSchedule },
+			{ "life_item_num", player.LifeItemNum },
+			{ "week_hi_score", player.WeekHiScore },
+			{ "total_hi_score", player.TotalHiScore },
+			{ "unique_id", player.UniqueId },
+			{ "restorelife_cube_num", Int(Master, "restorelife_cube_num") },
+			{ "life_max", player.LifeMax },
+			{ "stored_life", player.Life },
+			{ "regain_time", player.RegainTime },
+			{ "scoreattack_release_flag", player.ScoreattackRelease },
+			{ "scoreattack_event_list", Master["scoreattack_event_list"] ?? new JsonArray() },
+			{ "shop_event_list", Master["shop_event_list"] ?? new JsonArray() },
+		};
+	}
+
+	object GetItemList(Dictionary<string, string> form) {
+		return ItemList(FindPlayer(form));
+	}
+
+	static List<object> ItemList(Player player) {
+		return player.Items.OrderBy(i => i.Key).Select(i => (object)new Dictionary<string, object> {
+			{ "mst_item_id", i.Key },
+			{ "item_num", i.Value },
+		}).ToList();
+	}
+
+	/// <summary>Keeps the gained chips and the week and total high scores.</summary>
+	object ScoreAttackEnd(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int score = Int(form, "score");
+		player.Chip += Int(form, "change_chips");
+		player.WeekHiScore = Math.Max(player.WeekHiScore, score);
+		player.TotalHiScore = Math.Max(player.TotalHiScore, score);
+		return EndResult(player, 0);
+	}
+
+	/// <summary>Keeps the gained chips and the stage's clear flag, high score and stars. story_exist: a first clear of a stage
+	/// that has lines in mst_story.</summary>
+	object StoryEnd(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int areaId = Int(form, "area_id");
+		int stageId = Int(form, "stage_id");
+		StageProgress stage = player.Stage(areaId, stageId);
+		bool firstClear = stage.Clear == 0 && Int(form, "clear_id") != 0;
+		if (firstClear) {
+			stage.Clear = 1;
+		}
+		stage.HighScore = Math.Max(stage.HighScore, Int(form, "score"));
+		stage.Star = Math.Max(stage.Star, Int(form, "star"));
+		player.Chip += Int(form, "change_chips");
+		JsonNode story = MasterData("mst_story");
+		bool hasStory = story != null && story.AsArray().Any(s => Int(s, "area_id") == areaId && Int(s, "stage_id") == stageId);
+		return EndResult(player, firstClear && hasStory ? 1 : 0);
+	}
+
+	/// <summary>Data.ScoreAttackEnd (and Data.StoryEnd, which reads the same).</summary>
+	static Dictionary<string, object> EndResult(Player player, int storyExist) {
+		return new Dictionary<string, object> {
+			{ "story_exist", storyExist },
+			{ "user_data", new Dictionary<string, object> {
+				{ "user_chip", player.Chip },
+				{ "week_hi_score", player.WeekHiScore },
+				{ "total_hi_score", player.TotalHiScore },
+			} },
+			{ "life_data", LifeData(player) },
+			{ "item_list", ItemList(player) },
+		};
+	}
+
+	static Dictionary<string, object> LifeData(Player player) {
+		return new Dictionary<string, object> {
+			{ "stored_life", player.Life },
+			{ "life_max", player.LifeMax },
+			{ "regain_time", player.RegainTime },
+			{ "regain_time_schedule", player.RegainTimeSchedule },
+		};
+	}
+}
