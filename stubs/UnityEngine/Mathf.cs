@@ -5,13 +5,14 @@ namespace UnityEngine {
 
 	public static class Mathf {
 		public const float PI = (float)Math.PI;
-		// Not part of the game's surface: used by the rest of the stand-in.
+		// Deg2Rad is not part of the game's surface: used by the rest of the stand-in.
 		internal const float Deg2Rad = PI * 2f / 360f;
-		internal const float Rad2Deg = 1f / Deg2Rad;
+		public const float Rad2Deg = 1f / Deg2Rad;
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int Abs(int value) { return Math.Abs(value); }
@@ -44,6 +45,8 @@ namespace UnityEngine {
 
 		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+		// Halves round to the even number, as in Unity.
+		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
 		// t wrapped into [0, length]; used by PingPong.
 		static float Repeat(float t, float length) {

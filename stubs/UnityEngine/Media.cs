@@ -108,6 +108,7 @@ namespace UnityEngine
 		public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
 		public void SetInteger(int id, int value) { m_Params[id] = value; }
 		public void SetTrigger(string name) { m_Params[StringToHash(name)] = true; }
+		public void SetTrigger(int id) { m_Params[id] = true; }
 		public void CrossFade(int stateNameHash, float transitionDuration) { m_State = stateNameHash; }
 		public void CrossFade(string stateName, float transitionDuration) {
 			m_State = StringToHash(stateName);

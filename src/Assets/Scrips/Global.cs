@@ -10,7 +10,8 @@ public static class Global
 	public enum GameMode
 	{
 		ScoreAttack,
-		Story
+		Story,
+		Normal = Story,		// スコアアタックでない通常のゲーム
 	}
 
 	public static class PlayerPrefsKey
@@ -86,7 +87,8 @@ public static class Global
 	public enum RestricType
 	{
 		Time,
-		Turn
+		Turn,
+		TYPE_PLAY = Time,	// プレイ時間の制限
 	}
 
 	public static float timeDanger = 10f;
@@ -158,11 +160,49 @@ public static class Global
 		HpPanel8,
 		HpPanel9,
 		HpPanelEnd = HpPanel9,
+		Hard1 = HpPanelBegin,	// 堅いパネル（HPパネル）の範囲
+		Hard3 = HpPanelEnd,
 		Spark,
 		SparkWait1,
 		SparkWait2,
 		SparkWait3,
 		LENGTH,
+	}
+
+	/// <summary>
+	/// パネルが消える時のエフェクト（シーンのエフェクト配列の並び）
+	/// </summary>
+	public enum EffectType
+	{
+		Pink,
+		Blue,
+		Green,
+		Yellow,
+		Emerald,
+		Orange,
+		Purple,
+		Soda,
+		Stone,
+		CageBegin,
+		Cage2,
+		Cage4,
+		HpPink,
+		HpBlue,
+		HpGreen,
+		HpYellow,
+		HpEmerald,
+		HpOrange,
+		HpPurple,
+	}
+
+	/// <summary>
+	/// パネルをつなげる条件（ビット）
+	/// </summary>
+	[System.Flags]
+	public enum LineMode
+	{
+		Color = 1,
+		Animal = 2,
 	}
 
 	public enum RightTopIcon
@@ -189,6 +229,7 @@ public static class Global
 		Green	= 1006,
 		Yellow	= 1007,
 		Orange	= 1008,
+		HpRed	= Pink,		// HPパネルの先頭色
 		Special	= 1009,
 		Obstacle = 1010,
 		Astarisk = 1011,
@@ -229,12 +270,14 @@ public static class Global
 		None,
 		Fix,
 		Cage1,
+		Cage = Cage1,
 		Cage2,
 		Cage3,
 		Cage4,
 		Cage5,
 		Cage6,
 		HpPink,
+		HpRed = HpPink,
 		HpPurple,
 		HpBlue,
 		HpEmerald,
