@@ -24,7 +24,7 @@ public class AllDeleteCount : GameCheckBase
 	
 	public override int id
 	{
-		get { return (int)CompleteID.AllDelete; }
+		get { return (int)StageInfoStatus.CompleteId.AllDelete; }
 	}
 	
 	public override int progress
@@ -77,7 +77,7 @@ public class DeleteAnimalNums : GameCheckBase
 
 	public override int id
 	{
-		get { return (int)CompleteID.DeleteAnimal; }
+		get { return (int)StageInfoStatus.CompleteId.XAnimalYCount; }
 	}
 	
 	public override int progress
@@ -111,4 +111,29 @@ public class DeleteAnimalNums : GameCheckBase
 	{
 		return "DeleteAnimal[" + (Global.AnimalType)animalType + "]>=" + targetNum;
 	}
+}
+
+/// <summary>
+/// ゲームの達成・終了条件
+/// </summary>
+public abstract class GameCheckBase
+{
+	/// <summary>
+	/// ネスト構造になっている場合、リストとしてIEnumratorを返す
+	/// </summary>
+	public abstract IEnumerator<GameCheckBase> GetEnumerator();
+
+	/// <summary>ID情報（StageInfoStatus.CompleteId、該当しないなら-1）</summary>
+	public abstract int id { get; }
+
+	/// <summary>実際の進行度</summary>
+	public abstract int progress { get; }
+
+	/// <summary>必要なリクエスト数（リクエスト系子供が居ないなら-1）</summary>
+	public abstract int request { get; }
+
+	/// <summary>
+	/// 判断する
+	/// </summary>
+	public abstract bool Check();
 }
