@@ -88,7 +88,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 			if(Global.stageInfoStatus.isEnableSpark)
 			{
-				if(removeTarget.animal != Global.AnimalType.None && (removeTarget.specialType == Global.SpecialPanel.None || removeTarget.specialType == Global.SpecialPanel.Spark))
+				if(removeTarget.animal != Global.AnimalId.None && (removeTarget.specialType == Global.SpecialPanel.None || removeTarget.specialType == Global.SpecialPanel.Spark))
 				{
 					if(removeTarget.canDelete)
 					{

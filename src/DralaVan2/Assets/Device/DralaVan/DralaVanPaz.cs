@@ -610,7 +610,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			}
 		}
 
-		if (Global.SpecialPanel.Foehn <= target.specialType && target.specialType <= Global.SpecialPanel.ColorChange) {
+		if (Global.SpecialPanel.Hard1 <= target.specialType && target.specialType <= Global.SpecialPanel.Hard3) {
 			seHardPanelSelectData.Play();
 		} else {
 			sePanelSelectData.Play();
