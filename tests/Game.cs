@@ -1,6 +1,9 @@
-// Starts the game as the host does, in a fresh data folder, for one test.
+// Starts the game as the host does, for one test: a fresh data folder, the game-server stand-in on a loopback port, and the
+// game's static state as a new process has it.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -9,6 +12,8 @@ using Xunit;
 
 public static class Game
 {
+	public static GameServer Server { get; private set; }
+
 	/// <summary>A fresh data folder, as on a phone where the game was never run.</summary>
 	public static string NewDataFolder() {
 		string dir = Path.Combine(Path.GetTempPath(), "dralavan-test-" + Guid.NewGuid().ToString("N"));
@@ -18,13 +23,54 @@ public static class Game
 		return dir;
 	}
 
-	/// <summary>A new launch of the app: empty engine, the game's static tables as a new process has them, scene 0 built.</summary>
+	/// <summary>A new server stand-in with its data.json, which the game is pointed at.</summary>
+	public static GameServer StartServer() {
+		if (Server != null) {
+			Server.Stop();
+		}
+		Server = new GameServer();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Start());
+		return Server;
+	}
+
+	/// <summary>A new launch of the app: empty engine, the game's statics as a new process has them, scene 0 built.</summary>
 	public static void Launch() {
 		Engine.Reset();
-		foreach (string table in new[] { "colors", "animals", "rightTopIcons", "frameImageNames" }) {
-			typeof(Global).GetProperty(table, BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
-		}
+		ResetStatics(typeof(Boot).Assembly);
 		SceneTable.Register();
 		Engine.LoadScene(0);
+	}
+
+	/// <summary>Runs frames until the condition holds (at most ten minutes of game time).</summary>
+	public static void RunUntil(Func<bool> condition) {
+		Assert.True(Engine.RunUntil(condition), "the game did not get there");
+	}
+
+	public static void Tap(string typeAndMethod, string arg = null) {
+		Commands.Tap(typeAndMethod, arg);
+		Engine.RunSeconds(Commands.SettleSeconds);
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object {
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	static void ResetStatics(Assembly assembly) {
+		HashSet<Type> types = new HashSet<Type>();
+		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters)) {
+			for (Type t = type; t != null && t.Assembly == assembly; t = t.BaseType) {
+				types.Add(t);
+			}
+		}
+		foreach (Type type in types) {
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+				if (!f.IsLiteral && !f.IsInitOnly) {
+					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				}
+			}
+			if (type.TypeInitializer != null) {
+				type.TypeInitializer.Invoke(null, null);
+			}
+		}
 	}
 }

@@ -319,7 +319,7 @@ public class StageInfo : MonoBehaviour
 		while (true)
 		{
 			ItemManager.ItemType nowType = ItemManager.GetItem(dispIndex);
-			mst_item mst = mstItem.FirstOrDefault(i => i.mst_item_id == (int)nowType);
+			mst_item mst = mstItem.FirstOrDefault(i => i.mst_item_id == (ulong)nowType);
 			if (mst != null)
 			{
 				//アイコン表示

@@ -63,7 +63,7 @@ public class AnimalSelectWindow : MonoBehaviour {
 	/// <summary>
 	/// 表示するアニマルを指定して開く.
 	/// </summary>
-	public void Open( Global.AnimalType[] showAnimals, Action<Global.AnimalType> decideCallback, Action openCallBack  ) {
+	public void Open( Global.AnimalType[] showAnimals, Action<Global.AnimalType> decideCallback, Action openCallBack = null ) {
 		// 決定時に渡すコールバック.
 		this.decideCallback = decideCallback;
 

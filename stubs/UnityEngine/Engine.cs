@@ -181,7 +181,7 @@ namespace UnityEngine
 			}
 			for (Type t = target.GetType(); IsGameType(t); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(AllInstance | BindingFlags.DeclaredOnly)) {
-					if (!Serialized(f) || f.GetValue(target) != null) {
+					if (!Serialized(f) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(target) != null) {
 						continue;
 					}
 					Type ft = f.FieldType;
@@ -192,7 +192,7 @@ namespace UnityEngine
 					} else if (ft == typeof(AnimationCurve)) {
 						f.SetValue(target, new AnimationCurve());
 					} else if (IsObjectType(ft) && !ft.IsAbstract) {
-						f.SetValue(target, Placeholder(go, f.Name, ft));
+						f.SetValue(target, Placeholder(go, f.Name, ft, ft == typeof(GameObject) || f.Name.ToLower().Contains("prefab")));
 					} else if (IsSerializable(ft)) {
 						object value = Activator.CreateInstance(ft, true);
 						f.SetValue(target, value);
@@ -204,11 +204,12 @@ namespace UnityEngine
 		static bool IsSerializable(Type t) {
 			return IsGameType(t) && t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(AllInstance, null, Type.EmptyTypes, null) != null;
 		}
-		static object Placeholder(GameObject owner, string name, Type type) {
+		/// <summary>A prefab (a GameObject, or a field named so) stays inactive: only its Instantiate copies are in the scene.</summary>
+		static object Placeholder(GameObject owner, string name, Type type, bool prefab) {
 			GameObject child = new GameObject(name);
 			child.m_Placeholder = true;
 			child.m_PlaceholderDepth = owner.m_PlaceholderDepth + 1;
-			child.m_Active = type != typeof(GameObject);
+			child.m_Active = !prefab;
 			child.transform.SetParent(owner.transform, false);
 			if (type == typeof(GameObject)) {
 				return child;

@@ -497,7 +497,7 @@ public class StageSelect : MonoBehaviour
             if (areaStatusList[i].isUnlocked)
             {
                 // 次のインデックスにすすむとき
-                if (areaStatusList[i].areaType == CommonFunction.GetAreaTypeNo(PickupID.AREA_TYPE.STORY))
+                if (areaStatusList[i].areaType == AreaStatus.AreaType.Story)
                 {
                     frontAreaIndex = i;
 

@@ -26,7 +26,7 @@ public class ServerAccess
 	Action<string> onFailed;
 	static Action aar;
 
-	public static void Request( string url, Dictionary<string, object> hash, Action<object> success, Action<string> failed )
+	public static void Request( string url, Dictionary<string, object> hash, Action<object> success, Action<string> failed = null )
 	{
 		var s = new ServerAccess();
 		s.url = url;
@@ -43,7 +43,7 @@ public class ServerAccess
 
 	void localRequest()
 	{
-		var full_url = "https://game-server.example/" + url;
+		var full_url = ( Environment.GetEnvironmentVariable( "GAME_SERVER_URL" ) ?? "https://game-server.example/" ) + url;
 		var success = new Action<WWW>(Success);
 		Func<string,IEnumerator> failed = Failed;
 		Server.Request( full_url, hash, success, failed, true, true, string.Empty );

@@ -243,7 +243,7 @@ public class UnLockWindow : MonoBehaviour
         ForceUnlock
     }
 
-    public YieldInstruction Open(AreaStatus areaStatus, int areaIndex, UIAtlas atlas, string spriteName, int totalStar, int nextRewardStar, Action<int> unLockCallBack, Action backCallBack, Action openShopCallBack, Action openCallBack)
+    public YieldInstruction Open(AreaStatus areaStatus, int areaIndex, UIAtlas atlas, string spriteName, int totalStar, int nextRewardStar, Action<int> unLockCallBack, Action backCallBack, Action openShopCallBack, Action openCallBack = null)
     {
         this.m_AreaStatus = areaStatus;
         this.m_AreaIndex = areaIndex;

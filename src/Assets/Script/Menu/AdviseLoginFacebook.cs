@@ -25,6 +25,17 @@ public class AdviseLoginFacebook : DialogBase
         return StartCoroutine(RunningCoroutine());
     }
 
+    //! 状態に応じて表示する（表示しない設定なら何もしない）
+    public YieldInstruction Open(System.Action<FacebookAccess.Result> callBack, AdviseLoginFacebookState state)
+    {
+        return state.IsDisp() ? Disp(callBack) : null;
+    }
+
+    public IEnumerator ShowResultCoroutine(AdviseLoginFacebookState state)
+    {
+        yield return Open(null, state);
+    }
+
     private IEnumerator RunningCoroutine()
     {
         while (IsOpen())

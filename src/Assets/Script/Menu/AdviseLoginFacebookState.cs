@@ -9,11 +9,24 @@ public class AdviseLoginFacebookState : System.IDisposable
         NoDispShop, //! ショップ利用時に促進ダイアログを表示しない
         NoDispArea1Stage15, //! エリア１ステージ15クリア時に促進ダイアログを表示しない
         NoDispAll, //! 常に促進ダイアログを表示しない
+        AdviceTo7, //! アドバイス時に促進ダイアログを表示しない
     }
 
     private List<string> keys;
+    private Keys? dispKey; //! 表示しない設定を見るキー
 
     public AdviseLoginFacebookState()
+    {
+        Init();
+    }
+
+    public AdviseLoginFacebookState(Keys dispKey) : this()
+    {
+        this.dispKey = dispKey;
+    }
+
+    //! 保存された状態を読み込む
+    public void Init()
     {
         string strs = PlayerPrefs.GetString(Global.PlayerPrefsKey.adviseLoginState);
         string[] list = strs.Split(new string[] { ";" }, System.StringSplitOptions.RemoveEmptyEntries);
@@ -33,6 +46,12 @@ public class AdviseLoginFacebookState : System.IDisposable
             PlayerPrefs.Save();
             keys = null;
         }
+    }
+
+    //! 促進ダイアログを表示するか
+    public bool IsDisp()
+    {
+        return !IsContainKey(Keys.NoDispAll) && !(dispKey.HasValue && IsContainKey(dispKey.Value));
     }
 
     public bool IsContainKey(Keys key)

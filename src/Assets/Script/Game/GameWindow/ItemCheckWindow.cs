@@ -30,7 +30,7 @@ public class ItemCheckWindow : MonoBehaviour
 	private System.Action cancelCallBack = null;
 	private CheckStatus checkStatus;
 
-	public void Open(System.Action gameStart, System.Action goShop, System.Action cancel)
+	public void Open(System.Action gameStart, System.Action goShop, System.Action cancel = null)
 	{
 		gameStartCallBack = gameStart;
 		goShopCallBack = goShop;

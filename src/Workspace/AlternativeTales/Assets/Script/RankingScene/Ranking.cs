@@ -90,7 +90,7 @@ public class Ranking : MonoBehaviour
         while (true)
         {
             var nowType = ItemManager.GetItem(dispIndex);
-            var mst = mstItem.FirstOrDefault(i => i.mst_item_id == (int) nowType);
+            var mst = mstItem.FirstOrDefault(i => i.mst_item_id == (ulong) nowType);
             if (mst != null)
             {
                 selectItemIcon.spriteName = mst.image_name + "_0005";

@@ -75,7 +75,7 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 			var nowType = m_TempItemList[m_SelectCnt];
 
 			if(nowType != m_SelectType) {
-				var itemData = m_MstItem.FirstOrDefault(i => i.mst_item_id == (int)nowType);
+				var itemData = m_MstItem.FirstOrDefault(i => i.mst_item_id == (ulong)nowType);
 
 				if(null != itemData) {
 					selectIcon.spriteName = itemData.image_name + "_0005";
