@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -50,7 +51,19 @@ public static class Commands
 			Console.WriteLine("tap: no active " + typeName);
 			return;
 		}
-		target.SendMessage(method, arg, SendMessageOptions.RequireReceiver);
+		target.SendMessage(method, Argument(target.GetType(), method, arg), SendMessageOptions.RequireReceiver);
+	}
+
+	/// <summary>The typed argument as the receiving method takes it (a number, a flag or a string).</summary>
+	static object Argument(Type type, string method, string arg) {
+		for (; arg != null && type != null; type = type.BaseType) {
+			MethodInfo m = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+				.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == 1);
+			if (m != null) {
+				return Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture);
+			}
+		}
+		return arg;
 	}
 
 	/// <summary>Feeds one finger through the points (x y pairs) over the next frames, and runs them.</summary>

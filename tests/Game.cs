@@ -43,7 +43,8 @@ public static class Game
 
 	/// <summary>Runs frames until the condition holds (at most ten minutes of game time).</summary>
 	public static void RunUntil(Func<bool> condition) {
-		Assert.True(Engine.RunUntil(condition), "the game did not get there");
+		Assert.True(Engine.RunUntil(condition), "the game did not get there (scene " + Application.loadedLevel + ")"
+			+ string.Concat(Engine.Errors.Select(e => "\n" + e)));
 	}
 
 	public static void Tap(string typeAndMethod, string arg = null) {
@@ -55,21 +56,38 @@ public static class Game
 		return UnityEngine.Object.FindObjectOfType<T>();
 	}
 
-	static void ResetStatics(Assembly assembly) {
-		HashSet<Type> types = new HashSet<Type>();
+	/// <summary>Every static field of the game with the value a new process gives it.</summary>
+	static readonly Dictionary<FieldInfo, object> s_Statics = Snapshot(typeof(Boot).Assembly);
+
+	static Dictionary<FieldInfo, object> Snapshot(Assembly assembly) {
+		Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
 		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters)) {
 			for (Type t = type; t != null && t.Assembly == assembly; t = t.BaseType) {
-				types.Add(t);
-			}
-		}
-		foreach (Type type in types) {
-			foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-				if (!f.IsLiteral && !f.IsInitOnly) {
-					f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!f.IsLiteral) {
+						statics[f] = f.GetValue(null);
+					}
 				}
 			}
-			if (type.TypeInitializer != null) {
-				type.TypeInitializer.Invoke(null, null);
+		}
+		return statics;
+	}
+
+	/// <summary>The game's statics back as a new process has them; a collection starts as it was (empty, or a copy).</summary>
+	static void ResetStatics(Assembly assembly) {
+		foreach (KeyValuePair<FieldInfo, object> pair in s_Statics) {
+			object value = pair.Value;
+			if (value is Array) {
+				value = ((Array)value).Clone();
+			} else if (value is System.Collections.ICollection && value.GetType().GetConstructor(Type.EmptyTypes) != null) {
+				if (pair.Key.IsInitOnly) {
+					value.GetType().GetMethod("Clear").Invoke(value, null);
+					continue;
+				}
+				value = Activator.CreateInstance(value.GetType());
+			}
+			if (!pair.Key.IsInitOnly) {
+				pair.Key.SetValue(null, value);
 			}
 		}
 	}

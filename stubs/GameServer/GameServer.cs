@@ -79,6 +79,7 @@ public partial class GameServer
 	public int MasterVersion;
 	public string MaintenanceMessage;
 	public int ForceCode;
+	public int EmptyAnswers;		// that many API calls get an empty body (a broken answer)
 	public string ForceMessage;
 	public bool Log;
 	public Dictionary<int, Player> Players = new Dictionary<int, Player>();
@@ -220,6 +221,10 @@ public partial class GameServer
 	string Call(string api, Dictionary<string, string> form) {
 		Requests.Add(api);
 		LastForm[api] = form;
+		if (EmptyAnswers > 0) {
+			EmptyAnswers--;
+			return string.Empty;
+		}
 		int code = 0;
 		string message = string.Empty;
 		object result = null;

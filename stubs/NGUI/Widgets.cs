@@ -21,7 +21,20 @@ public class UISprite : UIWidget
 	public enum Type { Simple, Sliced, Tiled, Filled }
 
 	public Type type { get; set; }
-	public UIAtlas atlas { get; set; }
+	UIAtlas m_Atlas;
+
+	/// <summary>The atlas set in the prefab: art, so a blank one unless the game sets it.</summary>
+	public UIAtlas atlas {
+		get {
+			if (m_Atlas == null) {
+				GameObject blank = new GameObject("atlas");
+				blank.SetActive(false);
+				m_Atlas = blank.AddComponent<UIAtlas>();
+			}
+			return m_Atlas;
+		}
+		set { m_Atlas = value; }
+	}
 	public string spriteName { get; set; } = "";
 	public float fillAmount { get; set; } = 1f;
 	public void MakePixelPerfect() { }

@@ -181,10 +181,22 @@ namespace UnityEngine
 			}
 			for (Type t = target.GetType(); IsGameType(t); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(AllInstance | BindingFlags.DeclaredOnly)) {
-					if (!Serialized(f) || f.IsDefined(typeof(HideInInspector)) || f.GetValue(target) != null) {
+					if (!Serialized(f) || f.IsDefined(typeof(HideInInspector))) {
 						continue;
 					}
 					Type ft = f.FieldType;
+					Array array = f.GetValue(target) as Array;
+					if (array != null && IsObjectType(ft.GetElementType()) && !ft.GetElementType().IsAbstract) {
+						// an array sized in code: the prefab fills each element
+						for (int i = 0; i < array.Length; i++) {
+							if (array.GetValue(i) == null) {
+								array.SetValue(Placeholder(go, f.Name + i, ft.GetElementType(), f.Name.ToLower().Contains("prefab")), i);
+							}
+						}
+					}
+					if (f.GetValue(target) != null) {
+						continue;
+					}
 					if (ft.IsArray && (IsObjectType(ft.GetElementType()) || IsSerializable(ft.GetElementType()))) {
 						f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
 					} else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) {

@@ -42,7 +42,20 @@ namespace UnityEngine
 
 		public Transform root { get { return m_Parent == null ? this : m_Parent.root; } }
 		public int childCount { get { return m_Children.Count; } }
-		public Transform GetChild(int index) { return m_Children[index]; }
+		/// <summary>A placeholder stands for prefab content: a child it lacks is made, blank.</summary>
+		public Transform GetChild(int index) {
+			while (gameObject.m_Placeholder && m_Children.Count <= index) {
+				PlaceholderChild("child" + m_Children.Count);
+			}
+			return m_Children[index];
+		}
+		Transform PlaceholderChild(string name) {
+			GameObject child = new GameObject(name);
+			child.m_Placeholder = true;
+			child.m_PlaceholderDepth = gameObject.m_PlaceholderDepth;
+			child.transform.SetParent(this, false);
+			return child.transform;
+		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
 		public bool IsChildOf(Transform p) {
 			for (Transform t = this; t != null; t = t.m_Parent) {
@@ -68,9 +81,13 @@ namespace UnityEngine
 		public Transform Find(string name) {
 			Transform t = this;
 			foreach (string part in name.Split('/')) {
+				Transform parent = t;
 				t = t.m_Children.Find(c => c.name == part && c);
 				if (t == null) {
-					return null;
+					if (!parent.gameObject.m_Placeholder) {
+						return null;
+					}
+					t = parent.PlaceholderChild(part);
 				}
 			}
 			return t;
