@@ -1,6 +1,9 @@
-// Starts the game as the host does, in a fresh data folder, for one test.
+// Starts the game as the host does, for one test: a fresh data folder, the game-server stand-in on a loopback port, and the
+// game's static state as a new process has it.
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -9,6 +12,8 @@ using Xunit;
 
 public static class Game
 {
+	public static GameServer Server { get; private set; }
+
 	/// <summary>A fresh data folder, as on a phone where the game was never run.</summary>
 	public static string NewDataFolder() {
 		string dir = Path.Combine(Path.GetTempPath(), "dralavan-test-" + Guid.NewGuid().ToString("N"));
@@ -18,13 +23,72 @@ public static class Game
 		return dir;
 	}
 
-	/// <summary>A new launch of the app: empty engine, the game's static tables as a new process has them, scene 0 built.</summary>
+	/// <summary>A new server stand-in with its data.json, which the game is pointed at.</summary>
+	public static GameServer StartServer() {
+		if (Server != null) {
+			Server.Stop();
+		}
+		Server = new GameServer();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Start());
+		return Server;
+	}
+
+	/// <summary>A new launch of the app: empty engine, the game's statics as a new process has them, scene 0 built.</summary>
 	public static void Launch() {
 		Engine.Reset();
-		foreach (string table in new[] { "colors", "animals", "rightTopIcons", "frameImageNames" }) {
-			typeof(Global).GetProperty(table, BindingFlags.Static | BindingFlags.Public).SetValue(null, null);
-		}
+		ResetStatics(typeof(Boot).Assembly);
 		SceneTable.Register();
 		Engine.LoadScene(0);
+	}
+
+	/// <summary>Runs frames until the condition holds (at most ten minutes of game time).</summary>
+	public static void RunUntil(Func<bool> condition) {
+		Assert.True(Engine.RunUntil(condition), "the game did not get there (scene " + Application.loadedLevel + ")"
+			+ string.Concat(Engine.Errors.Select(e => "\n" + e)));
+	}
+
+	public static void Tap(string typeAndMethod, string arg = null) {
+		Commands.Tap(typeAndMethod, arg);
+		Engine.RunSeconds(Commands.SettleSeconds);
+	}
+
+	public static T Find<T>() where T : UnityEngine.Object {
+		return UnityEngine.Object.FindObjectOfType<T>();
+	}
+
+	/// <summary>Every static field of the game with the value a new process gives it.</summary>
+	static readonly Dictionary<FieldInfo, object> s_Statics = Snapshot(typeof(Boot).Assembly);
+
+	static Dictionary<FieldInfo, object> Snapshot(Assembly assembly) {
+		Dictionary<FieldInfo, object> statics = new Dictionary<FieldInfo, object>();
+		foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters)) {
+			for (Type t = type; t != null && t.Assembly == assembly; t = t.BaseType) {
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					if (!f.IsLiteral) {
+						statics[f] = f.GetValue(null);
+					}
+				}
+			}
+		}
+		return statics;
+	}
+
+	/// <summary>The game's statics back as a new process has them; a collection starts as it was (empty, or a copy).</summary>
+	static void ResetStatics(Assembly assembly) {
+		foreach (KeyValuePair<FieldInfo, object> pair in s_Statics) {
+			object value = pair.Value;
+			if (value is Array) {
+				value = ((Array)value).Clone();
+			} else if (value is System.Collections.ICollection && value.GetType().GetConstructor(Type.EmptyTypes) != null) {
+				if (pair.Key.IsInitOnly) {
+					value.GetType().GetMethod("Clear").Invoke(value, null);
+					continue;
+				}
+				value = Activator.CreateInstance(value.GetType());
+			}
+			if (!pair.Key.IsInitOnly) {
+				pair.Key.SetValue(null, value);
+			}
+		}
 	}
 }
