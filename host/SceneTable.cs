@@ -1,10 +1,47 @@
 // The scene table: for each scene number the game loads, what Unity would build from that scene (the game components at its root,
 // the objects the code finds by name, and the content of the prefabs the code relies on). No positions, art or layout.
+using System.Reflection;
 using UnityEngine;
 
 public static class SceneTable
 {
 	public static void Register() {
-		Engine.RegisterScene(0, () => new GameObject("Boot").AddComponent<Boot>());
+		Engine.RegisterScene(Scene.Boot, () => new GameObject("Boot").AddComponent<Boot>());
+		Engine.RegisterScene(Scene.StartScreen, () => {
+			Common();
+			StartScreen start = new GameObject("StartScreen").AddComponent<StartScreen>();
+			UserRegist regist = Field<GameObject>(start, "prefabUserRegist").AddComponent<UserRegist>();
+			NameEdit nameEdit = Field<GameObject>(regist, "nameEditPrefab").AddComponent<NameEdit>();
+			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
+		});
+		Engine.RegisterScene(Scene.Maintenance, () => {
+			Common();
+			new GameObject("Maintenance").AddComponent<Maintenance>();
+		});
+	}
+
+	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>
+	static void Common() {
+		GameObject root = new GameObject("UI Root (2D)");
+		root.AddComponent<UIRoot>();
+		GameObject camera = Child(root, "Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+		Child(camera, "Anchor").AddComponent<UIAnchor>();
+		new GameObject("SoundManager").AddComponent<SoundManager>();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("LoadingManager").AddComponent<LoadingManager>();
+		new GameObject("PopupManager").AddComponent<PopupManager>();
+	}
+
+	static GameObject Child(GameObject parent, string name) {
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>
+	static T Field<T>(object owner, string name) {
+		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
 	}
 }
