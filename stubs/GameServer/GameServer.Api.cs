@@ -157,4 +157,84 @@ public partial class GameServer
 			{ "regain_time_schedule", player.RegainTimeSchedule },
 		};
 	}
+
+	/// <summary>Data_getWeekNo: the week of data.json.</summary>
+	object GetWeekNo(Dictionary<string, string> form) {
+		return Master["week"];
+	}
+
+	/// <summary>Data_ranking: the players the server knows and the official players of data.json by this week's high score
+	/// (week_offset 1: last week's), from the offset-th (1: the first) on. The stand-in keeps one score a player and week,
+	/// whatever the play_cd.</summary>
+	object GetRanking(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		bool last = Int(form, "week_offset") == 1;
+		List<Dictionary<string, object>> ranking = Players.Values
+			.Select(p => RankingEntry(p.UserId, p.Name, last ? p.LastWeekHiScore : p.WeekHiScore, 0, string.Empty, string.Empty))
+			.Concat(Master["official_players"].AsArray().Select(o => RankingEntry(Int(o, "usr_user_id"), Str(o, "user_name"),
+				Int(o, last ? "last_week_hi_score" : "week_hi_score"), 1, Str(o, "comment"), Str(o, "face_tex_path"))))
+			.OrderByDescending(e => (int)e["score"]).ToList();
+		int mine = ranking.FindIndex(e => (int)e["usr_user_id"] == player.UserId);
+		return new Dictionary<string, object> {
+			{ "week_hi_score", player.WeekHiScore },
+			{ "total_hi_score", player.TotalHiScore },
+			{ "myrank", (int)ranking[mine]["score"] > 0 ? mine + 1 : -1 },
+			{ "ranking", ranking.Skip(Math.Max(0, Int(form, "offset") - 1)).Take(Int(form, "limit")).ToList() },
+		};
+	}
+
+	static Dictionary<string, object> RankingEntry(int userId, string name, int score, int publicFlag, string comment, string face) {
+		return new Dictionary<string, object> {
+			{ "usr_user_id", userId },
+			{ "user_name", name },
+			{ "score", score },
+			{ "public_flag", publicFlag },
+			{ "comment", comment },
+			{ "face_tex_path", face },
+		};
+	}
+
+	/// <summary>Data_getPublicPlayer: an official player of data.json.</summary>
+	object GetPublicPlayer(Dictionary<string, string> form) {
+		FindPlayer(form);
+		JsonNode official = Master["official_players"].AsArray().FirstOrDefault(o => Int(o, "usr_user_id") == Int(form, "public_player_id"));
+		if (official == null) {
+			throw new ApiError(1001, "ユーザーが見つかりません");
+		}
+		return new Dictionary<string, object> { { "public_player", new Dictionary<string, object> {
+			{ "user_id", Int(official, "usr_user_id") },
+			{ "user_name", Str(official, "user_name") },
+			{ "face_tex_path", Str(official, "face_tex_path") },
+			{ "comment", Str(official, "comment") },
+			{ "profile", Str(official, "profile") },
+			{ "links", official["links"] },
+			{ "battle_result", official["battle_result"] },
+		} } };
+	}
+
+	/// <summary>Data.ScoreAttackStart: uses a life and one of each chosen item (item_id "id,id,"); result -2 without a life,
+	/// -1 for an item the player has none of. The stage is the app config's score-attack stage.</summary>
+	object ScoreAttackStart(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int[] items = Str(form, "item_id").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToArray();
+		int result = player.Life <= 0 ? -2 : items.Any(i => !player.Items.ContainsKey(i) || player.Items[i] <= 0) ? -1 : 1;
+		if (result == 1) {
+			if (player.Life >= player.LifeMax) {
+				player.RegainTime = player.RegainTimeSchedule;
+			}
+			player.Life--;
+			foreach (int i in items) {
+				player.Items[i]--;
+			}
+		}
+		JsonNode config = MasterData("app_config");
+		return new Dictionary<string, object> {
+			{ "result", result },
+			{ "life_data", LifeData(player) },
+			{ "item_list", ItemList(player) },
+			{ "animal_list", new List<object>() },
+			{ "stage_data", config["stage_data"] },
+			{ "game_image", config["game_image"] },
+		};
+	}
 }

@@ -31,6 +31,7 @@ public partial class GameServer
 		public int LifeItemNum;
 		public int WeekHiScore;
 		public int TotalHiScore;
+		public int LastWeekHiScore;
 		public int ScoreattackRelease;	// 1 once the first tutorial is over (scoreattack_release_flag)
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
 		public List<StageProgress> Stages = new List<StageProgress>();
@@ -108,6 +109,10 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "weekdata/getWeekNo", GetWeekNo },
+			{ "ranking/getRanking", GetRanking },
+			{ "user/getPublicPlayer", GetPublicPlayer },
+			{ "game/scoreattack_start", ScoreAttackStart },
 		};
 	}
 
