@@ -232,6 +232,13 @@ namespace UnityEngine
 			return child.AddComponent(type);
 		}
 
+		/// <summary>Content a scene table gives a prefab that lies deeper than placeholders reach: T, whose own serialized
+		/// references get placeholders again.</summary>
+		public static T PrefabContent<T>(GameObject prefab) where T : Component {
+			prefab.m_PlaceholderDepth = 0;
+			return prefab.AddComponent<T>();
+		}
+
 		internal static void Awake(MonoBehaviour mb) {
 			mb.m_Awoken = true;
 			Message(mb, "Awake", null);

@@ -143,13 +143,12 @@ namespace UnityEngine
 
 	public class ParticleSystem : Component
 	{
-		bool m_Playing;
-
-		public bool isPlaying { get { return m_Playing; } }
-		public void Play() { m_Playing = true; }
-		public void Play(bool withChildren) { m_Playing = true; }
-		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
+		/// <summary>A blank particle system plays for 0 s, as a blank clip does.</summary>
+		public bool isPlaying { get { return false; } }
+		public void Play() { }
+		public void Play(bool withChildren) { }
+		public void Stop() { }
+		public void Pause() { }
 		public void Clear() { }
 		public bool IsAlive() { return false; }
 		public bool IsAlive(bool withChildren) { return false; }
