@@ -18,6 +18,32 @@ public static class SceneTable
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
 		});
+		Engine.RegisterScene(Scene.Ranking, () => {
+			Common();
+			GameObject scene = Child(GameObject.Find("Anchor"), "Ranking");
+			scene.SetActive(false);
+			Ranking ranking = scene.AddComponent<Ranking>();
+			StatusBar bar = Field<StatusBar>(ranking, "statusBar");
+			Field<UILabel>(bar, "labelCube").text = "0";
+			Field<UILabel>(bar, "labelChip").text = "0";
+			// the window holds a page per tab, each page its tab, whose date label has the week's dates to fill in
+			GameObject window = Field<GameObject>(ranking, "window");
+			window.SetActive(true);
+			foreach (string page in new[] { "now", "last", "space" }) {
+				GameObject pageObject = Field<GameObject>(ranking, page + "RankingObject");
+				pageObject.transform.parent = window.transform;
+				Component tab = Field<Component>(ranking, page + "RankingTab");
+				tab.transform.parent = pageObject.transform;
+				tab.transform.Find("dateLabel").GetComponent<UILabel>().text = "sm月sd日～em月ed日";
+			}
+			Field<GameObject>(ranking, "nowRankingObject").SetActive(true);
+			Field<OfficialPlayerProfileWindow>(ranking, "officialPlayerProfileWindow").gameObject.SetActive(false);
+			Field<HowToPlay>(ranking, "howToPlay").gameObject.SetActive(false);
+			ItemLine line = Field<GameObject>(Field<ItemSelect>(ranking, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
+			line.itemButtonGrid.maxPerLine = 4;
+			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+			scene.SetActive(true);
+		});
 	}
 
 	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>

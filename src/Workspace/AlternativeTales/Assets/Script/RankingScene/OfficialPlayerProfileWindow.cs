@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Collections;
 using System.Linq;
 
 /// <summary>
@@ -28,12 +29,21 @@ public class OfficialPlayerProfileWindow : MonoBehaviour
 		battleResultLabel.text = string.Join("\n", playerData.battle_result.Select(r => r.week_no + ": " + r.result_cd).ToArray());
 		playerIcon.mainTexture = icon;
 		playerIcon.gameObject.SetActive(icon != null);
-		anim.Play("ProfileIn");
+		anim.Play("Popup_In");
 	}
 
 	public void Close(Action callback)
 	{
-		anim.Play("ProfileOut");
+		StartCoroutine(CloseWindow(callback));
+	}
+
+	IEnumerator CloseWindow(Action callback)
+	{
+		anim.Play("Popup_Out");
+		while (anim.isPlaying)
+		{
+			yield return null;
+		}
 		gameObject.SetActive(false);
 		if (callback != null)
 		{

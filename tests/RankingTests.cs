@@ -1,0 +1,105 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class RankingTests
+{
+	/// <summary>A registered player (the server's player before the launch: set), logged in at the start screen with every
+	/// download; then the title's score button.</summary>
+	static GameServer.Player OpenRanking(System.Action<GameServer.Player> set = null) {
+		Game.NewDataFolder();
+		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
+		player.ScoreattackRelease = 1;
+		if (set != null) {
+			set(player);
+		}
+		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
+			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		Game.Launch();
+		Game.RunUntil(() => Status.instance.masterVersion == 1);
+		Game.Tap("DataUpdate.ButtonEndDownLoad");
+		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		DralaVanFade.StartFadeOut(() => LoadingManager.LoadLevel(LoadingManager.eLevelKind.Ranking), 0.25f);
+		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
+		return player;
+	}
+
+	[Fact]
+	public void OpensOnThisWeeksRankingTabsSwitchWeeksAndAnOfficialPlayersRowOpensTheProfile() {
+		OpenRanking(p => {
+			p.WeekHiScore = 3000;
+			p.TotalHiScore = 8000;
+			p.LastWeekHiScore = 45000;
+			Game.Server.NewPlayer("Taro").WeekHiScore = 60000;
+		});
+		string screen = Commands.Show();
+		Assert.Contains("nowRankingTab/dateLabel: 3月17日～3月23日\n", screen);
+		Assert.Contains("nowRankingTab/rankLabel: 3\n", screen);
+		Assert.Contains("weekScoreLabel: 3,000\n", screen);
+		Assert.Contains("highScoreLabel: 8,000\n", screen);
+
+		Game.Tap("Ranking.OnClickLastRankingTab");
+		screen = Commands.Show();
+		Assert.Contains("lastRankingTab/dateLabel: 3月10日～3月16日\n", screen);
+		Assert.Contains("lastRankingTab/rankLabel: 1\n", screen);
+		Assert.DoesNotContain("nowRankingTab", screen);
+
+		Game.Tap("Ranking.OnClickSpaceRankingTab");
+		Assert.Contains("spaceRankingTab/rankLabel: 3\n", Commands.Show());
+		Game.Tap("RankingItemOfficial.OnClickProfile");
+		screen = Commands.Show();
+		Assert.Contains("profileLabel: 宇宙海賊ポップイ号の船長。\n", screen);
+		Assert.Contains("https://twitter.com/popui_official", screen);
+		Assert.DoesNotContain("spaceRankingTab", screen);
+		Game.Tap("OfficialPlayerProfileWindow.OnClickBack");
+		screen = Commands.Show();
+		Assert.DoesNotContain("profileLabel", screen);
+		Assert.Contains("spaceRankingTab", screen);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PlayUsesTheChosenItemsAndALifeShowsHowToPlayTheFirstTimeAndStartsAScoreAttackGame() {
+		GameServer.Player player = OpenRanking(p => p.Items[(int)ItemManager.ItemType.FeverBooster] = 2);
+		Game.Tap("Ranking.ButtonItem");
+		Game.Tap("ButtonItemSelect.ButtonPush");
+		Game.Tap("ItemSelect.OnClickItem");
+		Assert.Contains("selectItemNumLabel: 1\n", Commands.Show());
+		Game.Tap("Ranking.ButtonPlay");
+		Assert.Equal(4, player.Life);
+		Assert.Equal(1, player.Items[(int)ItemManager.ItemType.FeverBooster]);
+		Assert.NotNull(Game.Find<HowToPlay>());
+		for (int i = 0; i < 5; i++) {
+			Game.Tap("HowToPlay.ButtonNext");
+		}
+		Assert.NotNull(GameObject.Find("howToPlayButtonStart"));
+		Game.Tap("Ranking.OnHowToPlayButtonStart");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(Global.GameMode.ScoreAttack, Global.gameMode);
+		Assert.Equal(4, Status.instance.life);
+	}
+
+	[Fact]
+	public void WithNoLifePlayOpensTheLifeShortageDialog() {
+		OpenRanking(p => p.Life = 0);
+		Game.Tap("Ranking.ButtonPlay");
+		Assert.Contains("サブライフを使いますか？", Commands.Show());
+		Assert.Null(Game.Find<HowToPlay>());
+		Assert.Equal(Scene.Ranking, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void AfterTheFirstTimePlayStartsTheGameWithoutTheHowToPlayPages() {
+		OpenRanking(p => PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0));
+		Game.Tap("Ranking.ButtonPlay");
+		Assert.Null(Game.Find<HowToPlay>());
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+	}
+
+	[Fact]
+	public void BackReturnsToTheTitle() {
+		OpenRanking();
+		Game.Tap("Ranking.ButtonBack");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
+	}
+}
