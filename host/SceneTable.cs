@@ -42,6 +42,9 @@ public static class SceneTable
 			ItemLine line = Field<GameObject>(Field<ItemSelect>(ranking, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
 			line.itemButtonGrid.maxPerLine = 4;
 			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+			AnimalSelectWindow animalSelect = Field<AnimalSelectWindow>(ranking, "animalSelectWindow");
+			Array<UIButton>(animalSelect, "animalButtons", 5);
+			Array<UISprite>(animalSelect, "animalIcons", 5);
 			scene.SetActive(true);
 		});
 	}
@@ -64,6 +67,15 @@ public static class SceneTable
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>An array field the prefab fills: n children holding T.</summary>
+	static void Array<T>(Component owner, string name, int n) where T : Component {
+		T[] items = new T[n];
+		for (int i = 0; i < n; i++) {
+			items[i] = Child(owner.gameObject, name + i).AddComponent<T>();
+		}
+		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, items);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>

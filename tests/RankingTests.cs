@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -77,6 +78,22 @@ public class RankingTests
 		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
 		Assert.Equal(Global.GameMode.ScoreAttack, Global.gameMode);
 		Assert.Equal(4, Status.instance.life);
+	}
+
+	[Fact]
+	public void WithEliteForcePlayAsksForTheAnimalToLeaveOut() {
+		OpenRanking(p => {
+			p.Items[(int)ItemManager.ItemType.EliteForce] = 1;
+			PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0);
+		});
+		Game.Tap("Ranking.ButtonItem");
+		Object.FindObjectsOfType<ButtonItemSelect>().Single(b => b.mst.mst_item_id == (ulong)ItemManager.ItemType.EliteForce).SendMessage("ButtonPush");
+		Game.Tap("ItemSelect.OnClickItem");
+		Game.Tap("Ranking.ButtonPlay");
+		Game.Tap("DialogBase.OnClickButton", "2");
+		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(Global.AnimalType.Cat, ItemManager.restAnimalType);
 	}
 
 	[Fact]
