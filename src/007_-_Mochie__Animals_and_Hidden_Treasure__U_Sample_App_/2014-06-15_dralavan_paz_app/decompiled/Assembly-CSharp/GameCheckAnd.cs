@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GameCheckAnd : GameCheckBase
 {
-	private List<GameCheckBase> checks = new List<GameCheckBase>();
+	protected List<GameCheckBase> checks = new List<GameCheckBase>();
 
 	public void AddCheck( GameCheckBase check )
 	{

@@ -3,57 +3,8 @@ using System.Collections.Generic;
 /// <summary>
 /// どれかの条件を満たしたか
 /// </summary>
-public class GameCheckOr : GameCheckBase
+public class GameCheckOr : GameCheckAnd
 {
-	private List<GameCheckBase> checks = new List<GameCheckBase>();
-
-	public void AddCheck( GameCheckBase check )
-	{
-		checks.Add( check );
-	}
-
-	public override IEnumerator<GameCheckBase> GetEnumerator()
-	{
-		foreach ( GameCheckBase check in checks )
-		{
-			foreach ( GameCheckBase child in check )
-			{
-				yield return child;
-			}
-		}
-	}
-
-	public override int id
-	{
-		get { return -1; }
-	}
-
-	public override int progress
-	{
-		get { return Sum( c => System.Math.Min( c.progress, c.request ) ); }
-	}
-
-	public override int request
-	{
-		get { return Sum( c => c.request ); }
-	}
-
-	/// <summary>
-	/// リクエスト系の子供の合計（居ないなら-1）
-	/// </summary>
-	private int Sum( System.Func<GameCheckBase, int> value )
-	{
-		int sum = -1;
-		foreach ( GameCheckBase check in checks )
-		{
-			if ( check.request >= 0 )
-			{
-				sum = System.Math.Max( sum, 0 ) + value( check );
-			}
-		}
-		return sum;
-	}
-
 	public override bool Check()
 	{
 		return checks.Exists(c => c.Check());
