@@ -16,12 +16,6 @@ public static class ItemManager
 		FeverShort = 3,		// フィーバーゲージ増加ショート
 		EliteForce = 4,		// 選んだ動物を抜く
 		SpearCounter = 5,	// 時間・ターン追加
-		Swap = 21,
-		ChangeMighty = 22,
-		OneDelete = 23,
-		MightySplash = 26,
-		HungryMist = 27,
-		CrossStick = 33,
 	}
 
 	static List<ItemType> s_ItemList = new List<ItemType>();
