@@ -76,9 +76,14 @@ public static class Commands
 		Engine.RunUntil(() => !Input.pending);
 	}
 
-	/// <summary>The screen of a headless engine: the loaded scene and its visible labels and sprites.</summary>
+	/// <summary>The screen of a headless engine: the loaded scene, its open windows and its visible labels and sprites.</summary>
 	public static string Show() {
 		StringBuilder sb = new StringBuilder("scene " + Application.loadedLevel + "\n");
+		foreach (MonoBehaviour w in UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()) {
+			if (w is DialogBase || w is Popup || w is PopupContents || w is Beldarel.Alert) {
+				sb.Append("  window " + Path(w.transform) + " (" + w.GetType().Name + ")\n");
+			}
+		}
 		foreach (UIWidget w in UnityEngine.Object.FindObjectsOfType<UIWidget>()) {
 			if (!w.enabled || w.alpha <= 0f) {
 				continue;

@@ -214,7 +214,7 @@ namespace UnityEngine
 			}
 		}
 		static bool IsSerializable(Type t) {
-			return IsGameType(t) && t.IsClass && !t.IsAbstract && t.IsSerializable && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(AllInstance, null, Type.EmptyTypes, null) != null;
+			return IsGameType(t) && t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(AllInstance, null, Type.EmptyTypes, null) != null;
 		}
 		/// <summary>A prefab (a GameObject, or a field named so) stays inactive: only its Instantiate copies are in the scene.</summary>
 		static object Placeholder(GameObject owner, string name, Type type, bool prefab) {
