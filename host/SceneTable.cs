@@ -18,6 +18,22 @@ public static class SceneTable
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
 		});
+		Engine.RegisterScene(Scene.Story, () => {
+			Common();
+			StoryTalk story = new GameObject("StoryTalk").AddComponent<StoryTalk>();
+			// the summary popup's label is in the popup; a talk line's face and balloon are under their roots, which it shows and hides
+			GameObject summaryLabel = Field<UILabel>(story, "summaryPopupItemPrefabLabel").gameObject;
+			summaryLabel.transform.parent = Field<GameObject>(story, "summaryPopupItemPrefab").transform;
+			summaryLabel.SetActive(true);
+			StoryTalkIconAndBalloon line = Field<StoryTalkIconAndBalloon>(story, "iconAndBalloonPrefab");
+			Field<UISprite>(line, "m_FaceIconImage").transform.parent = Field<GameObject>(line, "m_FaceIconRoot").transform;
+			Field<UISprite>(line, "m_BalloonImage").transform.parent = Field<GameObject>(line, "m_BalloonRoot").transform;
+			Field<UILabel>(line, "m_TextLabel").transform.parent = Field<GameObject>(line, "m_BalloonRoot").transform;
+		});
+		Engine.RegisterScene(Scene.FirstTutorial, () => {
+			Common();
+			new GameObject("TutorialSetup").AddComponent<TutorialSetup>();
+		});
 	}
 
 	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>

@@ -157,4 +157,66 @@ public partial class GameServer
 			{ "regain_time_schedule", player.RegainTimeSchedule },
 		};
 	}
+
+	/// <summary>The first tutorial's stages (data.json's "tutorial" area) with the player's progress (Data.Data_getAreaInfo).</summary>
+	object GetTutorialStageInfo(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		JsonNode area = Master["tutorial"];
+		int areaId = Int(area, "area_id");
+		JsonNode story = MasterData("mst_story");
+		return new Dictionary<string, object> {
+			{ "stage_list", area["stages"].AsArray().Select(s => {
+				StageProgress stage = player.Stage(areaId, Int(s, "stage_id"));
+				bool hasStory = story.AsArray().Any(t => Int(t, "area_id") == areaId && Int(t, "stage_id") == stage.StageId);
+				return (object)new Dictionary<string, object> {
+					{ "area_id", areaId }, { "stage_id", stage.StageId }, { "clear_cd", stage.Clear }, { "highscore", stage.HighScore },
+					{ "stageStar", stage.Star }, { "story_exist", hasStory ? 1 : 0 },
+				};
+			}).ToList() },
+			{ "main_image_path", Str(area, "main_image_path") },
+			{ "image_path", Str(area, "image_path") },
+		};
+	}
+
+	/// <summary>The first tutorial is over: the login's scoreattack_release_flag is 1 from now on.</summary>
+	object TutorialSkip(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		if (player.LoginHash != Str(form, "user_login_hash")) {
+			throw new ApiError(1002, "ログインに失敗しました");
+		}
+		player.ScoreattackRelease = 1;
+		return new Dictionary<string, object>();
+	}
+
+	/// <summary>Data_getMyProgress: the stars of the player's stages; the stand-in gives no rewards.</summary>
+	object GetMyProgress(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		return new Dictionary<string, object> {
+			{ "total_star", player.Stages.Sum(s => s.Star) },
+			{ "rewards", new List<object>() },
+			{ "area_rewards", new List<object>() },
+			{ "item_list", ItemList(player) },
+			{ "user_cube", player.Cube },
+			{ "user_chip", player.Chip },
+		};
+	}
+
+	/// <summary>Data.ScoreAttackStart for a story stage: the app config's stage_data and game_image.</summary>
+	object StoryStart(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		JsonNode config = MasterData("app_config");
+		return new Dictionary<string, object> {
+			{ "result", 1 },
+			{ "life_data", LifeData(player) },
+			{ "item_list", ItemList(player) },
+			{ "stage_data", config["stage_data"] },
+			{ "game_image", config["game_image"] },
+		};
+	}
+
+	/// <summary>The game tells which story was seen; nothing the game reads comes back.</summary>
+	object LogStoryView(Dictionary<string, string> form) {
+		FindPlayer(form);
+		return new Dictionary<string, object>();
+	}
 }

@@ -108,6 +108,11 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "user/getTutorialStageInfo", GetTutorialStageInfo },
+			{ "user/tutorialSkip", TutorialSkip },
+			{ "star/getMyProgress", GetMyProgress },
+			{ "game/story_start", StoryStart },
+			{ "logstoryview/regist", LogStoryView },
 		};
 	}
 
@@ -260,8 +265,8 @@ public partial class GameServer
 		return JsonSerializer.Serialize<object>(envelope, s_Json);
 	}
 
-	/// <summary>Every file of the download list, from data.json: the master files, one stage_info file per stage, and the
-	/// asset bundles (blank placeholders: a bundle's content is the type name of its main asset).</summary>
+	/// <summary>Every file of the download list, from data.json: the master files, one stage_info file per stage (the first
+	/// tutorial's too), and the asset bundles (blank placeholders: a bundle's content is the type name of its main asset).</summary>
 	public List<DownloadFile> Files() {
 		List<DownloadFile> files = new List<DownloadFile>();
 		foreach (JsonNode master in Master["master"].AsArray()) {
@@ -269,7 +274,7 @@ public partial class GameServer
 				Path = "common/master/" + Str(master, "name"), Cd = 1, Crypt = 1,
 				Version = Version(master), First = IsFirst(master["first"], 0), Content = JsonBytes(master["data"]) });
 		}
-		foreach (JsonNode area in Master["areas"].AsArray()) {
+		foreach (JsonNode area in Master["areas"].AsArray().Append(Master["tutorial"])) {
 			foreach (JsonNode stage in area["stages"].AsArray()) {
 				files.Add(new DownloadFile {
 					Path = string.Format("common/stage_info/StageInfo_A{0:D3}_S{1:D3}", Int(area, "area_id"), Int(stage, "stage_id")),

@@ -388,6 +388,7 @@ public class StoryTalk : MonoBehaviour
 
             if (Global.storyBeforeTheStartGame)
             {
+                Global.storyBeforeTheStartGame = false;
                 LoadingManager.LoadLevel(Scene.Resource.Map);
             }
             else
