@@ -149,6 +149,165 @@ public partial class GameServer
 		};
 	}
 
+	/// <summary>Data_getMyProgress: the stars of the player's stages, the star rewards of data.json's "star_rewards" reached and not
+	/// given yet (given now: chips, cubes or items), and the next one.</summary>
+	object GetMyProgress(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int total = player.Stages.Sum(s => s.Star);
+		List<object> rewards = new List<object>();
+		JsonNode next = null;
+		foreach (JsonNode reward in Master["star_rewards"].AsArray()) {
+			if (Int(reward, "require_star") > total) {
+				next = next ?? reward;
+			} else if (player.StarRewards.Add(Int(reward, "mst_reward_id"))) {
+				int num = Int(reward, "item_num");
+				switch (Int(reward, "reward_category")) {
+				case 1:
+					int have;
+					player.Items.TryGetValue(Int(reward, "mst_item_id"), out have);
+					player.Items[Int(reward, "mst_item_id")] = have + num;
+					break;
+				case 2:
+					player.Cube += num;
+					break;
+				case 3:
+					player.Chip += num;
+					break;
+				}
+				rewards.Add(reward);
+			}
+		}
+		return new Dictionary<string, object> {
+			{ "total_star", total },
+			{ "next_reward", next == null ? 0 : Int(next, "require_star") },
+			{ "rewards", rewards },
+			{ "area_rewards", new List<object>() },
+			{ "item_list", ItemList(player) },
+			{ "user_cube", player.Cube },
+			{ "user_chip", player.Chip },
+			{ "next_reward_item_name", next == null ? string.Empty : Str(next, "item_name") },
+			{ "next_reward_item_num", next == null ? 0 : Int(next, "item_num") },
+		};
+	}
+
+	/// <summary>Data_getAreaList: data.json's areas (without their stages), unlocked once game/Unlock opened them, completed when
+	/// every stage is cleared (star_completed: with 3 stars).</summary>
+	object GetAreaList(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		List<object> list = new List<object>();
+		foreach (JsonNode node in Master["areas"].AsArray()) {
+			JsonObject area = JsonNode.Parse(node.ToJsonString()).AsObject();
+			int id = Int(area, "area_id");
+			List<StageProgress> stages = area["stages"].AsArray().Select(s => player.Stage(id, Int(s, "stage_id"))).ToList();
+			area.Remove("stages");
+			area["unlocked"] = player.UnlockedAreas.Contains(id) ? 1 : 0;
+			area["area_completed"] = stages.All(s => s.Clear == 1) ? 1 : 0;
+			area["star_completed"] = stages.All(s => s.Star == 3) ? 1 : 0;
+			list.Add(area);
+		}
+		return new Dictionary<string, object> { { "area_list", list } };
+	}
+
+	/// <summary>Data_getAreaInfo of every stage: the player's progress; story_exist when mst_story has lines for it.</summary>
+	object GetAreaInfo(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		JsonNode story = MasterData("mst_story");
+		List<object> list = new List<object>();
+		foreach (JsonNode area in Master["areas"].AsArray()) {
+			int areaId = Int(area, "area_id");
+			foreach (JsonNode node in area["stages"].AsArray()) {
+				int stageId = Int(node, "stage_id");
+				StageProgress stage = player.Stage(areaId, stageId);
+				list.Add(new Dictionary<string, object> {
+					{ "area_id", areaId },
+					{ "stage_id", stageId },
+					{ "stageStar", stage.Star },
+					{ "highscore", stage.HighScore },
+					{ "clear_cd", stage.Clear },
+					{ "continue_cube", Int(node, "continue_cube") },
+					{ "story_exist", story.AsArray().Any(s => Int(s, "area_id") == areaId && Int(s, "stage_id") == stageId) ? 1 : 0 },
+				});
+			}
+		}
+		return new Dictionary<string, object> { { "stage_list", list } };
+	}
+
+	/// <summary>Opens an area for its unlock_chip chips (-3 when short) or, force_unlock 1, its force_unlock_cube cubes (-2 when
+	/// short).</summary>
+	object Unlock(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		JsonNode area = Master["areas"].AsArray().First(a => Int(a, "area_id") == Int(form, "area_id"));
+		bool force = Int(form, "force_unlock") == 1;
+		int price = Int(area, force ? "force_unlock_cube" : "unlock_chip");
+		int result = 1;
+		if ((force ? player.Cube : player.Chip) < price) {
+			result = force ? -2 : -3;
+		} else {
+			if (force) {
+				player.Cube -= price;
+			} else {
+				player.Chip -= price;
+			}
+			player.UnlockedAreas.Add(Int(area, "area_id"));
+		}
+		return new Dictionary<string, object> { { "result", result }, { "user_chip", player.Chip }, { "user_cube", player.Cube } };
+	}
+
+	/// <summary>Data.ScoreAttackStart: takes a life (-2 when there is none; from a full count the regain timer starts) and one of
+	/// each item of item_id ("5,7,"; -1 when one is missing). The board data is the stage's "stage_data", else app_config's.</summary>
+	object StoryStart(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		List<int> items = Str(form, "item_id").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(int.Parse).ToList();
+		int result = 1;
+		if (items.Any(i => !player.Items.ContainsKey(i) || player.Items[i] < items.Count(x => x == i))) {
+			result = -1;
+		} else if (player.Life <= 0) {
+			result = -2;
+		} else {
+			if (player.Life >= player.LifeMax) {
+				player.RegainTime = player.RegainTimeSchedule;
+			}
+			player.Life--;
+			items.ForEach(i => player.Items[i]--);
+		}
+		JsonNode config = MasterData("app_config");
+		JsonNode stage = Master["areas"].AsArray().Where(a => Int(a, "area_id") == Int(form, "area_id"))
+			.SelectMany(a => a["stages"].AsArray()).FirstOrDefault(s => Int(s, "stage_id") == Int(form, "stage_id"));
+		return new Dictionary<string, object> {
+			{ "result", result },
+			{ "life_data", LifeData(player) },
+			{ "item_list", ItemList(player) },
+			{ "animal_list", new List<object>() },
+			{ "stage_data", (stage == null ? null : stage["stage_data"]) ?? config["stage_data"] },
+			{ "game_image", config["game_image"] },
+		};
+	}
+
+	/// <summary>Fills the lives for a heal item (spend_type 0) or restorelife_cube_num cubes (1); result 0 when short. item_num:
+	/// the heal items or cubes left.</summary>
+	object RestoreLife(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		bool cube = Int(form, "spend_type") == 1;
+		int price = cube ? Int(Master, "restorelife_cube_num") : 1;
+		int result = 0;
+		if ((cube ? player.Cube : player.LifeItemNum) >= price) {
+			if (cube) {
+				player.Cube -= price;
+			} else {
+				player.LifeItemNum -= price;
+			}
+			player.Life = player.LifeMax;
+			player.RegainTime = 0;
+			result = 1;
+		}
+		return new Dictionary<string, object> {
+			{ "result", result },
+			{ "item_num", cube ? player.Cube : player.LifeItemNum },
+			{ "stored_life", player.Life },
+			{ "regain_time", player.RegainTime },
+		};
+	}
+
 	static Dictionary<string, object> LifeData(Player player) {
 		return new Dictionary<string, object> {
 			{ "stored_life", player.Life },

@@ -33,6 +33,8 @@ public partial class GameServer
 		public int TotalHiScore;
 		public int ScoreattackRelease;	// 1 once the first tutorial is over (scoreattack_release_flag)
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
+		public HashSet<int> UnlockedAreas = new HashSet<int>();
+		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
 		public List<StageProgress> Stages = new List<StageProgress>();
 
 		public StageProgress Stage(int areaId, int stageId) {
@@ -108,6 +110,12 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "star/getMyProgress", GetMyProgress },
+			{ "area/getAreaList", GetAreaList },
+			{ "area/newGetAreaInfo", GetAreaInfo },
+			{ "game/Unlock", Unlock },
+			{ "game/story_start", StoryStart },
+			{ "life/restoreLife/", RestoreLife },
 		};
 	}
 
