@@ -42,11 +42,13 @@ public static class Commands
 		return true;
 	}
 
-	/// <summary>Sends Method to the active object holding a Type component, as a tapped NGUI button does.</summary>
+	/// <summary>Sends Method to the active object holding a Type component (else to the active object named Type), as a tapped
+	/// NGUI button does.</summary>
 	public static void Tap(string typeAndMethod, string arg = null) {
 		int dot = typeAndMethod.LastIndexOf('.');
 		string typeName = typeAndMethod.Substring(0, dot), method = typeAndMethod.Substring(dot + 1);
-		Component target = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.GetType().Name == typeName);
+		Component target = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.GetType().Name == typeName)
+			?? UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.name == typeName);
 		if (target == null) {
 			Console.WriteLine("tap: no active " + typeName);
 			return;

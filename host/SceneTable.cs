@@ -1,10 +1,84 @@
 // The scene table: for each scene number the game loads, what Unity would build from that scene (the game components at its root,
 // the objects the code finds by name, and the content of the prefabs the code relies on). No positions, art or layout.
+using System.Reflection;
 using UnityEngine;
 
 public static class SceneTable
 {
 	public static void Register() {
-		Engine.RegisterScene(0, () => new GameObject("Boot").AddComponent<Boot>());
+		Engine.RegisterScene(Scene.Boot, () => new GameObject("Boot").AddComponent<Boot>());
+		Engine.RegisterScene(Scene.StartScreen, () => {
+			Common();
+			StartScreen start = new GameObject("StartScreen").AddComponent<StartScreen>();
+			UserRegist regist = Field<GameObject>(start, "prefabUserRegist").AddComponent<UserRegist>();
+			NameEdit nameEdit = Field<GameObject>(regist, "nameEditPrefab").AddComponent<NameEdit>();
+			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
+		});
+		Engine.RegisterScene(Scene.StageSelect, () => {
+			Common();
+			AddStatusBar();
+			StageSelect select = new GameObject("StageSelect").AddComponent<StageSelect>();
+			AreaSelect area = Field<AreaSelect>(select, "areaSelectWindow");
+			Field<UIGrid>(area, "gridEx").gameObject.SetActive(false);
+			Field<UIGrid>(area, "gridEvent").gameObject.SetActive(false);
+			Array<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
+			StageInfo info = Field<StageInfo>(select, "stageInfoWindow");
+			Array<UILabel>(info, "clearTargetListLabel", 3);
+			Array<UISprite>(info, "clearTargetIcons", 3);
+			Array<UILabel>(info, "numCompleteScore", 3);
+			Array<UISprite>(info, "completeIcons", 3);
+			Array<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
+			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
+			line.itemButtonGrid.maxPerLine = 4;
+			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+		});
+		Engine.RegisterScene(Scene.Maintenance, () => {
+			Common();
+			new GameObject("Maintenance").AddComponent<Maintenance>();
+		});
+	}
+
+	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>
+	static void Common() {
+		GameObject root = new GameObject("UI Root (2D)");
+		root.AddComponent<UIRoot>();
+		GameObject camera = Child(root, "Camera");
+		camera.AddComponent<Camera>();
+		camera.AddComponent<UICamera>();
+		Child(camera, "Anchor").AddComponent<UIAnchor>();
+		new GameObject("SoundManager").AddComponent<SoundManager>();
+		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+		new GameObject("LoadingManager").AddComponent<LoadingManager>();
+		new GameObject("PopupManager").AddComponent<PopupManager>();
+	}
+
+	/// <summary>The status bar of the menu scenes; its counters start at a number, as the prefab's do.</summary>
+	static void AddStatusBar() {
+		GameObject bar = new GameObject("StatusBar");
+		bar.SetActive(false);
+		StatusBar status = bar.AddComponent<StatusBar>();
+		Field<UILabel>(status, "labelCube").text = "0";
+		Field<UILabel>(status, "labelChip").text = "0";
+		bar.SetActive(true);
+	}
+
+	static GameObject Child(GameObject parent, string name) {
+		GameObject child = new GameObject(name);
+		child.transform.parent = parent.transform;
+		return child;
+	}
+
+	/// <summary>An array field the prefab fills: n children holding T.</summary>
+	static void Array<T>(Component owner, string name, int n) where T : Component {
+		T[] items = new T[n];
+		for (int i = 0; i < n; i++) {
+			items[i] = Child(owner.gameObject, name + i).AddComponent<T>();
+		}
+		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, items);
+	}
+
+	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>
+	static T Field<T>(object owner, string name) {
+		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(owner);
 	}
 }

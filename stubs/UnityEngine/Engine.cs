@@ -232,6 +232,13 @@ namespace UnityEngine
 			return child.AddComponent(type);
 		}
 
+		/// <summary>Content a scene table gives a prefab that lies deeper than placeholders reach: T, whose own serialized
+		/// references get placeholders again.</summary>
+		public static T PrefabContent<T>(GameObject prefab) where T : Component {
+			prefab.m_PlaceholderDepth = 0;
+			return prefab.AddComponent<T>();
+		}
+
 		internal static void Awake(MonoBehaviour mb) {
 			mb.m_Awoken = true;
 			Message(mb, "Awake", null);
@@ -394,7 +401,9 @@ namespace UnityEngine
 				d.localScale = s.localScale;
 				return;
 			}
-			((Behaviour)dst).m_Enabled = src is Behaviour ? ((Behaviour)src).m_Enabled : true;
+			if (dst is Behaviour) {
+				((Behaviour)dst).m_Enabled = ((Behaviour)src).m_Enabled;
+			}
 			for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(AllInstance | BindingFlags.DeclaredOnly)) {
 					if (f.IsStatic || f.IsInitOnly || (IsGameType(t) && !Serialized(f))) {

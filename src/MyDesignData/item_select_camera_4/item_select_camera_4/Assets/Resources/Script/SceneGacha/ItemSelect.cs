@@ -205,7 +205,6 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 
 	void OnClickBack()
 	{
-		ApplyTempItemList();
 		SoundManager.PlaySE(SoundManager.eSeResource.Back);
 		if(null != m_ClickBackCallBack) {
 			m_ClickBackCallBack();

@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StageSelectTests
+{
+	/// <summary>A registered player whose phone has not downloaded yet logs in, downloading everything (the stage files too).</summary>
+	static GameServer.Player LogIn() {
+		Game.NewDataFolder();
+		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
+		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
+			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		Game.Launch();
+		Game.RunUntil(() => Status.instance.masterVersion == 1 && Game.Find<DataUpdate>() != null);
+		Game.Tap("DataUpdate.ButtonEndDownLoad");
+		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		return player;
+	}
+
+	/// <summary>Stage select, as the title's story button opens it, once the area list is up.</summary>
+	static void Open() {
+		StageSelect.ResetLastSelectArea();
+		LoadingManager.LoadLevel(Scene.StageSelect);
+		Game.RunUntil(() => Game.Find<AreaSelect>() != null && GameObject.Find("window") != null);
+		Engine.RunSeconds(1);
+	}
+
+	/// <summary>Area 1's stage list, then the stage info of stage n.</summary>
+	static void OpenStage(int n) {
+		Game.Tap("1.Selected");
+		Game.RunUntil(() => Game.Find<ButtonStage>() != null);
+		Tap(Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>()[n - 1], "Selected");
+	}
+
+	static void Tap(Component target, string method) {
+		target.SendMessage(method);
+		Engine.RunSeconds(Commands.SettleSeconds);
+	}
+
+	static string Label(string name) {
+		return GameObject.Find(name).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TheAreaListShowsTheTabsTheStarsTheNextRewardAndGivesTheRewardsEarned() {
+		GameServer.Player player = LogIn();
+		player.Stage(1, 1).Star = 3;
+		Game.Server.Master["areas"][3]["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
+		Open();
+		Assert.Equal(new[] { "1", "2" }, Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name));
+		Assert.Equal("3", Label("totalStarLabel"));
+		Assert.Equal("6", Label("tagetStarLabel"));
+		Assert.Equal("勲章6個（残り3個）でチップ×500をGET！！", Label("nextRewardLabel"));
+		Game.Tap("RewardWindow.OnClickOpen");
+		Game.Tap("RewardWindow.OnClickClose");
+		Assert.Equal(11, Status.instance.cube);
+		Assert.Equal(11, player.Cube);
+
+		Game.Tap("AreaSelect.ButtonTabEX");
+		Assert.Equal(new[] { "11" }, Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name));
+		Game.Tap("AreaSelect.ButtonTabEvent");
+		Assert.Equal("あと5時間", Label("eventTimeLabel"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ALockedAreaShowsItsConditionsAndUnlocksWithChipsOrCubes() {
+		GameServer.Player player = LogIn();
+		player.Stage(1, 1).Star = 3;
+		player.StarRewards.Add(1);
+		player.Chip = 100;
+		player.Cube = 0;
+		Open();
+		Game.Tap("2.Selected");
+		Assert.Equal("勲章を3枚集める\n（現在3枚）", Label("explanationLabel"));
+		Game.Tap("m_Dialog.OnClickButton", "1");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.Equal("チップが足りません", Label("messageLabel"));
+		Game.Tap("messageDialog.OnClickButton", "0");
+
+		Game.Tap("m_Dialog.OnClickButton", "2");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.NotNull(GameObject.Find("leadShopObj"));
+		Game.Tap("twoSelectionDialog.OnClickButton", "1");
+
+		player.Cube = 7;
+		Game.Tap("m_Dialog.OnClickButton", "2");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.Contains(2, player.UnlockedAreas);
+		Assert.Equal(2, Status.instance.cube);
+		Assert.False(GameObject.Find("2").GetComponentsInChildren<UISprite>().Single(s => s.name == "lockSprite").enabled);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AnOpenAreaShowsItsStagesAndOnlyTheFirstUnclearedOneOpensItsStageInfo() {
+		GameServer.Player player = LogIn();
+		GameServer.StageProgress cleared = player.Stage(1, 1);
+		cleared.Clear = 1;
+		cleared.Star = 2;
+		cleared.HighScore = 2500;
+		Open();
+		Game.Tap("1.Selected");
+		ButtonStage[] stages = Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>();
+		Assert.Equal(new[] { true, true, false }, stages.Select(b => b.GetComponentInChildren<UIButton>().isEnabled));
+		Assert.Equal(2, stages[0].GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("starIcons") && s.enabled));
+
+		Tap(stages[0], "Selected");
+		Assert.Equal("ステージ 1", Label("stageNumLabel"));
+		Assert.Equal("1000点以上取ろう", Label("clearTargetListLabel0"));
+		Assert.Equal("20", Label("numTurnOrTime"));
+		Assert.Equal("3,000", Label("numCompleteScore1"));
+		Assert.Equal("2,500", Label("highScore"));
+		Assert.Equal(new[] { true, true, false }, Game.Find<StageInfo>().GetComponentsInChildren<UISprite>()
+			.Where(s => s.name.StartsWith("completeIcons")).Select(s => s.enabled));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ItemSelectTakesOneItemPerLineOKKeepsThemAndBackLeavesThemAsTheyWere() {
+		LogIn();
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonItem");
+		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
+		Assert.Equal(new ulong[] { 21, 23 }, items.Select(b => b.mst.mst_item_id));
+		Tap(items[0], "ButtonPush");
+		Tap(items[1], "ButtonPush");
+		Assert.Equal(ButtonItemSelect.ButtonStatus.UNCHECKED, items[0].checkStatus);
+		Game.Tap("ItemSelect.OnClickItem");
+		Assert.Equal(new[] { ItemManager.ItemType.OneDelete }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Equal("1", Label("selectItemNumLabel"));
+
+		Game.Tap("StageInfo.ButtonItem");
+		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>()[0], "ButtonPush");
+		Game.Tap("ItemSelect.OnClickBack");
+		Assert.Equal(new[] { ItemManager.ItemType.OneDelete }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Empty(Engine.Errors);
+	}
+}
