@@ -18,9 +18,12 @@ public static class SceneTable
 			Common();
 			AddStatusBar();
 			StageSelect select = new GameObject("StageSelect").AddComponent<StageSelect>();
+			Field<UIGrid>(select, "buttonStageGrid").transform.parent = Field<GameObject>(select, "window").transform;
 			AreaSelect area = Field<AreaSelect>(select, "areaSelectWindow");
-			Field<UIGrid>(area, "gridEx").gameObject.SetActive(false);
-			Field<UIGrid>(area, "gridEvent").gameObject.SetActive(false);
+			foreach (string grid in new[] { "gridStory", "gridEx", "gridEvent" }) {
+				Field<UIGrid>(area, grid).transform.parent = Field<GameObject>(area, "window").transform;
+				Field<UIGrid>(area, grid).gameObject.SetActive(grid == "gridStory");
+			}
 			Array<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
 			StageInfo info = Field<StageInfo>(select, "stageInfoWindow");
 			Array<UILabel>(info, "clearTargetListLabel", 3);

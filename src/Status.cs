@@ -175,7 +175,7 @@ public class Status : MonoBehaviour {
 						TimeSpan timeSpan = nowDateTime.Subtract(lifeRegainTime);
 						int regainValue = 1 + (int)timeSpan.TotalSeconds / regainTimeSchedule;
 						SetLife(life + regainValue);
-						SetLifeRegainTime(regainTimeSchedule - timeSpan.Seconds);
+						SetLifeRegainTime(regainTimeSchedule - (int)timeSpan.TotalSeconds % regainTimeSchedule);
 						ApplyParameter();
 					}
 				}

@@ -7,9 +7,12 @@ using Xunit;
 public class StageSelectTests
 {
 	/// <summary>A registered player whose phone has not downloaded yet logs in, downloading everything (the stage files too).</summary>
-	static GameServer.Player LogIn() {
+	static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
 		Game.NewDataFolder();
 		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
+		if (before != null) {
+			before(player);
+		}
 		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
 			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
 		Game.Launch();
@@ -138,5 +141,93 @@ public class StageSelectTests
 		Game.Tap("ItemSelect.OnClickBack");
 		Assert.Equal(new[] { ItemManager.ItemType.OneDelete }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PlayUsesALifeAndStartsTheStageWithItsStoryFirst() {
+		GameServer.Player player = LogIn();
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
+		Assert.Equal(4, player.Life);
+		Assert.Equal(4, Status.instance.life);
+		Assert.Equal(Global.GameMode.Story, Global.gameMode);
+		Assert.Equal(new[] { 1, 1 }, new[] { Global.selectAreaId, Global.selectStageId });
+		Assert.True(Global.storyBeforeTheStartGame);
+		Assert.Equal(1000, Global.stageInfoStatus.starScore[0]);
+	}
+
+	[Fact]
+	public void WithNoLifeTheDialogOffersAHealItemThenCubesThenTheShop() {
+		GameServer.Player player = LogIn(p => {
+			p.Life = 0;
+			p.LifeItemNum = 0;
+			p.Cube = 4;
+		});
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonPlay");
+		Assert.Equal("サブライフを使いますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Assert.Equal("キューブ×5で回復しますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Assert.Equal("ショップで購入しますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonCancel");
+
+		player.Cube = 5;
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
+		Assert.Equal(new[] { 0, 4 }, new[] { player.Cube, player.Life });
+		Assert.Equal(new[] { 0, 4 }, new[] { Status.instance.cube, Status.instance.life });
+	}
+
+	[Fact]
+	public void LivesComeBackOnScheduleAndTheStatusBarShowsThemAndCountsUpToNewValues() {
+		LogIn(p => {
+			p.Life = 3;
+			p.RegainTime = 600;
+		});
+		Open();
+		Assert.Equal("3", Label("labelLife"));
+		Assert.Equal("01", Label("labelHealItem"));
+		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-1800.5);
+		Engine.RunFrames(2);
+		Assert.Equal("5", Label("labelLife"));
+		Assert.Equal("FULL", Label("labelLifeTime"));
+
+		Status.instance.SetLife(4);
+		Status.instance.SetLifeRegainTime(600);
+		Status.instance.chip = 5000;
+		Status.instance.ApplyParameter();
+		Engine.RunFrames(2);
+		Assert.Equal("4", Label("labelLife"));
+		Assert.Equal("9:59", Label("labelLifeTime"));
+		Assert.NotEqual("5,000", Label("labelChip"));
+		Engine.RunSeconds(2);
+		Assert.Equal("5,000", Label("labelChip"));
+	}
+
+	[Fact]
+	public void ALifeComingBackLateKeepsTheScheduleOfTheNextOne() {
+		LogIn(p => {
+			p.Life = 3;
+			p.RegainTime = 600;
+		});
+		Open();
+		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-65);
+		Engine.RunFrames(1);
+		Assert.Equal(4, Status.instance.life);
+		Assert.InRange((Status.instance.lifeRegainTime - DateTime.Now).TotalSeconds, 1730, 1736);
+	}
+
+	[Fact]
+	public void BackReturnsToTheTitle() {
+		LogIn();
+		Open();
+		Game.Tap("AreaSelect.OnClickClose");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
 	}
 }

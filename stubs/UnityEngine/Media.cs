@@ -141,15 +141,16 @@ namespace UnityEngine
 		public void Stop() { m_Until = -1f; }
 	}
 
+	/// <summary>A blank effect: once played it counts as playing for its length, 0 s, as a blank clip does.</summary>
 	public class ParticleSystem : Component
 	{
-		bool m_Playing;
+		float m_Until = -1f;
 
-		public bool isPlaying { get { return m_Playing; } }
-		public void Play() { m_Playing = true; }
-		public void Play(bool withChildren) { m_Playing = true; }
-		public void Stop() { m_Playing = false; }
-		public void Pause() { m_Playing = false; }
+		public bool isPlaying { get { return Time.time < m_Until; } }
+		public void Play() { m_Until = Time.time; }
+		public void Play(bool withChildren) { Play(); }
+		public void Stop() { m_Until = -1f; }
+		public void Pause() { m_Until = -1f; }
 		public void Clear() { }
 		public bool IsAlive() { return false; }
 		public bool IsAlive(bool withChildren) { return false; }
