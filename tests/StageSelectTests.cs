@@ -123,23 +123,30 @@ public class StageSelectTests
 
 	[Fact]
 	public void ItemSelectTakesOneItemPerLineOKKeepsThemAndBackLeavesThemAsTheyWere() {
-		LogIn();
+		LogIn(p => {
+			p.Items[1] = 1;
+			p.Items[2] = 1;
+			p.Items[5] = 1;
+		});
 		Open();
 		OpenStage(1);
 		Game.Tap("StageInfo.ButtonItem");
 		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
-		Assert.Equal(new ulong[] { 21, 23 }, items.Select(b => b.mst.mst_item_id));
+		Assert.Equal(new ulong[] { 1, 2, 3, 5 }, items.Select(b => b.mst.mst_item_id));
+		Assert.Equal(ButtonItemSelect.ButtonStatus.HOLLOW, items[2].checkStatus);
 		Tap(items[0], "ButtonPush");
 		Tap(items[1], "ButtonPush");
+		Tap(items[3], "ButtonPush");
 		Assert.Equal(ButtonItemSelect.ButtonStatus.UNCHECKED, items[0].checkStatus);
 		Game.Tap("ItemSelect.OnClickItem");
-		Assert.Equal(new[] { ItemManager.ItemType.OneDelete }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
-		Assert.Equal("1", Label("selectItemNumLabel"));
+		ItemManager.ItemType[] chosen = { ItemManager.ItemType.FeverExtend, ItemManager.ItemType.SpearCounter };
+		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Equal("2", Label("selectItemNumLabel"));
 
 		Game.Tap("StageInfo.ButtonItem");
 		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>()[0], "ButtonPush");
 		Game.Tap("ItemSelect.OnClickBack");
-		Assert.Equal(new[] { ItemManager.ItemType.OneDelete }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
 		Assert.Empty(Engine.Errors);
 	}
 
