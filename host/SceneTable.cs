@@ -30,6 +30,11 @@ public static class SceneTable
 			Array<UISprite>(info, "clearTargetIcons", 3);
 			Array<UILabel>(info, "numCompleteScore", 3);
 			Array<UISprite>(info, "completeIcons", 3);
+			AnimalSelectWindow animals = Field<AnimalSelectWindow>(info, "animalSelectWindow");
+			Array<UIButton>(animals, "animalButtons", 5);
+			Array<UISprite>(animals, "animalIcons", 5);
+			DialogBase dialog = Field<DialogBase>(animals, "dialog");
+			SetField(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
 			Array<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
 			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
 			line.itemButtonGrid.maxPerLine = 4;
@@ -77,7 +82,11 @@ public static class SceneTable
 		for (int i = 0; i < n; i++) {
 			items[i] = Child(owner.gameObject, name + i).AddComponent<T>();
 		}
-		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, items);
+		SetField(owner, name, items);
+	}
+
+	static void SetField(object owner, string name, object value) {
+		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>

@@ -166,6 +166,25 @@ public class StageSelectTests
 	}
 
 	[Fact]
+	public void EliteForceAsksWhichAnimalToLeaveOutBeforeAStageWithoutStory() {
+		GameServer.Player player = LogIn(p => p.Items[4] = 1);
+		Open();
+		Game.Tap("AreaSelect.ButtonTabEX");
+		Game.Tap("11.Selected");
+		Tap(Game.Find<ButtonStage>(), "Selected");
+		Game.Tap("StageInfo.ButtonItem");
+		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>().Single(b => b.mst.mst_item_id == 4), "ButtonPush");
+		Game.Tap("ItemSelect.OnClickItem");
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.Tap("dialog.OnClickButton", "2");
+		Game.Tap("dialog.OnClickButton", "0");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(Global.AnimalType.Cat, ItemManager.restAnimalType);
+		Assert.Equal(0, player.Items[4]);
+		Assert.False(Global.storyBeforeTheStartGame);
+	}
+
+	[Fact]
 	public void WithNoLifeTheDialogOffersAHealItemThenCubesThenTheShop() {
 		GameServer.Player player = LogIn(p => {
 			p.Life = 0;
