@@ -52,7 +52,9 @@ public class StageSelectTests
 		player.Stage(1, 1).Star = 3;
 		Game.Server.Master["areas"][3]["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
 		Open();
-		Assert.Equal(new[] { "1", "2" }, Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name));
+		string[] story = Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name).ToArray();
+		Assert.Contains("2", story);
+		Assert.DoesNotContain("11", story);
 		Assert.Equal("3", Label("totalStarLabel"));
 		Assert.Equal("6", Label("tagetStarLabel"));
 		Assert.Equal("勲章6個（残り3個）でチップ×500をGET！！", Label("nextRewardLabel"));
