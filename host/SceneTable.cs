@@ -1,5 +1,6 @@
 // The scene table: for each scene number the game loads, what Unity would build from that scene (the game components at its root,
 // the objects the code finds by name, and the content of the prefabs the code relies on). No positions, art or layout.
+using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -14,10 +15,63 @@ public static class SceneTable
 			NameEdit nameEdit = Field<GameObject>(regist, "nameEditPrefab").AddComponent<NameEdit>();
 			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
 		});
+		Engine.RegisterScene(Scene.Game, Game);
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
 		});
+	}
+
+	/// <summary>The puzzle board: DralaVanPaz, built inactive so that the prefab content below is in place before its Awake, its
+	/// centre at the screen's.</summary>
+	static void Game() {
+		Common();
+		GameObject board = new GameObject("DralaVanPaz");
+		board.SetActive(false);
+		board.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+		DralaVanPaz paz = board.AddComponent<DralaVanPaz>();
+		Children<DralaVanFood>(paz, "foods", 2).ForEach(food => food.gameObject.AddComponent<Animation>());
+		Children<ParticlePool>(paz, "panelHideEffects", Enum.GetValues(typeof(Global.EffectType)).Length);
+		Children<ParticlePool>(paz, "m_PanelDownEffects", 4);
+		Children<UISprite>(paz, "sprFeverLeftText", 5);
+		Children<UISprite>(paz, "sprFeverRightText", 5);
+		Set(paz, "panelDownShakeSize", new Vector3[3]);
+		Set(paz, "panelDownShakeNum", new int[3]);
+		Set(paz, "panelDownShakeTime", new float[3]);
+		Children<UISprite>(paz.uiTurnBar, "starList", 3);
+		paz.uiTurnBar.gameObject.AddComponent<UISlider>();
+		// the lock and the pause guard cover the board in front of the panels; the guard is off until a pause
+		Set(paz, "lockCollider", Cover(Child(board, "lockCollider")));
+		Field<BoxCollider>(paz, "pauseTouchGard").enabled = false;
+		Cover(Field<BoxCollider>(paz, "pauseTouchGard").gameObject);
+		Field<Animation>(paz, "getScorePrefab").gameObject.AddComponent<GetScoreNum>();
+		Field<GameObject>(paz, "button").AddComponent<UILabel>();
+		// windows and what they hold
+		Field<UILabel>(paz, "m_SelectPanelNumLabel").transform.parent = Field<Transform>(paz, "m_SelectPanelNumTrans");
+		Field<StageClearResult>(paz, "stageClearResult").transform.parent = paz.resultClear.transform;
+		Field<GameOverResult>(paz, "gameOverResult").transform.parent = paz.resultGameOver.transform;
+		// "Go" hides its own parent when it ends
+		Field<Animation>(paz, "countDownGo").transform.parent = Child(board, "countDownGoRoot").transform;
+		// a panel: its collider (a child the panel moves under panelRootDmy) presses it through NGUI
+		DralaVanPanel panel = Field<DralaVanPanel>(paz, "panelPrefab");
+		GameObject collider = Field<GameObject>(panel, "panelCollider");
+		collider.SetActive(true);
+		collider.AddComponent<BoxCollider>().size = new Vector3(DralaVanPanel.SIZE, DralaVanPanel.SIZE, 1f);
+		collider.AddComponent<SphereCollider>().radius = DralaVanPanel.SIZE * 0.45f;
+		Set(collider.AddComponent<DralaVanPanelColl>(), "panel", panel);
+		UIButtonMessage press = collider.AddComponent<UIButtonMessage>();
+		Set(press, "target", panel.gameObject);
+		press.functionName = "Press";
+		press.trigger = UIButtonMessage.Trigger.OnPress;
+		board.SetActive(true);
+		new GameObject("BillingManager").AddComponent<BillingManager>();
+	}
+
+	/// <summary>A box over the whole board, nearer the camera than the panels.</summary>
+	static BoxCollider Cover(GameObject go) {
+		BoxCollider box = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+		box.size = new Vector3(2000f, 2000f, 10f);
+		return box;
 	}
 
 	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>
@@ -38,6 +92,27 @@ public static class SceneTable
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>
+	static System.Collections.Generic.List<T> Children<T>(Component owner, string name, int n) where T : Component {
+		System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
+		for (int i = 0; i < n; i++) {
+			list.Add(Child(owner.gameObject, name + i).AddComponent<T>());
+		}
+		Set(owner, name, list.ToArray());
+		return list;
+	}
+
+	/// <summary>Sets a serialized field, dropping the placeholder child it had.</summary>
+	static void Set(Component owner, string name, object value) {
+		FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		object old = field.GetValue(owner);
+		GameObject placeholder = old is Component ? ((Component)old).gameObject : old as GameObject;
+		if (placeholder != null && placeholder.transform.parent == owner.transform) {
+			UnityEngine.Object.DestroyImmediate(placeholder);
+		}
+		field.SetValue(owner, value);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>

@@ -157,4 +157,19 @@ public partial class GameServer
 			{ "regain_time_schedule", player.RegainTimeSchedule },
 		};
 	}
+
+	/// <summary>A continue of the stage takes data.json's "continue_cube" cubes; result 0 when the player has fewer.</summary>
+	object DoContinue(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int cost = Int(Master, "continue_cube");
+		bool ok = player.Cube >= cost;
+		if (ok) {
+			player.Cube -= cost;
+		}
+		return new Dictionary<string, object> { { "result", ok ? 1 : 0 }, { "user_cube", player.Cube } };
+	}
+
+	object CubeShopList(Dictionary<string, string> form) {
+		return new Dictionary<string, object> { { "cube_shop_list", Master["cube_shop_list"] } };
+	}
 }

@@ -108,6 +108,8 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "Game/doContinue", DoContinue },
+			{ "shop/cubeShopList", CubeShopList },
 		};
 	}
 

@@ -1,5 +1,5 @@
 // Stand-in for NGUI's button components: UIButtonScale and UIButtonColor hold their tween settings; UIButtonMessage forwards a click
-// to target.SendMessage(functionName), its own object when no target is set.
+// (or a press or release, by its trigger) to target.SendMessage(functionName), its own object when no target is set.
 using UnityEngine;
 
 public class UIButtonScale : MonoBehaviour
@@ -28,7 +28,19 @@ public class UIButtonMessage : MonoBehaviour
 	public bool includeChildren;
 
 	void OnClick() {
-		if (enabled && trigger == Trigger.OnClick && !string.IsNullOrEmpty(functionName)) {
+		if (enabled && trigger == Trigger.OnClick) {
+			Send();
+		}
+	}
+
+	void OnPress(bool isPressed) {
+		if (enabled && (isPressed ? trigger == Trigger.OnPress : trigger == Trigger.OnRelease)) {
+			Send();
+		}
+	}
+
+	void Send() {
+		if (!string.IsNullOrEmpty(functionName)) {
 			(target != null ? target : gameObject).SendMessage(functionName, gameObject, SendMessageOptions.DontRequireReceiver);
 		}
 	}

@@ -1,10 +1,43 @@
-// Stand-in for NGUI's UICamera and NGUITools: the members the game calls. Nothing is drawn or heard.
+// Stand-in for NGUI's UICamera and NGUITools: the members the game calls. Nothing is drawn or heard. The first active UICamera
+// (while useTouch) sends the finger's OnPress (true on touching, false on lifting) and OnClick to the collider under it, as NGUI does.
 using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
 	public bool useTouch = true;
 	public bool useMouse = true;
+
+	static GameObject s_Pressed;
+
+	void Update() {
+		if (!useTouch || Input.touchCount == 0 || FindObjectOfType<UICamera>() != this) {
+			return;
+		}
+		Touch touch = Input.GetTouch(0);
+		if (touch.phase == TouchPhase.Began) {
+			s_Pressed = Hit(touch.position);
+			Notify(s_Pressed, "OnPress", true);
+		} else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled) {
+			GameObject pressed = s_Pressed;
+			s_Pressed = null;
+			Notify(pressed, "OnPress", false);
+			if (pressed != null && Hit(touch.position) == pressed) {
+				Notify(pressed, "OnClick", null);
+			}
+		}
+	}
+
+	GameObject Hit(Vector2 position) {
+		Camera cam = GetComponent<Camera>() ?? Camera.main;
+		RaycastHit hit;
+		return cam != null && Physics.Raycast(cam.ScreenPointToRay(position), out hit) ? hit.collider.gameObject : null;
+	}
+
+	static void Notify(GameObject go, string funcName, object arg) {
+		if (go != null) {
+			go.SendMessage(funcName, arg, SendMessageOptions.DontRequireReceiver);
+		}
+	}
 }
 
 public static class NGUITools

@@ -208,7 +208,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			{
 				int completeParam1 = completeState.completeParam1;
 				int completeParam2 = completeState.completeParam2;
-				if (completeParam1 == 6 && this.deleteColorNums[completeParam1] <= completeParam2)
+				if (completeState.completeID == 6 && this.deleteColorNums[completeParam1 - 1] <= completeParam2)
 					excludeColors.Add((Global.ColorId)(completeParam1 + 1000));
 			}
 			otherPanels.RemoveAll(p =>

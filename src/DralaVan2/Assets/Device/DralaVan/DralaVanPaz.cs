@@ -157,13 +157,13 @@ public partial class DralaVanPaz : MonoBehaviour
 				int maxIndex = Int32.MaxValue;
 				foreach (var s in Global.stageInfoStatus.completeStatus) {
 					if (s.completeID == 6 && s.completeParam1 < 8) {
-						maxIndex = Mathf.Min(maxIndex, deleteColorNums[s.completeParam1]);
+						maxIndex = Mathf.Min(maxIndex, deleteColorNums[s.completeParam1 - 1]);
 					}
 				}
 
 				var clearIndexList = new List<Global.ColorId>();
 				foreach (var s in Global.stageInfoStatus.completeStatus) {
-					if (s.completeID == 6 && s.completeParam1 < 8 && maxIndex == deleteColorNums[s.completeParam1]) {
+					if (s.completeID == 6 && s.completeParam1 < 8 && maxIndex == deleteColorNums[s.completeParam1 - 1]) {
 						clearIndexList.Add((Global.ColorId)(s.completeParam1 + 1000));
 					}
 				}

@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class BoardTests
+{
+	public static DralaVanPaz Paz { get { return Game.Find<DralaVanPaz>(); } }
+
+	/// <summary>A registered player, past the download and the start screen, picks the stage as stage select and its info window
+	/// do (the stage data is the one game/story_start answers, the score attack's the app config's), and the board loads.</summary>
+	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story) {
+		Game.NewDataFolder();
+		GameServer server = Game.StartServer();
+		GameServer.Player player = server.NewPlayer("Hanako");
+		player.ScoreattackRelease = 1;
+		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
+			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		Game.Launch();
+		Game.RunUntil(() => Game.Find<DataUpdate>() != null && Status.instance.masterVersion == 1);
+		Game.Tap("DataUpdate.ButtonEndDownLoad");
+		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		Data.Data_stageInfo info = null;
+		object data = null;
+		if (mode == Global.GameMode.Story) {
+			Game.Find<StartScreen>().StartCoroutine(StageSelect.LoadStageInfoCoroutine(area, stage, i => info = i));
+			Game.RunUntil(() => info != null);
+			data = MiniJSON.Json.Deserialize(server.Master["areas"][area - 1]["stages"][stage - 1]["stage_data"].ToJsonString());
+		} else {
+			AppConfig.LoadAppConfigData(json => {
+				Dictionary<string, object> config = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json);
+				info = new Data.Data_stageInfo(config["stage_info"]);
+				data = config["stage_data"];
+			});
+		}
+		Global.gameMode = mode;
+		Global.selectAreaId = area;
+		Global.selectStageId = stage;
+		Global.selectAreaType = AreaStatus.AreaType.Story;
+		Global.stageInfoStatus = new StageInfoStatus(info, new Data.Data_getAreaInfo(new Dictionary<string, object> {
+			{ "continue_cube", (int)server.Master["continue_cube"] } }), "");
+		Global.stageTypeData = new Data.GetStageType(data);
+		Global.spendLifeToken = "token";
+		LoadingManager.LoadLevel(Scene.Game);
+		Game.RunUntil(() => Paz != null);
+		return player;
+	}
+
+	public static void Started() {
+		Game.RunUntil(() => Paz.isGameStart);
+	}
+
+	public static DralaVanPanel At(int x, int y) {
+		return Object.FindObjectsOfType<DralaVanPanel>().Single(p => p._x == x && p._y == y);
+	}
+
+	/// <summary>Three panels in a row the player can link (same colour or animal, neighbours), from what the board shows.</summary>
+	public static DralaVanPanel[] Three(System.Func<DralaVanPanel, bool> ok) {
+		DralaVanPanel[] all = Object.FindObjectsOfType<DralaVanPanel>().Where(p => p.canDrag && ok(p)).ToArray();
+		System.Func<DralaVanPanel, DralaVanPanel, bool> link = (a, b) => a != b && (a.color == b.color || a.animal == b.animal)
+			&& Vector3.Distance(a.myTransform.localPosition, b.myTransform.localPosition) < 108f;
+		return all.SelectMany(a => all.Where(b => link(a, b)).SelectMany(b => all.Where(c => c != a && link(b, c))
+			.Select(c => new[] { a, b, c }))).First();
+	}
+
+	/// <summary>A finger through the panels' centres, a point a frame, as the host's drag does.</summary>
+	public static void Feed(params DralaVanPanel[] panels) {
+		Input.Feed(panels.Select(p => (Vector2)p.myTransform.position).ToArray());
+	}
+
+	/// <summary>A drag, and the time the board takes to delete and refill.</summary>
+	public static void Drag(params DralaVanPanel[] panels) {
+		Feed(panels);
+		Engine.RunSeconds(3f);
+	}
+
+	public static string Label(string name, Component under = null) {
+		return (under != null ? under.GetComponentsInChildren<UILabel>() : Object.FindObjectsOfType<UILabel>()).First(l => l.name == name).text;
+	}
+
+	[Fact]
+	public void AStoryStageBuildsItsBoardShowsItsTargetsCountsDownThenItsTimeRuns() {
+		Play(3, 2);
+		int loaded = Engine.frameCount;
+		Started();
+		Assert.True(Engine.frameCount - loaded > 60);
+		Assert.Equal(42, Object.FindObjectsOfType<DralaVanPanel>().Length);
+		Assert.All(Enumerable.Range(0, 7), x => Assert.Equal(Global.ColorId.Pink, At(x, 0).color));
+		Assert.All(Enumerable.Range(0, 7), x => Assert.Equal(Global.AnimalId.Cat, At(x, 1).animal));
+		Assert.Equal("20", Label("labelCount"));
+		Assert.Equal("030", Label("lbTimeNum"));
+		Engine.RunSeconds(3.5f);
+		Assert.Equal("027", Label("lbTimeNum"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ADragLinksStepsBackAndDeletesThreeOrMoreWhichScoresRefillsAndAdvancesTheTarget() {
+		Play(3, 1);
+		Started();
+		DralaVanPanel[] row = Enumerable.Range(0, 7).Select(x => At(x, 0)).ToArray();
+		Feed(row[0], row[1], row[2], row[1]);
+		Engine.RunFrames(3);
+		Assert.Equal(2, Object.FindObjectsOfType<DralaVanLine>().Length);
+		Engine.RunFrames(1);
+		Assert.Single(Object.FindObjectsOfType<DralaVanLine>());
+		Engine.RunSeconds(1f);
+		Assert.All(row, p => Assert.True(p.gameObject.activeInHierarchy));
+		Assert.Equal("0", Label("lbScoreNum"));
+		Assert.Equal("002", Label("lbTimeNum"));
+
+		Drag(row[0], row[1], row[2]);
+		Assert.Equal("40", Label("lbScoreNum"));
+		Assert.Equal("03", Label("labelCount"));
+		Assert.Equal("001", Label("lbTimeNum"));
+		Assert.Equal(42, Object.FindObjectsOfType<DralaVanPanel>().Length);
+		Assert.Empty(Object.FindObjectsOfType<DralaVanLine>());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ClearingTheTargetsShowsTheResultSendsStoryEndKeptUntilAnsweredAndGoesBackToStageSelectWithTheStars() {
+		GameServer.Player player = Play(3, 1);
+		Started();
+		Game.Server.EmptyAnswers = 1;
+		Drag(Enumerable.Range(0, 6).Select(x => At(x, 0)).ToArray());
+		Game.RunUntil(() => Game.Find<Beldarel.Alert>() != null);
+		Assert.True(DralaVanFile.Exists(Global.TEMP_GAME_STORY_END_PARAM_PATH));
+		Game.Tap("Alert.OnClickOK");
+		Game.RunUntil(() => Game.Find<StageClearResult>() != null && Label("labelChip", Game.Find<StageClearResult>()) != "");
+		StageClearResult result = Game.Find<StageClearResult>();
+		Assert.False(DralaVanFile.Exists(Global.TEMP_GAME_STORY_END_PARAM_PATH));
+		Assert.Equal("1", Game.Server.LastForm["game/story_end"]["clear_id"]);
+		Assert.Equal(Label("lbScoreNum"), Label("scoreLabel", result));
+		Assert.Equal(player.Stage(3, 1).Star, result.GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("starImages") && s.enabled));
+		Assert.True(player.Stage(3, 1).Star > 0);
+		Assert.Equal(player.Chip - 1000, int.Parse(Label("labelChip", result)));
+		Game.Tap("DralaVanPaz.PressedBackStageSelect");
+		Game.RunUntil(() => Application.loadedLevel == Scene.StageSelect);
+	}
+
+	[Fact]
+	public void RunningOutOfTurnsOffersAContinueForCubesThenToBuyCubesAndDecliningLeavesTheGameOverResult() {
+		GameServer.Player player = Play(3, 1);
+		player.Cube = 3;
+		Started();
+		Drag(At(0, 1), At(1, 1), At(2, 1));
+		Drag(At(3, 1), At(4, 1), At(5, 1));
+		Game.RunUntil(() => Game.Find<GameOverResult>() != null && Game.Find<GameOverResult>().IsAnimEnd());
+		Assert.Equal("0", Game.Server.LastForm["game/story_end"]["clear_id"]);
+		Assert.Equal("03", Label("continueCubeNumLabel"));
+		Game.Tap("GameOverResult.OnClickContinue");
+		Game.RunUntil(() => Paz.isGameStart);
+		Assert.Equal(0, player.Cube);
+		Assert.Equal("001", Label("lbTimeNum"));
+
+		Drag(Three(p => p.color != Global.ColorId.Pink));
+		Game.RunUntil(() => Game.Find<GameOverResult>() != null && Game.Find<GameOverResult>().IsAnimEnd());
+		Game.Tap("GameOverResult.OnClickContinue");
+		Game.RunUntil(() => Commands.Show().Contains("キューブが足りません\n（所持数：0）"));
+		Game.Tap("BuyContinueCubeDialog.OnClickApply");
+		Game.Tap("Alert.OnClickOK");
+		Assert.Contains("キューブが足りません", Commands.Show());
+		Game.Tap("BuyContinueCubeDialog.OnClickCancel");
+		Assert.DoesNotContain("キューブが足りません", Commands.Show());
+		Assert.Equal(0, player.Cube);
+		Assert.NotNull(Game.Find<GameOverResult>());
+		Game.Tap("DralaVanPaz.PressedBackGameOverStageSelect");
+		Game.RunUntil(() => Application.loadedLevel == Scene.StageSelect);
+	}
+
+	[Fact]
+	public void ThePauseMenuResumesRetriesAndGivesUp() {
+		Play(3, 2);
+		Started();
+		Game.Tap("DralaVanPaz.OnClickedPauseButton");
+		string time = Label("lbTimeNum");
+		Engine.RunSeconds(2f);
+		Assert.Equal(time, Label("lbTimeNum"));
+		Assert.Empty(Object.FindObjectsOfType<DralaVanPanel>());
+		Game.Tap("DralaVanPaz.PressedBackButton");
+		Assert.Equal(42, Object.FindObjectsOfType<DralaVanPanel>().Length);
+		Engine.RunSeconds(1f);
+		Assert.NotEqual(time, Label("lbTimeNum"));
+
+		Drag(At(0, 0), At(1, 0), At(2, 0));
+		Assert.NotEqual("0", Label("lbScoreNum"));
+		Game.Tap("DralaVanPaz.OnClickedPauseButton");
+		Game.Tap("DralaVanPaz.OnClickRetry");
+		Started();
+		Assert.Equal("0", Label("lbScoreNum"));
+		Assert.Equal("030", Label("lbTimeNum"));
+		Assert.Equal("20", Label("labelCount"));
+		Assert.Equal(Global.ColorId.Pink, At(0, 0).color);
+
+		Game.Tap("DralaVanPaz.OnClickedPauseButton");
+		Game.Tap("DralaVanPaz.PressedGiveupButton");
+		Game.RunUntil(() => Application.loadedLevel == Scene.StageSelect);
+	}
+
+	[Fact]
+	public void AScoreAttackGameEndsAfterItsLastBonusWithScoreAttackEndKeptUntilAnsweredAndItsResult() {
+		GameServer.Player player = Play(0, 0, Global.GameMode.ScoreAttack);
+		Started();
+		Drag(Three(p => true));
+		Game.Server.EmptyAnswers = 1;
+		Game.RunUntil(() => Game.Find<Beldarel.Alert>() != null);
+		Assert.True(DralaVanFile.Exists(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH));
+		Game.Tap("Alert.OnClickOK");
+		Game.RunUntil(() => Label("lbResultScoreNum") != "0" && Label("lbResultScoreNum") == Label("lbScoreNum"));
+		Assert.False(DralaVanFile.Exists(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH));
+		Assert.Equal(int.Parse(Label("lbScoreNum"), System.Globalization.NumberStyles.AllowThousands), player.WeekHiScore);
+		Assert.Equal((player.Chip - 1000).ToString(), Label("resultChipScoreLabel"));
+	}
+}
