@@ -1,5 +1,6 @@
 // The scene table: for each scene number the game loads, what Unity would build from that scene (the game components at its root,
 // the objects the code finds by name, and the content of the prefabs the code relies on). No positions, art or layout.
+using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -24,22 +25,23 @@ public static class SceneTable
 				Field<UIGrid>(area, grid).transform.parent = Field<GameObject>(area, "window").transform;
 				Field<UIGrid>(area, grid).gameObject.SetActive(grid == "gridStory");
 			}
-			Array<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
+			Children<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
 			StageInfo info = Field<StageInfo>(select, "stageInfoWindow");
-			Array<UILabel>(info, "clearTargetListLabel", 3);
-			Array<UISprite>(info, "clearTargetIcons", 3);
-			Array<UILabel>(info, "numCompleteScore", 3);
-			Array<UISprite>(info, "completeIcons", 3);
+			Children<UILabel>(info, "clearTargetListLabel", 3);
+			Children<UISprite>(info, "clearTargetIcons", 3);
+			Children<UILabel>(info, "numCompleteScore", 3);
+			Children<UISprite>(info, "completeIcons", 3);
 			AnimalSelectWindow animals = Field<AnimalSelectWindow>(info, "animalSelectWindow");
-			Array<UIButton>(animals, "animalButtons", 5);
-			Array<UISprite>(animals, "animalIcons", 5);
+			Children<UIButton>(animals, "animalButtons", 5);
+			Children<UISprite>(animals, "animalIcons", 5);
 			DialogBase dialog = Field<DialogBase>(animals, "dialog");
-			SetField(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
-			Array<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
+			Set(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
+			Children<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
 			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
 			line.itemButtonGrid.maxPerLine = 4;
 			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
 		});
+		Engine.RegisterScene(Scene.Game, Game);
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
@@ -60,6 +62,58 @@ public static class SceneTable
 			Common();
 			new GameObject("TutorialSetup").AddComponent<TutorialSetup>();
 		});
+	}
+
+	/// <summary>The puzzle board: DralaVanPaz, built inactive so that the prefab content below is in place before its Awake, its
+	/// centre at the screen's.</summary>
+	static void Game() {
+		Common();
+		GameObject board = new GameObject("DralaVanPaz");
+		board.SetActive(false);
+		board.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+		DralaVanPaz paz = board.AddComponent<DralaVanPaz>();
+		Children<DralaVanFood>(paz, "foods", 2).ForEach(food => food.gameObject.AddComponent<Animation>());
+		Children<ParticlePool>(paz, "panelHideEffects", Enum.GetValues(typeof(Global.EffectType)).Length);
+		Children<ParticlePool>(paz, "m_PanelDownEffects", 4);
+		Children<UISprite>(paz, "sprFeverLeftText", 5);
+		Children<UISprite>(paz, "sprFeverRightText", 5);
+		Set(paz, "panelDownShakeSize", new Vector3[3]);
+		Set(paz, "panelDownShakeNum", new int[3]);
+		Set(paz, "panelDownShakeTime", new float[3]);
+		Children<UISprite>(paz.uiTurnBar, "starList", 3);
+		paz.uiTurnBar.gameObject.AddComponent<UISlider>();
+		// the lock and the pause guard cover the board in front of the panels; the guard is off until a pause
+		Set(paz, "lockCollider", Cover(Child(board, "lockCollider")));
+		Field<BoxCollider>(paz, "pauseTouchGard").enabled = false;
+		Cover(Field<BoxCollider>(paz, "pauseTouchGard").gameObject);
+		Field<Animation>(paz, "getScorePrefab").gameObject.AddComponent<GetScoreNum>();
+		Field<GameObject>(paz, "button").AddComponent<UILabel>();
+		// windows and what they hold
+		Field<UILabel>(paz, "m_SelectPanelNumLabel").transform.parent = Field<Transform>(paz, "m_SelectPanelNumTrans");
+		Field<StageClearResult>(paz, "stageClearResult").transform.parent = paz.resultClear.transform;
+		Field<GameOverResult>(paz, "gameOverResult").transform.parent = paz.resultGameOver.transform;
+		// "Go" hides its own parent when it ends
+		Field<Animation>(paz, "countDownGo").transform.parent = Child(board, "countDownGoRoot").transform;
+		// a panel: its collider (a child the panel moves under panelRootDmy) presses it through NGUI
+		DralaVanPanel panel = Field<DralaVanPanel>(paz, "panelPrefab");
+		GameObject collider = Field<GameObject>(panel, "panelCollider");
+		collider.SetActive(true);
+		collider.AddComponent<BoxCollider>().size = new Vector3(DralaVanPanel.SIZE, DralaVanPanel.SIZE, 1f);
+		collider.AddComponent<SphereCollider>().radius = DralaVanPanel.SIZE * 0.45f;
+		Set(collider.AddComponent<DralaVanPanelColl>(), "panel", panel);
+		UIButtonMessage press = collider.AddComponent<UIButtonMessage>();
+		Set(press, "target", panel.gameObject);
+		press.functionName = "Press";
+		press.trigger = UIButtonMessage.Trigger.OnPress;
+		board.SetActive(true);
+		new GameObject("BillingManager").AddComponent<BillingManager>();
+	}
+
+	/// <summary>A box over the whole board, nearer the camera than the panels.</summary>
+	static BoxCollider Cover(GameObject go) {
+		BoxCollider box = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+		box.size = new Vector3(2000f, 2000f, 10f);
+		return box;
 	}
 
 	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>
@@ -92,17 +146,25 @@ public static class SceneTable
 		return child;
 	}
 
-	/// <summary>An array field the prefab fills: n children holding T.</summary>
-	static void Array<T>(Component owner, string name, int n) where T : Component {
-		T[] items = new T[n];
+	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>
+	static System.Collections.Generic.List<T> Children<T>(Component owner, string name, int n) where T : Component {
+		System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
 		for (int i = 0; i < n; i++) {
-			items[i] = Child(owner.gameObject, name + i).AddComponent<T>();
+			list.Add(Child(owner.gameObject, name + i).AddComponent<T>());
 		}
-		SetField(owner, name, items);
+		Set(owner, name, list.ToArray());
+		return list;
 	}
 
-	static void SetField(object owner, string name, object value) {
-		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+	/// <summary>Sets a serialized field, dropping the placeholder child it had.</summary>
+	static void Set(Component owner, string name, object value) {
+		FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		object old = field.GetValue(owner);
+		GameObject placeholder = old is Component ? ((Component)old).gameObject : old as GameObject;
+		if (placeholder != null && placeholder.transform.parent == owner.transform) {
+			UnityEngine.Object.DestroyImmediate(placeholder);
+		}
+		field.SetValue(owner, value);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>

@@ -50,7 +50,7 @@ public class StageSelectTests
 	public void TheAreaListShowsTheTabsTheStarsTheNextRewardAndGivesTheRewardsEarned() {
 		GameServer.Player player = LogIn();
 		player.Stage(1, 1).Star = 3;
-		Game.Server.Master["areas"][3]["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
+		Game.Server.Master["areas"].AsArray().Single(a => (int)a["area_id"] == 21)["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
 		Open();
 		string[] story = Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name).ToArray();
 		Assert.Contains("2", story);

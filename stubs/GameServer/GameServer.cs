@@ -119,6 +119,8 @@ public partial class GameServer
 			{ "user/getTutorialStageInfo", GetTutorialStageInfo },
 			{ "user/tutorialSkip", TutorialSkip },
 			{ "logstoryview/regist", LogStoryView },
+			{ "Game/doContinue", DoContinue },
+			{ "shop/cubeShopList", CubeShopList },
 		};
 	}
 
