@@ -75,9 +75,19 @@ public class RankingTests
 		}
 		Assert.NotNull(GameObject.Find("howToPlayButtonStart"));
 		Game.Tap("Ranking.OnHowToPlayButtonStart");
-		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game && BoardTests.Paz != null);
 		Assert.Equal(Global.GameMode.ScoreAttack, Global.gameMode);
 		Assert.Equal(4, Status.instance.life);
+
+		BoardTests.Started();
+		BoardTests.Drag(BoardTests.Three(p => true));
+		Game.RunUntil(() => BoardTests.Label("lbResultScoreNum") != "0" && BoardTests.Label("lbResultScoreNum") == BoardTests.Label("lbScoreNum"));
+		string score = BoardTests.Label("lbScoreNum");
+		Assert.Equal(score, player.WeekHiScore.ToString("#,0"));
+		Assert.Equal(score, player.TotalHiScore.ToString("#,0"));
+		Game.Tap("DralaVanPaz.OnClickRetry");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
+		Assert.Contains("weekScoreLabel: " + score + "\n", Commands.Show());
 	}
 
 	[Fact]
