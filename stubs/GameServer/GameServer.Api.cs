@@ -157,4 +157,68 @@ public partial class GameServer
 			{ "regain_time_schedule", player.RegainTimeSchedule },
 		};
 	}
+
+	/// <summary>Data_titleInfo: the notices of data.json with the player's read flags, and the campaign banners (image_path on
+	/// this server).</summary>
+	object GetInfoList(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		List<object> infos = Master["info_list"].AsArray().Select(i => (object)new Dictionary<string, object> {
+			{ "mst_info_id", Int(i, "mst_info_id") },
+			{ "usr_user_message_id", Int(i, "mst_info_id") },
+			{ "cd", Int(i, "cd") },
+			{ "date", Str(i, "date") },
+			{ "title", Str(i, "title") },
+			{ "msg", Str(i, "msg") },
+			{ "url", Str(i, "url") },
+			{ "read_flag", player.ReadInfos.Contains(Int(i, "mst_info_id")) ? 1 : 0 },
+		}).ToList();
+		List<object> banners = Master["campaign_banner_list"].AsArray().Select(b => {
+			JsonObject banner = b.DeepClone().AsObject();
+			banner["image_path"] = m_BaseUrl + Str(b, "image_path");
+			return (object)banner;
+		}).ToList();
+		return new Dictionary<string, object> { { "info_list", infos }, { "campaign_banner_list", banners } };
+	}
+
+	object InfoRegist(Dictionary<string, string> form) {
+		FindPlayer(form).ReadInfos.Add(Int(form, "info_id"));
+		return new Dictionary<string, object>();
+	}
+
+	/// <summary>Gives the present's rewards once (1 item, 2 cubes, 3 chips) and answers what the player has then.</summary>
+	object InfoPresent(Dictionary<string, string> form) {
+		Player player = FindPlayer(form);
+		int id = Int(form, "info_id");
+		JsonNode info = Master["info_list"].AsArray().FirstOrDefault(i => Int(i, "mst_info_id") == id);
+		if (info == null || info["rewards"] == null || !player.ReadInfos.Add(id)) {
+			throw new ApiError(1101, "このプレゼントは受け取れません");
+		}
+		foreach (JsonNode reward in info["rewards"].AsArray()) {
+			int num = Int(reward, "item_num");
+			switch (Int(reward, "reward_category")) {
+			case 1:
+				int item;
+				player.Items.TryGetValue(Int(reward, "mst_item_id"), out item);
+				player.Items[Int(reward, "mst_item_id")] = item + num;
+				break;
+			case 2:
+				player.Cube += num;
+				break;
+			case 3:
+				player.Chip += num;
+				break;
+			}
+		}
+		return new Dictionary<string, object> {
+			{ "rewards", info["rewards"] },
+			{ "item_list", ItemList(player) },
+			{ "user_cube", player.Cube },
+			{ "user_chip", player.Chip },
+		};
+	}
+
+	object GetTopInfoList(Dictionary<string, string> form) {
+		FindPlayer(form);
+		return Master["topinfo_list"];
+	}
 }

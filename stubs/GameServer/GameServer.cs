@@ -34,6 +34,7 @@ public partial class GameServer
 		public int ScoreattackRelease;	// 1 once the first tutorial is over (scoreattack_release_flag)
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
 		public List<StageProgress> Stages = new List<StageProgress>();
+		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
 
 		public StageProgress Stage(int areaId, int stageId) {
 			StageProgress stage = Stages.FirstOrDefault(s => s.AreaId == areaId && s.StageId == stageId);
@@ -108,6 +109,10 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "info/getInfoList", GetInfoList },
+			{ "info/regist", InfoRegist },
+			{ "info/present", InfoPresent },
+			{ "topinfo/getInfoList", GetTopInfoList },
 		};
 	}
 
@@ -195,6 +200,9 @@ public partial class GameServer
 				type = "application/octet-stream";
 				body = file != null ? file.Content : new byte[0];
 				status = file != null ? 200 : 404;
+			} else if (request.HttpMethod == "GET" && path.StartsWith("image/")) {
+				type = "image/png";
+				body = new byte[0];
 			} else {
 				body = Encoding.UTF8.GetBytes(Call(path, ParseForm(text)));
 			}

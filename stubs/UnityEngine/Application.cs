@@ -36,7 +36,12 @@ namespace UnityEngine
 			}
 		}
 
-		public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }
+		/// <summary>The last URL handed to the system (the stand-in's record).</summary>
+		public static string openedURL { get; private set; }
+		public static void OpenURL(string url) {
+			openedURL = url;
+			Console.WriteLine("[OpenURL] " + url);
+		}
 		public static void Quit() { Console.WriteLine("[Quit]"); }
 	}
 

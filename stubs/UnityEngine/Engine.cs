@@ -394,7 +394,9 @@ namespace UnityEngine
 				d.localScale = s.localScale;
 				return;
 			}
-			((Behaviour)dst).m_Enabled = src is Behaviour ? ((Behaviour)src).m_Enabled : true;
+			if (dst is Behaviour) {
+				((Behaviour)dst).m_Enabled = ((Behaviour)src).m_Enabled;
+			}
 			for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(AllInstance | BindingFlags.DeclaredOnly)) {
 					if (f.IsStatic || f.IsInitOnly || (IsGameType(t) && !Serialized(f))) {

@@ -204,7 +204,7 @@ public class MenuManager : MonoBehaviour
 			dictionaryMenu[prefabName].gameObject.SetActive(true);
 			copy = dictionaryMenu[prefabName].gameObject;
 		}else{
-			copy = JalveTo.InstantiatePrefab(prefab, _root);
+			copy = JalveTo.InstantiatePrefab(prefab, root);
 		}
 
 		StatusBar.Access(bar => bar.gameObject.SetActive(dictionaryMenu[prefabName].status));
@@ -215,7 +215,7 @@ public class MenuManager : MonoBehaviour
 	public static void CloseAllMenuContents()
 	{
 
-		var allmc = _root.gameObject.GetComponentsInChildren<MenuContents>();
+		var allmc = root.gameObject.GetComponentsInChildren<MenuContents>();
 		for (int i = 0; i < allmc.Length; i++) {
 			allmc[i].gameObject.SetActive(false);
 		}

@@ -52,7 +52,10 @@ public class AnimalPanelIcon
 		for( int index = 0; index < IconTextureNameList.Length; index++ )
 		{
 			iconTextureList[index] = new Texture2D( 0, 0 );
-			iconTextureList[index].LoadImage(LoadBytes( IconTextureFolderPass + IconTextureNameList[index] ));
+			if( File.Exists( IconTextureFolderPass + IconTextureNameList[index] ) )	// 開発用の画像が無ければ空のまま
+			{
+				iconTextureList[index].LoadImage(LoadBytes( IconTextureFolderPass + IconTextureNameList[index] ));
+			}
 		}
 	}
 }
