@@ -46,7 +46,9 @@ public static class SceneTable
 			UISprite over = Field<UISprite>(title, "m_SpriteOver");
 			over.spriteName = "num_9plus";
 			over.transform.parent = count.transform;
-			SetField(Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog"), "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
+			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
+			SetField(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
+			Field<UISprite>(advise, "checkSprite").enabled = false;
 			go.SetActive(true);
 		});
 		Engine.RegisterScene(Scene.Opening, () => {

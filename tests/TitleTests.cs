@@ -241,4 +241,19 @@ public class TitleTests
 		Assert.Equal(new[] { "ok", "cancel" }, calls);
 		Assert.Null(Game.Find<Popup>());
 	}
+
+	[Fact]
+	public void TheFacebookAdviceTickedNotToShowAgainIsNotShownAgain() {
+		StartTitle();
+		Game.Tap("Title.ButtonShop");
+		Game.Tap("AdviseLoginFacebook.CheckNoDispAll");
+		Game.Tap("AdviseLoginFacebook.ButtonClose");
+		Game.RunUntil(() => Game.Find<Shop>() != null);
+
+		ToTitle();
+		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("Title.ButtonShop");
+		Assert.Null(Game.Find<AdviseLoginFacebook>());
+		Game.RunUntil(() => Game.Find<Shop>() != null);
+	}
 }

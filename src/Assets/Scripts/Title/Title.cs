@@ -385,6 +385,7 @@ public class Title : MenuContents
                 facebookAccessResult = m_FacebookAccess.result;
 
             } while (DralaVanFacebook.Status == false && facebookAccessResult == FacebookAccess.Result.LoginFailed);
+            state.Dispose();
         }
 
         if (facebookAccessResult == FacebookAccess.Result.LoginFailed)
