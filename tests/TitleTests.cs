@@ -256,4 +256,17 @@ public class TitleTests
 		Assert.Null(Game.Find<AdviseLoginFacebook>());
 		Game.RunUntil(() => Game.Find<Shop>() != null);
 	}
+
+	[Fact]
+	public void TenUnreadNoticesShowNinePlus() {
+		NewPlayer();
+		JsonArray infos = Game.Server.Master["info_list"].AsArray();
+		for (int id = 5; id <= 10; id++) {
+			infos.Add(new JsonObject { ["mst_info_id"] = id, ["cd"] = 1, ["title"] = "お知らせ" + id, ["url"] = "https://server.example/info/" + id });
+		}
+		ToTitle();
+		string screen = Commands.Show();
+		Assert.Contains("m_NoticeCountObj/m_SpriteOver: num_9plus", screen);
+		Assert.DoesNotContain("m_NoticeCountObj/Num", screen);
+	}
 }
