@@ -60,7 +60,10 @@ public static class SceneTable
 			GameObject lastCut = Field<GameObject>(opening, "last_cut");
 			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
 			lastCut.SetActive(true);
-			Field<OpeningSkip>(opening, "skipDialog").gameObject.SetActive(false);
+			OpeningSkip skip = Field<OpeningSkip>(opening, "skipDialog");
+			skip.gameObject.SetActive(false);
+			Object.DestroyImmediate(Field<Opening>(skip, "target").gameObject);
+			SetField(skip, "target", opening);
 			go.SetActive(true);
 		});
 		Engine.RegisterScene(Scene.Maintenance, () => {

@@ -57,6 +57,7 @@ public class TitleTests
 		Assert.Equal(new[] { false, true, false }, lights.Select(l => l.activeSelf));
 		Game.Tap("BannerContent.OnClickContent");
 		Assert.Equal("https://server.example/campaign/2?usr_user_id=1", WebMediator.url);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -175,6 +176,7 @@ public class TitleTests
 		Game.Tap("OpeningSkip.ButtonYes");
 		Game.RunUntil(() => Application.loadedLevel == Scene.StageSelect);
 		Assert.False(Opening.alreadyPlayed);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
