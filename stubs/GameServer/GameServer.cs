@@ -113,6 +113,8 @@ public partial class GameServer
 			{ "info/regist", InfoRegist },
 			{ "info/present", InfoPresent },
 			{ "topinfo/getInfoList", GetTopInfoList },
+			{ "Game/doContinue", DoContinue },
+			{ "shop/cubeShopList", CubeShopList },
 		};
 	}
 
