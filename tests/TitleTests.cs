@@ -271,4 +271,32 @@ public class TitleTests
 		Assert.Contains("m_NoticeCountObj/m_SpriteOver: num_9plus", screen);
 		Assert.DoesNotContain("m_NoticeCountObj/Num", screen);
 	}
+
+	[Fact]
+	public void ANewNoticeShowsTheCountAgainAfterAllWereRead() {
+		GameServer.Player player = NewPlayer();
+		player.ReadInfos.UnionWith(new[] { 1, 2, 3, 4 });
+		ToTitle();
+		Game.Tap("DialogBase.OnClickButton", "0");
+		Assert.Null(GameObject.Find("m_NoticeCountObj"));
+		Game.Server.Master["info_list"].AsArray().Add(new JsonObject { ["mst_info_id"] = 5, ["cd"] = 1, ["title"] = "新着", ["url"] = "https://server.example/info/5" });
+		Game.Tap("Title.ButtonNotice");
+		Game.RunUntil(() => Game.Find<Notice>() != null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Notice.ButtonBack");
+		Game.RunUntil(AtTitle);
+		Assert.Contains("m_NoticeCountObj/Num: num_1", Commands.Show());
+	}
+
+	[Fact]
+	public void TwoShopEventsTakeTurnsOnTheSaleIcon() {
+		NewPlayer();
+		Game.Server.Master["shop_event_list"] = new JsonArray(new JsonObject { ["shop_cd"] = 1 }, new JsonObject { ["shop_cd"] = 2 });
+		ToTitle();
+		UISprite icon = GameObject.Find("m_Icon").GetComponent<UISprite>();
+		string first = icon.spriteName;
+		Engine.RunSeconds(2f);
+		Assert.NotEqual(first, icon.spriteName);
+		Engine.RunSeconds(2f);
+		Assert.Equal(first, icon.spriteName);
+	}
 }

@@ -227,6 +227,7 @@ public class Title : MenuContents
             }
         }
 
+        m_NoticeCountObj.SetActive(true);
         if (m_NoReadNoticeNum == 0)
         {
             m_NoticeCountObj.SetActive(false);

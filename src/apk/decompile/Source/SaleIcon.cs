@@ -39,7 +39,7 @@ public class SaleIcon : MonoBehaviour
 	private IEnumerator SwitchingSaleIconCoroutine(Data_login.ShopEvent[] eventList)
 	{
 		WaitForSeconds wait = new WaitForSeconds(2f);
-		int dispIndex = 1;
+		int dispIndex = 0;
 		while (true)
 		{
 			yield return wait;
