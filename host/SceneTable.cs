@@ -17,11 +17,12 @@ public static class SceneTable
 		});
 		Engine.RegisterScene(Scene.Title, () => {
 			Common();
+			// the menus MenuManager swaps under the centre anchor; ChangeMenuTitle shows the scene's Title again by its name
 			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
 			Field<GameObject>(manager, "_prefabTitle").name = "Title";
 			Menu<Shop>(manager, "_prefabShop");
 			Menu<Help>(manager, "_prefabHelp");
-			Menu<MenuContents>(manager, "_prefabUserInfo");
+			Menu<MenuContents>(manager, "_prefabUserInfo");	// no script of its own: its back button sends BackToTitle
 			Menu<Forum>(manager, "_prefabForum");
 			Menu<StoryArchive>(manager, "_prefabStoryArchive");
 			Menu<TipsList>(manager, "_prefabTipsList");
@@ -39,6 +40,7 @@ public static class SceneTable
 			go.SetActive(false);
 			Title title = go.AddComponent<Title>();
 			Field<GameObject>(title, "m_Offset").SetActive(true);
+			// the unread-notice count: one digit, and 9+, in the frame that hides at 0
 			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
 			count.SetActive(true);
 			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
@@ -47,6 +49,7 @@ public static class SceneTable
 			UISprite over = Field<UISprite>(title, "m_SpriteOver");
 			over.spriteName = "num_9plus";
 			over.transform.parent = count.transform;
+			// the Facebook advice logs in through the title's FacebookAccess (the title reads its result); its tick starts off
 			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
 			Set(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
 			Field<UISprite>(advise, "checkSprite").enabled = false;
@@ -61,6 +64,7 @@ public static class SceneTable
 			GameObject lastCut = Field<GameObject>(opening, "last_cut");
 			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
 			lastCut.SetActive(true);
+			// the skip dialog starts closed
 			OpeningSkip skip = Field<OpeningSkip>(opening, "skipDialog");
 			skip.gameObject.SetActive(false);
 			Set(skip, "target", opening);
@@ -148,7 +152,7 @@ public static class SceneTable
 	/// <summary>A menu prefab of MenuManager, named as the menu it holds.</summary>
 	static T Menu<T>(MenuManager manager, string field) where T : MenuContents {
 		GameObject prefab = Field<GameObject>(manager, field);
-		prefab.name = typeof(T) == typeof(MenuContents) ? field.Substring("_prefab".Length) : typeof(T).Name;
+		prefab.name = field.Substring("_prefab".Length);
 		return prefab.AddComponent<T>();
 	}
 

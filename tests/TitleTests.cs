@@ -26,10 +26,12 @@ public class TitleTests
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title && DralaVanWebView.isShowing);
 	}
 
-	static void StartTitle() {
-		NewPlayer();
+	/// <summary>A player at the title, its first-launch page closed.</summary>
+	static GameServer.Player StartTitle() {
+		GameServer.Player player = NewPlayer();
 		ToTitle();
 		Game.Tap("DialogBase.OnClickButton", "0");
+		return player;
 	}
 
 	static bool AtTitle() { return Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn(); }
@@ -114,9 +116,7 @@ public class TitleTests
 
 	[Fact]
 	public void NoticesAreReadAndOpenTheirPageAndPresentsAddTheirRewards() {
-		GameServer.Player player = NewPlayer();
-		ToTitle();
-		Game.Tap("DialogBase.OnClickButton", "0");
+		GameServer.Player player = StartTitle();
 		Game.Tap("Title.ButtonNotice");
 		Game.RunUntil(() => Commands.Show().Contains("メンテナンスのお知らせ"));
 		TapNotice("メンテナンスのお知らせ");
