@@ -70,10 +70,52 @@ public static class SceneTable
 			Set(skip, "target", opening);
 			go.SetActive(true);
 		});
+		Engine.RegisterScene(Scene.StageSelect, () => {
+			Common();
+			AddStatusBar();
+			StageSelect select = new GameObject("StageSelect").AddComponent<StageSelect>();
+			Field<UIGrid>(select, "buttonStageGrid").transform.parent = Field<GameObject>(select, "window").transform;
+			AreaSelect area = Field<AreaSelect>(select, "areaSelectWindow");
+			foreach (string grid in new[] { "gridStory", "gridEx", "gridEvent" }) {
+				Field<UIGrid>(area, grid).transform.parent = Field<GameObject>(area, "window").transform;
+				Field<UIGrid>(area, grid).gameObject.SetActive(grid == "gridStory");
+			}
+			Children<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
+			StageInfo info = Field<StageInfo>(select, "stageInfoWindow");
+			Children<UILabel>(info, "clearTargetListLabel", 3);
+			Children<UISprite>(info, "clearTargetIcons", 3);
+			Children<UILabel>(info, "numCompleteScore", 3);
+			Children<UISprite>(info, "completeIcons", 3);
+			AnimalSelectWindow animals = Field<AnimalSelectWindow>(info, "animalSelectWindow");
+			Children<UIButton>(animals, "animalButtons", 5);
+			Children<UISprite>(animals, "animalIcons", 5);
+			DialogBase dialog = Field<DialogBase>(animals, "dialog");
+			Set(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
+			Children<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
+			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
+			line.itemButtonGrid.maxPerLine = 4;
+			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+		});
 		Engine.RegisterScene(Scene.Game, Game);
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
+		});
+		Engine.RegisterScene(Scene.Story, () => {
+			Common();
+			StoryTalk story = new GameObject("StoryTalk").AddComponent<StoryTalk>();
+			// the summary popup's label is in the popup; a talk line's face and balloon are under their roots, which it shows and hides
+			GameObject summaryLabel = Field<UILabel>(story, "summaryPopupItemPrefabLabel").gameObject;
+			summaryLabel.transform.parent = Field<GameObject>(story, "summaryPopupItemPrefab").transform;
+			summaryLabel.SetActive(true);
+			StoryTalkIconAndBalloon line = Field<StoryTalkIconAndBalloon>(story, "iconAndBalloonPrefab");
+			Field<UISprite>(line, "m_FaceIconImage").transform.parent = Field<GameObject>(line, "m_FaceIconRoot").transform;
+			Field<UISprite>(line, "m_BalloonImage").transform.parent = Field<GameObject>(line, "m_BalloonRoot").transform;
+			Field<UILabel>(line, "m_TextLabel").transform.parent = Field<GameObject>(line, "m_BalloonRoot").transform;
+		});
+		Engine.RegisterScene(Scene.FirstTutorial, () => {
+			Common();
+			new GameObject("TutorialSetup").AddComponent<TutorialSetup>();
 		});
 	}
 
@@ -141,6 +183,16 @@ public static class SceneTable
 		new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
 		new GameObject("LoadingManager").AddComponent<LoadingManager>();
 		new GameObject("PopupManager").AddComponent<PopupManager>();
+	}
+
+	/// <summary>The status bar of the menu scenes; its counters start at a number, as the prefab's do.</summary>
+	static void AddStatusBar() {
+		GameObject bar = new GameObject("StatusBar");
+		bar.SetActive(false);
+		StatusBar status = bar.AddComponent<StatusBar>();
+		Field<UILabel>(status, "labelCube").text = "0";
+		Field<UILabel>(status, "labelChip").text = "0";
+		bar.SetActive(true);
 	}
 
 	static GameObject Child(GameObject parent, string name) {

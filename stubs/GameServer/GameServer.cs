@@ -33,6 +33,8 @@ public partial class GameServer
 		public int TotalHiScore;
 		public int ScoreattackRelease;	// 1 once the first tutorial is over (scoreattack_release_flag)
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
+		public HashSet<int> UnlockedAreas = new HashSet<int>();
+		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
 		public List<StageProgress> Stages = new List<StageProgress>();
 		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
 
@@ -113,6 +115,15 @@ public partial class GameServer
 			{ "info/regist", InfoRegist },
 			{ "info/present", InfoPresent },
 			{ "topinfo/getInfoList", GetTopInfoList },
+			{ "star/getMyProgress", GetMyProgress },
+			{ "area/getAreaList", GetAreaList },
+			{ "area/newGetAreaInfo", GetAreaInfo },
+			{ "game/Unlock", Unlock },
+			{ "game/story_start", StoryStart },
+			{ "life/restoreLife/", RestoreLife },
+			{ "user/getTutorialStageInfo", GetTutorialStageInfo },
+			{ "user/tutorialSkip", TutorialSkip },
+			{ "logstoryview/regist", LogStoryView },
 			{ "Game/doContinue", DoContinue },
 			{ "shop/cubeShopList", CubeShopList },
 		};
@@ -270,8 +281,8 @@ public partial class GameServer
 		return JsonSerializer.Serialize<object>(envelope, s_Json);
 	}
 
-	/// <summary>Every file of the download list, from data.json: the master files, one stage_info file per stage, and the
-	/// asset bundles (blank placeholders: a bundle's content is the type name of its main asset).</summary>
+	/// <summary>Every file of the download list, from data.json: the master files, one stage_info file per stage (the first
+	/// tutorial's too), and the asset bundles (blank placeholders: a bundle's content is the type name of its main asset).</summary>
 	public List<DownloadFile> Files() {
 		List<DownloadFile> files = new List<DownloadFile>();
 		foreach (JsonNode master in Master["master"].AsArray()) {
@@ -279,7 +290,7 @@ public partial class GameServer
 				Path = "common/master/" + Str(master, "name"), Cd = 1, Crypt = 1,
 				Version = Version(master), First = IsFirst(master["first"], 0), Content = JsonBytes(master["data"]) });
 		}
-		foreach (JsonNode area in Master["areas"].AsArray()) {
+		foreach (JsonNode area in Master["areas"].AsArray().Append(Master["tutorial"])) {
 			foreach (JsonNode stage in area["stages"].AsArray()) {
 				files.Add(new DownloadFile {
 					Path = string.Format("common/stage_info/StageInfo_A{0:D3}_S{1:D3}", Int(area, "area_id"), Int(stage, "stage_id")),

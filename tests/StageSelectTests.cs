@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StageSelectTests
+{
+	/// <summary>A registered player whose phone has not downloaded yet logs in, downloading everything (the stage files too).</summary>
+	static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
+		Game.NewDataFolder();
+		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
+		if (before != null) {
+			before(player);
+		}
+		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
+			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		Game.Launch();
+		Game.RunUntil(() => Status.instance.masterVersion == 1 && Game.Find<DataUpdate>() != null);
+		Game.Tap("DataUpdate.ButtonEndDownLoad");
+		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		return player;
+	}
+
+	/// <summary>Stage select, as the title's story button opens it, once the area list is up.</summary>
+	static void Open() {
+		StageSelect.ResetLastSelectArea();
+		LoadingManager.LoadLevel(Scene.StageSelect);
+		Game.RunUntil(() => Game.Find<AreaSelect>() != null && GameObject.Find("window") != null);
+		Engine.RunSeconds(1);
+	}
+
+	/// <summary>Area 1's stage list, then the stage info of stage n.</summary>
+	static void OpenStage(int n) {
+		Game.Tap("1.Selected");
+		Game.RunUntil(() => Game.Find<ButtonStage>() != null);
+		Tap(Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>()[n - 1], "Selected");
+	}
+
+	static void Tap(Component target, string method) {
+		target.SendMessage(method);
+		Engine.RunSeconds(Commands.SettleSeconds);
+	}
+
+	static string Label(string name) {
+		return GameObject.Find(name).GetComponent<UILabel>().text;
+	}
+
+	[Fact]
+	public void TheAreaListShowsTheTabsTheStarsTheNextRewardAndGivesTheRewardsEarned() {
+		GameServer.Player player = LogIn();
+		player.Stage(1, 1).Star = 3;
+		Game.Server.Master["areas"].AsArray().Single(a => (int)a["area_id"] == 21)["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
+		Open();
+		string[] story = Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name).ToArray();
+		Assert.Contains("2", story);
+		Assert.DoesNotContain("11", story);
+		Assert.Equal("3", Label("totalStarLabel"));
+		Assert.Equal("6", Label("tagetStarLabel"));
+		Assert.Equal("勲章6個（残り3個）でチップ×500をGET！！", Label("nextRewardLabel"));
+		Game.Tap("RewardWindow.OnClickOpen");
+		Game.Tap("RewardWindow.OnClickClose");
+		Assert.Equal(11, Status.instance.cube);
+		Assert.Equal(11, player.Cube);
+
+		Game.Tap("AreaSelect.ButtonTabEX");
+		Assert.Equal(new[] { "11" }, Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name));
+		Game.Tap("AreaSelect.ButtonTabEvent");
+		Assert.Equal("あと5時間", Label("eventTimeLabel"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ALockedAreaShowsItsConditionsAndUnlocksWithChipsOrCubes() {
+		GameServer.Player player = LogIn();
+		player.Stage(1, 1).Star = 3;
+		player.StarRewards.Add(1);
+		player.Chip = 100;
+		player.Cube = 0;
+		Open();
+		Game.Tap("2.Selected");
+		Assert.Equal("勲章を3枚集める\n（現在3枚）", Label("explanationLabel"));
+		Game.Tap("m_Dialog.OnClickButton", "1");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.Equal("チップが足りません", Label("messageLabel"));
+		Game.Tap("messageDialog.OnClickButton", "0");
+
+		Game.Tap("m_Dialog.OnClickButton", "2");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.NotNull(GameObject.Find("leadShopObj"));
+		Game.Tap("twoSelectionDialog.OnClickButton", "1");
+
+		player.Cube = 7;
+		Game.Tap("m_Dialog.OnClickButton", "2");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Assert.Contains(2, player.UnlockedAreas);
+		Assert.Equal(2, Status.instance.cube);
+		Assert.False(GameObject.Find("2").GetComponentsInChildren<UISprite>().Single(s => s.name == "lockSprite").enabled);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AnOpenAreaShowsItsStagesAndOnlyTheFirstUnclearedOneOpensItsStageInfo() {
+		GameServer.Player player = LogIn();
+		GameServer.StageProgress cleared = player.Stage(1, 1);
+		cleared.Clear = 1;
+		cleared.Star = 2;
+		cleared.HighScore = 2500;
+		Open();
+		Game.Tap("1.Selected");
+		ButtonStage[] stages = Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>();
+		Assert.Equal(new[] { true, true, false }, stages.Select(b => b.GetComponentInChildren<UIButton>().isEnabled));
+		Assert.Equal(2, stages[0].GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("starIcons") && s.enabled));
+
+		Tap(stages[0], "Selected");
+		Assert.Equal("ステージ 1", Label("stageNumLabel"));
+		Assert.Equal("1000点以上取ろう", Label("clearTargetListLabel0"));
+		Assert.Equal("20", Label("numTurnOrTime"));
+		Assert.Equal("3,000", Label("numCompleteScore1"));
+		Assert.Equal("2,500", Label("highScore"));
+		Assert.Equal(new[] { true, true, false }, Game.Find<StageInfo>().GetComponentsInChildren<UISprite>()
+			.Where(s => s.name.StartsWith("completeIcons")).Select(s => s.enabled));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ItemSelectTakesOneItemPerLineOKKeepsThemAndBackLeavesThemAsTheyWere() {
+		LogIn(p => {
+			p.Items[1] = 1;
+			p.Items[2] = 1;
+			p.Items[5] = 1;
+		});
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonItem");
+		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
+		Assert.Equal(new ulong[] { 1, 2, 3, 5 }, items.Select(b => b.mst.mst_item_id));
+		Assert.Equal(ButtonItemSelect.ButtonStatus.HOLLOW, items[2].checkStatus);
+		Tap(items[0], "ButtonPush");
+		Tap(items[1], "ButtonPush");
+		Tap(items[3], "ButtonPush");
+		Assert.Equal(ButtonItemSelect.ButtonStatus.UNCHECKED, items[0].checkStatus);
+		Game.Tap("ItemSelect.OnClickItem");
+		ItemManager.ItemType[] chosen = { ItemManager.ItemType.FeverExtend, ItemManager.ItemType.SpearCounter };
+		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Equal("2", Label("selectItemNumLabel"));
+
+		Game.Tap("StageInfo.ButtonItem");
+		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>()[0], "ButtonPush");
+		Game.Tap("ItemSelect.OnClickBack");
+		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PlayUsesALifeAndStartsTheStageWithItsStoryFirst() {
+		GameServer.Player player = LogIn();
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
+		Assert.Equal(4, player.Life);
+		Assert.Equal(4, Status.instance.life);
+		Assert.Equal(Global.GameMode.Story, Global.gameMode);
+		Assert.Equal(new[] { 1, 1 }, new[] { Global.selectAreaId, Global.selectStageId });
+		Assert.True(Global.storyBeforeTheStartGame);
+		Assert.Equal(1000, Global.stageInfoStatus.starScore[0]);
+	}
+
+	[Fact]
+	public void EliteForceAsksWhichAnimalToLeaveOutBeforeAStageWithoutStory() {
+		GameServer.Player player = LogIn(p => p.Items[4] = 1);
+		Open();
+		Game.Tap("AreaSelect.ButtonTabEX");
+		Game.Tap("11.Selected");
+		Tap(Game.Find<ButtonStage>(), "Selected");
+		Game.Tap("StageInfo.ButtonItem");
+		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>().Single(b => b.mst.mst_item_id == 4), "ButtonPush");
+		Game.Tap("ItemSelect.OnClickItem");
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.Tap("dialog.OnClickButton", "2");
+		Game.Tap("dialog.OnClickButton", "0");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(Global.AnimalType.Cat, ItemManager.restAnimalType);
+		Assert.Equal(0, player.Items[4]);
+		Assert.False(Global.storyBeforeTheStartGame);
+	}
+
+	[Fact]
+	public void WithNoLifeTheDialogOffersAHealItemThenCubesThenTheShop() {
+		GameServer.Player player = LogIn(p => {
+			p.Life = 0;
+			p.LifeItemNum = 0;
+			p.Cube = 4;
+		});
+		Open();
+		OpenStage(1);
+		Game.Tap("StageInfo.ButtonPlay");
+		Assert.Equal("サブライフを使いますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Assert.Equal("キューブ×5で回復しますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Assert.Equal("ショップで購入しますか？", Label("questionLabel"));
+		Game.Tap("ItemCheckWindow.OnButtonCancel");
+
+		player.Cube = 5;
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
+		Assert.Equal(new[] { 0, 4 }, new[] { player.Cube, player.Life });
+		Assert.Equal(new[] { 0, 4 }, new[] { Status.instance.cube, Status.instance.life });
+	}
+
+	[Fact]
+	public void LivesComeBackOnScheduleAndTheStatusBarShowsThemAndCountsUpToNewValues() {
+		LogIn(p => {
+			p.Life = 3;
+			p.RegainTime = 600;
+		});
+		Open();
+		Assert.Equal("3", Label("labelLife"));
+		Assert.Equal("01", Label("labelHealItem"));
+		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-1800.5);
+		Engine.RunFrames(2);
+		Assert.Equal("5", Label("labelLife"));
+		Assert.Equal("FULL", Label("labelLifeTime"));
+
+		Status.instance.SetLife(4);
+		Status.instance.SetLifeRegainTime(600);
+		Status.instance.chip = 5000;
+		Status.instance.ApplyParameter();
+		Engine.RunFrames(2);
+		Assert.Equal("4", Label("labelLife"));
+		Assert.Equal("9:59", Label("labelLifeTime"));
+		Assert.NotEqual("5,000", Label("labelChip"));
+		Engine.RunSeconds(2);
+		Assert.Equal("5,000", Label("labelChip"));
+	}
+
+	[Fact]
+	public void ALifeComingBackLateKeepsTheScheduleOfTheNextOne() {
+		LogIn(p => {
+			p.Life = 3;
+			p.RegainTime = 600;
+		});
+		Open();
+		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-65);
+		Engine.RunFrames(1);
+		Assert.Equal(4, Status.instance.life);
+		Assert.InRange((Status.instance.lifeRegainTime - DateTime.Now).TotalSeconds, 1730, 1736);
+	}
+
+	[Fact]
+	public void BackReturnsToTheTitle() {
+		LogIn();
+		Open();
+		Game.Tap("AreaSelect.OnClickClose");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
+	}
+}
