@@ -39,10 +39,17 @@ public static class SceneTable
 			GameObject go = Child(UnityEngine.Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
 			go.SetActive(false);
 			Title title = go.AddComponent<Title>();
-			Field<GameObject>(title, "m_Offset").SetActive(true);
+			// the title's screen is in m_Offset, which the notices hide
+			GameObject offset = Field<GameObject>(title, "m_Offset");
+			offset.SetActive(true);
+			foreach (string shown in new[] { "m_VersionLabel", "m_UniqueIdLabel", "m_Banner", "m_SaleIcon" }) {
+				Field<Component>(title, shown).transform.parent = offset.transform;
+			}
+			Field<GameObject>(title, "m_CampaignObj").transform.parent = offset.transform;
 			// the unread-notice count: one digit, and 9+, in the frame that hides at 0
 			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
 			count.SetActive(true);
+			count.transform.parent = offset.transform;
 			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
 			Set(title, "m_NumSprites", new[] { digit });
 			Set(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });

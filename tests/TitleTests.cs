@@ -30,7 +30,7 @@ public class TitleTests
 	static GameServer.Player StartTitle() {
 		GameServer.Player player = NewPlayer();
 		ToTitle();
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		return player;
 	}
 
@@ -43,7 +43,7 @@ public class TitleTests
 		Game.Server.Master["scoreattack_event_list"] = new JsonArray(new JsonObject { ["event_image_path"] = Game.Server.Url + "image/event.png" });
 		ToTitle();
 		Assert.Equal("https://server.example/topinfo/1", WebMediator.url);
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		Assert.Null(WebMediator.url);
 
 		string screen = Commands.Show();
@@ -66,7 +66,7 @@ public class TitleTests
 	public void OptionsOpenHelpUserInfoCreditContactAndThePolicyAndEachComesBack() {
 		StartTitle();
 		Game.Tap("Title.ButtonOption");
-		Game.Tap("DialogBase.OnClickButton", "1");
+		Game.Tap("m_OptionWindow.OnClickButton", "1");
 		Game.RunUntil(() => GameObject.Find("win0") != null);
 		Game.Tap("HowToPlay.ButtonNext");
 		Assert.Null(GameObject.Find("win0"));
@@ -78,14 +78,14 @@ public class TitleTests
 		Assert.Null(Game.Find<HowToPlay>());
 
 		Game.Tap("Title.ButtonOption");
-		Game.Tap("DialogBase.OnClickButton", "2");
+		Game.Tap("m_OptionWindow.OnClickButton", "2");
 		Game.RunUntil(() => GameObject.Find("UserInfo(Clone)") != null);
 		Assert.Null(Game.Find<Title>());
 		Game.Tap("MenuContents.BackToTitle");
 		Game.RunUntil(AtTitle);
 
 		Game.Tap("Title.ButtonOption");
-		Game.Tap("DialogBase.OnClickButton", "4");
+		Game.Tap("m_OptionWindow.OnClickButton", "4");
 		Game.RunUntil(() => WebMediator.url == "https://credit.example/contract/credit");
 		Assert.Contains("Staff B", Commands.Show());
 		Game.Tap("CreditDialog.ButtonBack");
@@ -93,17 +93,17 @@ public class TitleTests
 		Assert.Null(WebMediator.url);
 
 		Game.Tap("Title.ButtonOption");
-		Game.Tap("DialogBase.OnClickButton", "3");
+		Game.Tap("m_OptionWindow.OnClickButton", "3");
 		Assert.Equal("https://server.example/contact/", WebMediator.url);
-		Game.Tap("DialogBase.OnClickButton", "1");
+		Game.Tap("m_ContactWindow.OnClickButton", "1");
 		Assert.StartsWith("mailto:support@contact.example?subject=", Application.openedURL);
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_ContactWindow.OnClickButton", "0");
 		Assert.Null(Game.Find<DialogBase>());
 
 		Game.Tap("Title.ButtonOption");
-		Game.Tap("DialogBase.OnClickButton", "5");
+		Game.Tap("m_OptionWindow.OnClickButton", "5");
 		Assert.Equal("http://www.terms.example/kiyaku/", Application.openedURL);
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_OptionWindow.OnClickButton", "0");
 		Assert.Null(Game.Find<DialogBase>());
 		Assert.Empty(Engine.Errors);
 	}
@@ -119,10 +119,11 @@ public class TitleTests
 		GameServer.Player player = StartTitle();
 		Game.Tap("Title.ButtonNotice");
 		Game.RunUntil(() => Commands.Show().Contains("メンテナンスのお知らせ"));
+		Assert.DoesNotContain("m_UniqueIdLabel", Commands.Show());
 		TapNotice("メンテナンスのお知らせ");
 		Assert.Contains(1, player.ReadInfos);
 		Assert.Equal("https://server.example/info/1?usr_user_id=1&ulh=" + player.LoginHash + "&mst_info_id=1", WebMediator.url);
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		Assert.Null(WebMediator.url);
 
 		TapNotice("ログインボーナス");
@@ -161,7 +162,7 @@ public class TitleTests
 		Assert.True(Opening.alreadyPlayed);
 
 		ToTitle();
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		Game.Tap("Title.ButtonStory");
 		Game.RunUntil(() => Application.loadedLevel != Scene.Title);
 		Assert.Equal(Scene.StageSelect, Application.loadedLevel);
@@ -253,7 +254,7 @@ public class TitleTests
 		Game.RunUntil(() => Game.Find<Shop>() != null);
 
 		ToTitle();
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		Game.Tap("Title.ButtonShop");
 		Assert.Null(Game.Find<AdviseLoginFacebook>());
 		Game.RunUntil(() => Game.Find<Shop>() != null);
@@ -277,7 +278,7 @@ public class TitleTests
 		GameServer.Player player = NewPlayer();
 		player.ReadInfos.UnionWith(new[] { 1, 2, 3, 4 });
 		ToTitle();
-		Game.Tap("DialogBase.OnClickButton", "0");
+		Game.Tap("m_TitleNoticeDialog.OnClickButton", "0");
 		Assert.Null(GameObject.Find("m_NoticeCountObj"));
 		Game.Server.Master["info_list"].AsArray().Add(new JsonObject { ["mst_info_id"] = 5, ["cd"] = 1, ["title"] = "新着", ["url"] = "https://server.example/info/5" });
 		Game.Tap("Title.ButtonNotice");
