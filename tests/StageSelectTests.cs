@@ -10,6 +10,8 @@ public class StageSelectTests
 	static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
 		Game.NewDataFolder();
 		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
+		player.ScoreattackRelease = 1;
+		PlayerPrefs.SetInt(Global.PlayerPrefsKey.openingSkip, 1);
 		if (before != null) {
 			before(player);
 		}
@@ -24,8 +26,9 @@ public class StageSelectTests
 
 	/// <summary>Stage select, as the title's story button opens it, once the area list is up.</summary>
 	static void Open() {
-		StageSelect.ResetLastSelectArea();
-		LoadingManager.LoadLevel(Scene.StageSelect);
+		Game.Tap("StartScreen.OnClickButtonStart");
+		Game.RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Title.ButtonStory");
 		Game.RunUntil(() => Game.Find<AreaSelect>() != null && GameObject.Find("window") != null);
 		Engine.RunSeconds(1);
 	}
