@@ -14,6 +14,55 @@ public static class SceneTable
 			NameEdit nameEdit = Field<GameObject>(regist, "nameEditPrefab").AddComponent<NameEdit>();
 			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
 		});
+		Engine.RegisterScene(Scene.Title, () => {
+			Common();
+			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
+			Field<GameObject>(manager, "_prefabTitle").name = "Title";
+			Menu<Shop>(manager, "_prefabShop");
+			Menu<Help>(manager, "_prefabHelp");
+			Menu<MenuContents>(manager, "_prefabUserInfo");
+			Menu<Forum>(manager, "_prefabForum");
+			Menu<StoryArchive>(manager, "_prefabStoryArchive");
+			Menu<TipsList>(manager, "_prefabTipsList");
+			Menu<Customize>(manager, "_prefabCustomize");
+			Friend friend = Menu<Friend>(manager, "_prefabFriend");
+			RequestApplyFrend request = Field<GameObject>(friend, "pfAdd").AddComponent<RequestApplyFrend>();
+			request.pfNameEdit.AddComponent<PopupContents>();
+			request.pfCheckPopup.AddComponent<PopupContents>();
+			Field<GameObject>(friend, "pfPanel").AddComponent<CheckPopup>().pfCheckText.AddComponent<PopupContents>();
+			Credit credit = Menu<Credit>(manager, "_prefabCredit");
+			CreditListManager list = Child(Field<CreditDialog>(credit, "creditDialog").gameObject, "CreditList").AddComponent<CreditListManager>();
+			list.creditState = new[] { new CreditState { occupationName = "Producer", memberNameList = new[] { "Staff A", "Staff B" }, spriteList = new UISprite[0] } };
+
+			GameObject go = Child(Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
+			go.SetActive(false);
+			Title title = go.AddComponent<Title>();
+			Field<GameObject>(title, "m_Offset").SetActive(true);
+			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
+			count.SetActive(true);
+			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
+			SetField(title, "m_NumSprites", new[] { digit });
+			SetField(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });
+			UISprite over = Field<UISprite>(title, "m_SpriteOver");
+			over.spriteName = "num_9plus";
+			over.transform.parent = count.transform;
+			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
+			SetField(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
+			Field<UISprite>(advise, "checkSprite").enabled = false;
+			go.SetActive(true);
+		});
+		Engine.RegisterScene(Scene.Opening, () => {
+			Common();
+			GameObject go = new GameObject("Opening");
+			go.SetActive(false);
+			Opening opening = go.AddComponent<Opening>();
+			// the cut-scene: its last cut shows as soon as it plays (no art, no length)
+			GameObject lastCut = Field<GameObject>(opening, "last_cut");
+			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
+			lastCut.SetActive(true);
+			Field<OpeningSkip>(opening, "skipDialog").gameObject.SetActive(false);
+			go.SetActive(true);
+		});
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
@@ -54,6 +103,17 @@ public static class SceneTable
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>A menu prefab of MenuManager, named as the menu it holds.</summary>
+	static T Menu<T>(MenuManager manager, string field) where T : MenuContents {
+		GameObject prefab = Field<GameObject>(manager, field);
+		prefab.name = typeof(T) == typeof(MenuContents) ? field.Substring("_prefab".Length) : typeof(T).Name;
+		return prefab.AddComponent<T>();
+	}
+
+	static void SetField(object owner, string name, object value) {
+		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>
