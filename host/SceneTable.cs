@@ -18,7 +18,7 @@ public static class SceneTable
 			Common();
 			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
 			Field<GameObject>(manager, "_prefabTitle").name = "Title";
-			Menu<Shop>(manager, "_prefabShop");
+			ShopContent(Menu<Shop>(manager, "_prefabShop"));
 			Menu<Help>(manager, "_prefabHelp");
 			Menu<MenuContents>(manager, "_prefabUserInfo");
 			Menu<Forum>(manager, "_prefabForum");
@@ -110,6 +110,26 @@ public static class SceneTable
 		GameObject prefab = Field<GameObject>(manager, field);
 		prefab.name = typeof(T) == typeof(MenuContents) ? field.Substring("_prefab".Length) : typeof(T).Name;
 		return prefab.AddComponent<T>();
+	}
+
+	/// <summary>The shop prefab's content: the tabs' item prefabs (deeper than the placeholders go) with the cube and chip counts'
+	/// format, the egg panel prefab whose buy button calls the egg shop, the level tutorial's dialogs; and the BillingManager
+	/// (DontDestroyOnLoad) a purchase finds.</summary>
+	static void ShopContent(Shop shop) {
+		foreach (string tab in new[] { "cubeTabPrefab", "chipShopPrefab", "itemShopPrefab", "levelShopPrefab" }) {
+			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
+			Engine.FillPlaceholders(item);
+			if (item is ShopCubeTabItem || item is ShopChipTabItem) {
+				SetField(item, "numText", "{0}個");
+			}
+		}
+		EggPanel panel = Field<GameObject>(Field<EggShop>(shop, "eggShopPrefab"), "pfPanel").AddComponent<EggPanel>();
+		Engine.FillPlaceholders(panel);
+		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
+		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
+		SetField(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });
+		SetField(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
+		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
 	static void SetField(object owner, string name, object value) {

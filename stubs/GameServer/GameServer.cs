@@ -35,6 +35,7 @@ public partial class GameServer
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
 		public List<StageProgress> Stages = new List<StageProgress>();
 		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
+		public Dictionary<int, int> AnimalLevels = new Dictionary<int, int>();	// mst_animal_id -> level (1 when absent)
 
 		public StageProgress Stage(int areaId, int stageId) {
 			StageProgress stage = Stages.FirstOrDefault(s => s.AreaId == areaId && s.StageId == stageId);
@@ -118,6 +119,14 @@ public partial class GameServer
 			{ "info/regist", InfoRegist },
 			{ "info/present", InfoPresent },
 			{ "topinfo/getInfoList", GetTopInfoList },
+			{ "shop/cubeShopList", f => ShopList(f, "cube_shop_list") },
+			{ "shop/chipShopList", f => ShopList(f, "chip_shop_list") },
+			{ "shop/itemShopList", f => ShopList(f, "item_shop_list") },
+			{ "shop/levelShopList", f => new Dictionary<string, object> { { "level_shop_list", LevelShopList(FindPlayer(f)) } } },
+			{ "shop/buyChip", BuyChip },
+			{ "shop/buyItem", BuyItem },
+			{ "shop/buyLevel", BuyLevel },
+			{ "shop/buyCube", BuyCube },
 		};
 	}
 

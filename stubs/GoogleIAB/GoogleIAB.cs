@@ -1,10 +1,13 @@
 // Stand-in for Prime31's Google in-app billing plugin (GoogleIAB, GoogleIABManager, GooglePurchase, GoogleSkuInfo), in the global
 // namespace. It answers unpaid: the inventory holds no purchases and a purchase fails. Only a test's own call (Pay) makes the next
-// purchase of a product succeed. Answers come as events on the next frame, as the plugin's do.
+// purchase of a product succeed. Answers come as events on the next frame, as the plugin's do. A purchase is signed with the key
+// init was given (HMAC-SHA256 of its originalJson, in Base64), which the server stand-in verifies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using UnityEngine;
 
 public class GooglePurchase
@@ -53,6 +56,7 @@ public static class GoogleIAB
 	static readonly List<GooglePurchase> s_Owned = new List<GooglePurchase>();
 	static readonly HashSet<string> s_Paid = new HashSet<string>();
 	static Runner s_Runner;
+	static string s_Key = "";
 
 	/// <summary>For a test only: the next purchase of this product is paid.</summary>
 	public static void Pay(string productId) { s_Paid.Add(productId); }
@@ -75,7 +79,10 @@ public static class GoogleIAB
 		action();
 	}
 
-	public static void init(string publicKey) { Later(GoogleIABManager.BillingSupported); }
+	public static void init(string publicKey) {
+		s_Key = publicKey;
+		Later(GoogleIABManager.BillingSupported);
+	}
 	public static void enableLogging(bool shouldEnable) { }
 	public static void setAutoVerifySignatures(bool shouldVerify) { }
 
@@ -94,7 +101,8 @@ public static class GoogleIAB
 		}
 		string orderId = "order." + (s_Owned.Count + 1);
 		string json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "orderId", orderId }, { "productId", sku }, { "purchaseState", 0 } });
-		GooglePurchase purchase = new GooglePurchase { productId = sku, orderId = orderId, developerPayload = developerPayload, originalJson = json, signature = "test" };
+		GooglePurchase purchase = new GooglePurchase { productId = sku, orderId = orderId, developerPayload = developerPayload, originalJson = json,
+			signature = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(s_Key), Encoding.UTF8.GetBytes(json))) };
 		s_Owned.Add(purchase);
 		Later(() => GoogleIABManager.PurchaseSucceeded(purchase));
 	}

@@ -213,6 +213,14 @@ namespace UnityEngine
 				}
 			}
 		}
+		/// <summary>For the scene table: fills a component's null serialized references as for a scene object, where a prefab's
+		/// content the code relies on lies deeper than the placeholders go.</summary>
+		public static void FillPlaceholders(Component c) {
+			int depth = c.gameObject.m_PlaceholderDepth;
+			c.gameObject.m_PlaceholderDepth = 0;
+			FillPlaceholders(c, c, c.gameObject);
+			c.gameObject.m_PlaceholderDepth = depth;
+		}
 		static bool IsSerializable(Type t) {
 			return IsGameType(t) && t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(AllInstance, null, Type.EmptyTypes, null) != null;
 		}

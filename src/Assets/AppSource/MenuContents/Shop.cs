@@ -301,6 +301,7 @@ public class Shop : MenuContents
 		yield return this.StartCoroutine(this.RequestShopDataCoroutine("shop/cubeShopList", delegate (object o) {
 			this.OnCubeShopListSuccess(o);
 		}));
+		yield return this.StartCoroutine(this.RequestShopDataCoroutine("shop/chipShopList", this.OnChipShopListSuccess));
 
 		yield return this.StartCoroutine(this.RequestShopDataCoroutine("shop/itemShopList", delegate (object o) {
 			this.OnItemShopListSuccess(o);

@@ -143,6 +143,7 @@ public static class Billing
             }
 
         }
+        singleFlag = false;
 
         if (!billingFailed)
         {
