@@ -1,5 +1,6 @@
 // The scene table: for each scene number the game loads, what Unity would build from that scene (the game components at its root,
 // the objects the code finds by name, and the content of the prefabs the code relies on). No positions, art or layout.
+using System;
 using System.Reflection;
 using UnityEngine;
 
@@ -34,20 +35,20 @@ public static class SceneTable
 			CreditListManager list = Child(Field<CreditDialog>(credit, "creditDialog").gameObject, "CreditList").AddComponent<CreditListManager>();
 			list.creditState = new[] { new CreditState { occupationName = "Producer", memberNameList = new[] { "Staff A", "Staff B" }, spriteList = new UISprite[0] } };
 
-			GameObject go = Child(Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
+			GameObject go = Child(UnityEngine.Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
 			go.SetActive(false);
 			Title title = go.AddComponent<Title>();
 			Field<GameObject>(title, "m_Offset").SetActive(true);
 			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
 			count.SetActive(true);
 			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
-			SetField(title, "m_NumSprites", new[] { digit });
-			SetField(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });
+			Set(title, "m_NumSprites", new[] { digit });
+			Set(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });
 			UISprite over = Field<UISprite>(title, "m_SpriteOver");
 			over.spriteName = "num_9plus";
 			over.transform.parent = count.transform;
 			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
-			SetField(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
+			Set(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
 			Field<UISprite>(advise, "checkSprite").enabled = false;
 			go.SetActive(true);
 		});
@@ -60,9 +61,12 @@ public static class SceneTable
 			GameObject lastCut = Field<GameObject>(opening, "last_cut");
 			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
 			lastCut.SetActive(true);
-			Field<OpeningSkip>(opening, "skipDialog").gameObject.SetActive(false);
+			OpeningSkip skip = Field<OpeningSkip>(opening, "skipDialog");
+			skip.gameObject.SetActive(false);
+			Set(skip, "target", opening);
 			go.SetActive(true);
 		});
+		Engine.RegisterScene(Scene.Game, Game);
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
@@ -83,6 +87,58 @@ public static class SceneTable
 			Common();
 			new GameObject("TutorialSetup").AddComponent<TutorialSetup>();
 		});
+	}
+
+	/// <summary>The puzzle board: DralaVanPaz, built inactive so that the prefab content below is in place before its Awake, its
+	/// centre at the screen's.</summary>
+	static void Game() {
+		Common();
+		GameObject board = new GameObject("DralaVanPaz");
+		board.SetActive(false);
+		board.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0f);
+		DralaVanPaz paz = board.AddComponent<DralaVanPaz>();
+		Children<DralaVanFood>(paz, "foods", 2).ForEach(food => food.gameObject.AddComponent<Animation>());
+		Children<ParticlePool>(paz, "panelHideEffects", Enum.GetValues(typeof(Global.EffectType)).Length);
+		Children<ParticlePool>(paz, "m_PanelDownEffects", 4);
+		Children<UISprite>(paz, "sprFeverLeftText", 5);
+		Children<UISprite>(paz, "sprFeverRightText", 5);
+		Set(paz, "panelDownShakeSize", new Vector3[3]);
+		Set(paz, "panelDownShakeNum", new int[3]);
+		Set(paz, "panelDownShakeTime", new float[3]);
+		Children<UISprite>(paz.uiTurnBar, "starList", 3);
+		paz.uiTurnBar.gameObject.AddComponent<UISlider>();
+		// the lock and the pause guard cover the board in front of the panels; the guard is off until a pause
+		Set(paz, "lockCollider", Cover(Child(board, "lockCollider")));
+		Field<BoxCollider>(paz, "pauseTouchGard").enabled = false;
+		Cover(Field<BoxCollider>(paz, "pauseTouchGard").gameObject);
+		Field<Animation>(paz, "getScorePrefab").gameObject.AddComponent<GetScoreNum>();
+		Field<GameObject>(paz, "button").AddComponent<UILabel>();
+		// windows and what they hold
+		Field<UILabel>(paz, "m_SelectPanelNumLabel").transform.parent = Field<Transform>(paz, "m_SelectPanelNumTrans");
+		Field<StageClearResult>(paz, "stageClearResult").transform.parent = paz.resultClear.transform;
+		Field<GameOverResult>(paz, "gameOverResult").transform.parent = paz.resultGameOver.transform;
+		// "Go" hides its own parent when it ends
+		Field<Animation>(paz, "countDownGo").transform.parent = Child(board, "countDownGoRoot").transform;
+		// a panel: its collider (a child the panel moves under panelRootDmy) presses it through NGUI
+		DralaVanPanel panel = Field<DralaVanPanel>(paz, "panelPrefab");
+		GameObject collider = Field<GameObject>(panel, "panelCollider");
+		collider.SetActive(true);
+		collider.AddComponent<BoxCollider>().size = new Vector3(DralaVanPanel.SIZE, DralaVanPanel.SIZE, 1f);
+		collider.AddComponent<SphereCollider>().radius = DralaVanPanel.SIZE * 0.45f;
+		Set(collider.AddComponent<DralaVanPanelColl>(), "panel", panel);
+		UIButtonMessage press = collider.AddComponent<UIButtonMessage>();
+		Set(press, "target", panel.gameObject);
+		press.functionName = "Press";
+		press.trigger = UIButtonMessage.Trigger.OnPress;
+		board.SetActive(true);
+		new GameObject("BillingManager").AddComponent<BillingManager>();
+	}
+
+	/// <summary>A box over the whole board, nearer the camera than the panels.</summary>
+	static BoxCollider Cover(GameObject go) {
+		BoxCollider box = go.GetComponent<BoxCollider>() ?? go.AddComponent<BoxCollider>();
+		box.size = new Vector3(2000f, 2000f, 10f);
+		return box;
 	}
 
 	/// <summary>What every scene holds: the UI root with its camera and centre anchor, and the managers the code finds.</summary>
@@ -120,20 +176,37 @@ public static class SceneTable
 			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
 			Engine.FillPlaceholders(item);
 			if (item is ShopCubeTabItem || item is ShopChipTabItem) {
-				SetField(item, "numText", "{0}個");
+				Set(item, "numText", "{0}個");
 			}
 		}
 		EggPanel panel = Field<GameObject>(Field<EggShop>(shop, "eggShopPrefab"), "pfPanel").AddComponent<EggPanel>();
 		Engine.FillPlaceholders(panel);
 		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
 		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
-		SetField(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });
-		SetField(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
+		Set(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });
+		Set(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
 		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
-	static void SetField(object owner, string name, object value) {
-		owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(owner, value);
+	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>
+	static System.Collections.Generic.List<T> Children<T>(Component owner, string name, int n) where T : Component {
+		System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
+		for (int i = 0; i < n; i++) {
+			list.Add(Child(owner.gameObject, name + i).AddComponent<T>());
+		}
+		Set(owner, name, list.ToArray());
+		return list;
+	}
+
+	/// <summary>Sets a serialized field, dropping the placeholder child it had.</summary>
+	static void Set(Component owner, string name, object value) {
+		FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+		object old = field.GetValue(owner);
+		GameObject placeholder = old is Component ? ((Component)old).gameObject : old as GameObject;
+		if (placeholder != null && placeholder.transform.parent == owner.transform) {
+			UnityEngine.Object.DestroyImmediate(placeholder);
+		}
+		field.SetValue(owner, value);
 	}
 
 	/// <summary>A serialized field of a scene object: the placeholder Unity's scene or prefab fills.</summary>
