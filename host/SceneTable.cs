@@ -169,8 +169,8 @@ public static class SceneTable
 	}
 
 	/// <summary>The shop prefab's content: the tabs' item prefabs (deeper than the placeholders go) with the cube and chip counts'
-	/// format, the egg panel prefab whose buy button calls the egg shop, the level tutorial's dialogs; and the BillingManager
-	/// (DontDestroyOnLoad) a purchase finds.</summary>
+	/// format, the chip count in the chip check, the egg shop's popups (prefabs) and its panel prefab whose buy button calls it,
+	/// the level tutorial's dialogs; and the BillingManager (DontDestroyOnLoad) a purchase finds.</summary>
 	static void ShopContent(Shop shop) {
 		foreach (string tab in new[] { "cubeTabPrefab", "chipShopPrefab", "itemShopPrefab", "levelShopPrefab" }) {
 			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
@@ -179,7 +179,12 @@ public static class SceneTable
 				Set(item, "numText", "{0}個");
 			}
 		}
-		EggPanel panel = Field<GameObject>(Field<EggShop>(shop, "eggShopPrefab"), "pfPanel").AddComponent<EggPanel>();
+		Field<UILabel>(shop, "buyChipCheckNumLabel").transform.parent = Field<GameObject>(shop, "buyChipCheckItems").transform;
+		EggShop egg = Field<EggShop>(shop, "eggShopPrefab");
+		foreach (string popup in new[] { "popupBuy", "popupNGCube", "popupNGChip", "popupNGItem", "popupOK" }) {
+			Field<PopupContents>(egg, popup).gameObject.SetActive(false);
+		}
+		EggPanel panel = Field<GameObject>(egg, "pfPanel").AddComponent<EggPanel>();
 		Engine.FillPlaceholders(panel);
 		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
 		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
