@@ -217,6 +217,7 @@ public class ShopTests
 		Commands.Tap("ShopCubeTabItem.ButtonBuy");
 		Engine.RunFrames(1);	// Google has charged; the app closes before its answer
 		ToShop();
+		Assert.False(DralaVanFile.Exists("Billing/billing"));
 		TapItem<ShopCubeTabItem>(1);
 		Assert.StartsWith("課金決済完了済みの未処理アイテム", AlertText());
 		Game.Tap("Alert.OnClickOK");
