@@ -17,11 +17,12 @@ public static class SceneTable
 		});
 		Engine.RegisterScene(Scene.Title, () => {
 			Common();
+			// the menus MenuManager swaps under the centre anchor; ChangeMenuTitle shows the scene's Title again by its name
 			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
 			Field<GameObject>(manager, "_prefabTitle").name = "Title";
 			ShopContent(Menu<Shop>(manager, "_prefabShop"));
 			Menu<Help>(manager, "_prefabHelp");
-			Menu<MenuContents>(manager, "_prefabUserInfo");
+			Menu<MenuContents>(manager, "_prefabUserInfo");	// no script of its own: its back button sends BackToTitle
 			Menu<Forum>(manager, "_prefabForum");
 			Menu<StoryArchive>(manager, "_prefabStoryArchive");
 			Menu<TipsList>(manager, "_prefabTipsList");
@@ -38,15 +39,24 @@ public static class SceneTable
 			GameObject go = Child(UnityEngine.Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
 			go.SetActive(false);
 			Title title = go.AddComponent<Title>();
-			Field<GameObject>(title, "m_Offset").SetActive(true);
+			// the title's screen is in m_Offset, which the notices hide
+			GameObject offset = Field<GameObject>(title, "m_Offset");
+			offset.SetActive(true);
+			foreach (string shown in new[] { "m_VersionLabel", "m_UniqueIdLabel", "m_Banner", "m_SaleIcon" }) {
+				Field<Component>(title, shown).transform.parent = offset.transform;
+			}
+			Field<GameObject>(title, "m_CampaignObj").transform.parent = offset.transform;
+			// the unread-notice count: one digit, and 9+, in the frame that hides at 0
 			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
 			count.SetActive(true);
+			count.transform.parent = offset.transform;
 			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
 			Set(title, "m_NumSprites", new[] { digit });
 			Set(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });
 			UISprite over = Field<UISprite>(title, "m_SpriteOver");
 			over.spriteName = "num_9plus";
 			over.transform.parent = count.transform;
+			// the Facebook advice logs in through the title's FacebookAccess (the title reads its result); its tick starts off
 			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
 			Set(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
 			Field<UISprite>(advise, "checkSprite").enabled = false;
@@ -61,10 +71,37 @@ public static class SceneTable
 			GameObject lastCut = Field<GameObject>(opening, "last_cut");
 			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
 			lastCut.SetActive(true);
+			// the skip dialog starts closed
 			OpeningSkip skip = Field<OpeningSkip>(opening, "skipDialog");
 			skip.gameObject.SetActive(false);
 			Set(skip, "target", opening);
 			go.SetActive(true);
+		});
+		Engine.RegisterScene(Scene.StageSelect, () => {
+			Common();
+			AddStatusBar();
+			StageSelect select = new GameObject("StageSelect").AddComponent<StageSelect>();
+			Field<UIGrid>(select, "buttonStageGrid").transform.parent = Field<GameObject>(select, "window").transform;
+			AreaSelect area = Field<AreaSelect>(select, "areaSelectWindow");
+			foreach (string grid in new[] { "gridStory", "gridEx", "gridEvent" }) {
+				Field<UIGrid>(area, grid).transform.parent = Field<GameObject>(area, "window").transform;
+				Field<UIGrid>(area, grid).gameObject.SetActive(grid == "gridStory");
+			}
+			Children<UISprite>(Field<ButtonStage>(select, "buttonStagePrefab"), "starIcons", 3);
+			StageInfo info = Field<StageInfo>(select, "stageInfoWindow");
+			Children<UILabel>(info, "clearTargetListLabel", 3);
+			Children<UISprite>(info, "clearTargetIcons", 3);
+			Children<UILabel>(info, "numCompleteScore", 3);
+			Children<UISprite>(info, "completeIcons", 3);
+			AnimalSelectWindow animals = Field<AnimalSelectWindow>(info, "animalSelectWindow");
+			Children<UIButton>(animals, "animalButtons", 5);
+			Children<UISprite>(animals, "animalIcons", 5);
+			DialogBase dialog = Field<DialogBase>(animals, "dialog");
+			Set(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
+			Children<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
+			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
+			line.itemButtonGrid.maxPerLine = 4;
+			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
 		});
 		Engine.RegisterScene(Scene.Game, Game);
 		Engine.RegisterScene(Scene.Maintenance, () => {
@@ -155,6 +192,16 @@ public static class SceneTable
 		new GameObject("PopupManager").AddComponent<PopupManager>();
 	}
 
+	/// <summary>The status bar of the menu scenes; its counters start at a number, as the prefab's do.</summary>
+	static void AddStatusBar() {
+		GameObject bar = new GameObject("StatusBar");
+		bar.SetActive(false);
+		StatusBar status = bar.AddComponent<StatusBar>();
+		Field<UILabel>(status, "labelCube").text = "0";
+		Field<UILabel>(status, "labelChip").text = "0";
+		bar.SetActive(true);
+	}
+
 	static GameObject Child(GameObject parent, string name) {
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
@@ -164,7 +211,7 @@ public static class SceneTable
 	/// <summary>A menu prefab of MenuManager, named as the menu it holds.</summary>
 	static T Menu<T>(MenuManager manager, string field) where T : MenuContents {
 		GameObject prefab = Field<GameObject>(manager, field);
-		prefab.name = typeof(T) == typeof(MenuContents) ? field.Substring("_prefab".Length) : typeof(T).Name;
+		prefab.name = field.Substring("_prefab".Length);
 		return prefab.AddComponent<T>();
 	}
 
@@ -174,7 +221,7 @@ public static class SceneTable
 	static void ShopContent(Shop shop) {
 		foreach (string tab in new[] { "cubeTabPrefab", "chipShopPrefab", "itemShopPrefab", "levelShopPrefab" }) {
 			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
-			Engine.FillPlaceholders(item);
+			Engine.PrefabContent(item);
 			if (item is ShopCubeTabItem || item is ShopChipTabItem) {
 				Set(item, "numText", "{0}個");
 			}
@@ -184,8 +231,7 @@ public static class SceneTable
 		foreach (string popup in new[] { "popupBuy", "popupNGCube", "popupNGChip", "popupNGItem", "popupOK" }) {
 			Field<PopupContents>(egg, popup).gameObject.SetActive(false);
 		}
-		EggPanel panel = Field<GameObject>(egg, "pfPanel").AddComponent<EggPanel>();
-		Engine.FillPlaceholders(panel);
+		EggPanel panel = Engine.PrefabContent<EggPanel>(Field<GameObject>(egg, "pfPanel"));
 		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
 		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
 		Set(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });

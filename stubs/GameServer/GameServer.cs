@@ -33,6 +33,8 @@ public partial class GameServer
 		public int TotalHiScore;
 		public int ScoreattackRelease;	// 1 once the first tutorial is over (scoreattack_release_flag)
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
+		public HashSet<int> UnlockedAreas = new HashSet<int>();
+		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
 		public List<StageProgress> Stages = new List<StageProgress>();
 		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
 		public Dictionary<int, int> AnimalLevels = new Dictionary<int, int>();	// mst_animal_id -> level (1 when absent)
@@ -110,15 +112,19 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
-			{ "user/getTutorialStageInfo", GetTutorialStageInfo },
-			{ "user/tutorialSkip", TutorialSkip },
-			{ "star/getMyProgress", GetMyProgress },
-			{ "game/story_start", StoryStart },
-			{ "logstoryview/regist", LogStoryView },
 			{ "info/getInfoList", GetInfoList },
 			{ "info/regist", InfoRegist },
 			{ "info/present", InfoPresent },
 			{ "topinfo/getInfoList", GetTopInfoList },
+			{ "star/getMyProgress", GetMyProgress },
+			{ "area/getAreaList", GetAreaList },
+			{ "area/newGetAreaInfo", GetAreaInfo },
+			{ "game/Unlock", Unlock },
+			{ "game/story_start", StoryStart },
+			{ "life/restoreLife/", RestoreLife },
+			{ "user/getTutorialStageInfo", GetTutorialStageInfo },
+			{ "user/tutorialSkip", TutorialSkip },
+			{ "logstoryview/regist", LogStoryView },
 			{ "Game/doContinue", DoContinue },
 			{ "shop/cubeShopList", CubeShopList },
 			{ "shop/chipShopList", f => ShopList(f, "chip_shop_list") },

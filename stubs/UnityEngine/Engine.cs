@@ -213,14 +213,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		/// <summary>For the scene table: fills a component's null serialized references as for a scene object, where a prefab's
-		/// content the code relies on lies deeper than the placeholders go.</summary>
-		public static void FillPlaceholders(Component c) {
-			int depth = c.gameObject.m_PlaceholderDepth;
-			c.gameObject.m_PlaceholderDepth = 0;
-			FillPlaceholders(c, c, c.gameObject);
-			c.gameObject.m_PlaceholderDepth = depth;
-		}
 		static bool IsSerializable(Type t) {
 			return IsGameType(t) && t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && t.GetConstructor(AllInstance, null, Type.EmptyTypes, null) != null;
 		}
@@ -238,6 +230,18 @@ namespace UnityEngine
 				return child.transform;
 			}
 			return child.AddComponent(type);
+		}
+
+		/// <summary>Content a scene table gives a prefab that lies deeper than placeholders reach: T, whose own serialized
+		/// references get placeholders again.</summary>
+		public static T PrefabContent<T>(GameObject prefab) where T : Component {
+			prefab.m_PlaceholderDepth = 0;
+			return prefab.AddComponent<T>();
+		}
+		/// <summary>The same for content such a prefab holds already (a component field's placeholder).</summary>
+		public static void PrefabContent(Component content) {
+			content.gameObject.m_PlaceholderDepth = 0;
+			FillPlaceholders(content, content, content.gameObject);
 		}
 
 		internal static void Awake(MonoBehaviour mb) {
