@@ -20,7 +20,7 @@ public static class SceneTable
 			// the menus MenuManager swaps under the centre anchor; ChangeMenuTitle shows the scene's Title again by its name
 			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
 			Field<GameObject>(manager, "_prefabTitle").name = "Title";
-			Menu<Shop>(manager, "_prefabShop");
+			ShopContent(Menu<Shop>(manager, "_prefabShop"));
 			Menu<Help>(manager, "_prefabHelp");
 			Menu<MenuContents>(manager, "_prefabUserInfo");	// no script of its own: its back button sends BackToTitle
 			Menu<Forum>(manager, "_prefabForum");
@@ -213,6 +213,30 @@ public static class SceneTable
 		GameObject prefab = Field<GameObject>(manager, field);
 		prefab.name = field.Substring("_prefab".Length);
 		return prefab.AddComponent<T>();
+	}
+
+	/// <summary>The shop prefab's content: the tabs' item prefabs (deeper than the placeholders go) with the cube and chip counts'
+	/// format, the chip count in the chip check, the egg shop's popups (prefabs) and its panel prefab whose buy button calls it,
+	/// the level tutorial's dialogs; and the BillingManager (DontDestroyOnLoad) a purchase finds.</summary>
+	static void ShopContent(Shop shop) {
+		foreach (string tab in new[] { "cubeTabPrefab", "chipShopPrefab", "itemShopPrefab", "levelShopPrefab" }) {
+			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
+			Engine.PrefabContent(item);
+			if (item is ShopCubeTabItem || item is ShopChipTabItem) {
+				Set(item, "numText", "{0}個");
+			}
+		}
+		Field<UILabel>(shop, "buyChipCheckNumLabel").transform.parent = Field<GameObject>(shop, "buyChipCheckItems").transform;
+		EggShop egg = Field<EggShop>(shop, "eggShopPrefab");
+		foreach (string popup in new[] { "popupBuy", "popupNGCube", "popupNGChip", "popupNGItem", "popupOK" }) {
+			Field<PopupContents>(egg, popup).gameObject.SetActive(false);
+		}
+		EggPanel panel = Engine.PrefabContent<EggPanel>(Field<GameObject>(egg, "pfPanel"));
+		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
+		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
+		Set(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });
+		Set(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
+		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
 	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>

@@ -37,6 +37,7 @@ public partial class GameServer
 		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
 		public List<StageProgress> Stages = new List<StageProgress>();
 		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
+		public Dictionary<int, int> AnimalLevels = new Dictionary<int, int>();	// mst_animal_id -> level (1 when absent)
 
 		public StageProgress Stage(int areaId, int stageId) {
 			StageProgress stage = Stages.FirstOrDefault(s => s.AreaId == areaId && s.StageId == stageId);
@@ -126,6 +127,13 @@ public partial class GameServer
 			{ "logstoryview/regist", LogStoryView },
 			{ "Game/doContinue", DoContinue },
 			{ "shop/cubeShopList", CubeShopList },
+			{ "shop/chipShopList", f => ShopList(f, "chip_shop_list") },
+			{ "shop/itemShopList", f => ShopList(f, "item_shop_list") },
+			{ "shop/levelShopList", f => new Dictionary<string, object> { { "level_shop_list", LevelShopList(FindPlayer(f)) } } },
+			{ "shop/buyChip", BuyChip },
+			{ "shop/buyItem", BuyItem },
+			{ "shop/buyLevel", BuyLevel },
+			{ "shop/buyCube", BuyCube },
 		};
 	}
 

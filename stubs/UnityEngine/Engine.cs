@@ -238,6 +238,11 @@ namespace UnityEngine
 			prefab.m_PlaceholderDepth = 0;
 			return prefab.AddComponent<T>();
 		}
+		/// <summary>The same for content such a prefab holds already (a component field's placeholder).</summary>
+		public static void PrefabContent(Component content) {
+			content.gameObject.m_PlaceholderDepth = 0;
+			FillPlaceholders(content, content, content.gameObject);
+		}
 
 		internal static void Awake(MonoBehaviour mb) {
 			mb.m_Awoken = true;
