@@ -15,6 +15,68 @@ public static class SceneTable
 			NameEdit nameEdit = Field<GameObject>(regist, "nameEditPrefab").AddComponent<NameEdit>();
 			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
 		});
+		Engine.RegisterScene(Scene.Title, () => {
+			Common();
+			// the menus MenuManager swaps under the centre anchor; ChangeMenuTitle shows the scene's Title again by its name
+			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
+			Field<GameObject>(manager, "_prefabTitle").name = "Title";
+			ShopContent(Menu<Shop>(manager, "_prefabShop"));
+			Menu<Help>(manager, "_prefabHelp");
+			Menu<MenuContents>(manager, "_prefabUserInfo");	// no script of its own: its back button sends BackToTitle
+			Menu<Forum>(manager, "_prefabForum");
+			Menu<StoryArchive>(manager, "_prefabStoryArchive");
+			Menu<TipsList>(manager, "_prefabTipsList");
+			Menu<Customize>(manager, "_prefabCustomize");
+			Friend friend = Menu<Friend>(manager, "_prefabFriend");
+			RequestApplyFrend request = Field<GameObject>(friend, "pfAdd").AddComponent<RequestApplyFrend>();
+			request.pfNameEdit.AddComponent<PopupContents>();
+			request.pfCheckPopup.AddComponent<PopupContents>();
+			Field<GameObject>(friend, "pfPanel").AddComponent<CheckPopup>().pfCheckText.AddComponent<PopupContents>();
+			Credit credit = Menu<Credit>(manager, "_prefabCredit");
+			CreditListManager list = Child(Field<CreditDialog>(credit, "creditDialog").gameObject, "CreditList").AddComponent<CreditListManager>();
+			list.creditState = new[] { new CreditState { occupationName = "Producer", memberNameList = new[] { "Staff A", "Staff B" }, spriteList = new UISprite[0] } };
+
+			GameObject go = Child(UnityEngine.Object.FindObjectOfType<UIAnchor>().gameObject, "Title");
+			go.SetActive(false);
+			Title title = go.AddComponent<Title>();
+			// the title's screen is in m_Offset, which the notices hide
+			GameObject offset = Field<GameObject>(title, "m_Offset");
+			offset.SetActive(true);
+			foreach (string shown in new[] { "m_VersionLabel", "m_UniqueIdLabel", "m_Banner", "m_SaleIcon" }) {
+				Field<Component>(title, shown).transform.parent = offset.transform;
+			}
+			Field<GameObject>(title, "m_CampaignObj").transform.parent = offset.transform;
+			// the unread-notice count: one digit, and 9+, in the frame that hides at 0
+			GameObject count = Field<GameObject>(title, "m_NoticeCountObj");
+			count.SetActive(true);
+			count.transform.parent = offset.transform;
+			UISprite digit = Child(count, "Num").AddComponent<UISprite>();
+			Set(title, "m_NumSprites", new[] { digit });
+			Set(title, "m_NumSpriteNames", new[] { "num_0", "num_1", "num_2", "num_3", "num_4", "num_5", "num_6", "num_7", "num_8", "num_9" });
+			UISprite over = Field<UISprite>(title, "m_SpriteOver");
+			over.spriteName = "num_9plus";
+			over.transform.parent = count.transform;
+			// the Facebook advice logs in through the title's FacebookAccess (the title reads its result); its tick starts off
+			AdviseLoginFacebook advise = Field<AdviseLoginFacebook>(title, "m_AdviseLoginDialog");
+			Set(advise, "facebookAccess", Field<FacebookAccess>(title, "m_FacebookAccess"));
+			Field<UISprite>(advise, "checkSprite").enabled = false;
+			go.SetActive(true);
+		});
+		Engine.RegisterScene(Scene.Opening, () => {
+			Common();
+			GameObject go = new GameObject("Opening");
+			go.SetActive(false);
+			Opening opening = go.AddComponent<Opening>();
+			// the cut-scene: its last cut shows as soon as it plays (no art, no length)
+			GameObject lastCut = Field<GameObject>(opening, "last_cut");
+			lastCut.transform.parent = Field<GameObject>(opening, "openingPrefab").transform;
+			lastCut.SetActive(true);
+			// the skip dialog starts closed
+			OpeningSkip skip = Field<OpeningSkip>(opening, "skipDialog");
+			skip.gameObject.SetActive(false);
+			Set(skip, "target", opening);
+			go.SetActive(true);
+		});
 		Engine.RegisterScene(Scene.StageSelect, () => {
 			Common();
 			AddStatusBar();
@@ -173,6 +235,37 @@ public static class SceneTable
 		GameObject child = new GameObject(name);
 		child.transform.parent = parent.transform;
 		return child;
+	}
+
+	/// <summary>A menu prefab of MenuManager, named as the menu it holds.</summary>
+	static T Menu<T>(MenuManager manager, string field) where T : MenuContents {
+		GameObject prefab = Field<GameObject>(manager, field);
+		prefab.name = field.Substring("_prefab".Length);
+		return prefab.AddComponent<T>();
+	}
+
+	/// <summary>The shop prefab's content: the tabs' item prefabs (deeper than the placeholders go) with the cube and chip counts'
+	/// format, the chip count in the chip check, the egg shop's popups (prefabs) and its panel prefab whose buy button calls it,
+	/// the level tutorial's dialogs; and the BillingManager (DontDestroyOnLoad) a purchase finds.</summary>
+	static void ShopContent(Shop shop) {
+		foreach (string tab in new[] { "cubeTabPrefab", "chipShopPrefab", "itemShopPrefab", "levelShopPrefab" }) {
+			Component item = Field<Component>(Field<Component>(shop, tab), "tabItemPrefab");
+			Engine.PrefabContent(item);
+			if (item is ShopCubeTabItem || item is ShopChipTabItem) {
+				Set(item, "numText", "{0}個");
+			}
+		}
+		Field<UILabel>(shop, "buyChipCheckNumLabel").transform.parent = Field<GameObject>(shop, "buyChipCheckItems").transform;
+		EggShop egg = Field<EggShop>(shop, "eggShopPrefab");
+		foreach (string popup in new[] { "popupBuy", "popupNGCube", "popupNGChip", "popupNGItem", "popupOK" }) {
+			Field<PopupContents>(egg, popup).gameObject.SetActive(false);
+		}
+		EggPanel panel = Engine.PrefabContent<EggPanel>(Field<GameObject>(egg, "pfPanel"));
+		Field<UIButtonMessage>(panel, "uibm").functionName = "ButtonBuy";
+		LevelTutorial tutorial = Field<LevelTutorial>(shop, "m_LevelTutorial");
+		Set(tutorial, "m_ExplainDialog", new[] { Child(tutorial.gameObject, "ExplainDialog").AddComponent<DialogBase>() });
+		Set(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
+		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
 	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>

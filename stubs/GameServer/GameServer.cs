@@ -37,6 +37,8 @@ public partial class GameServer
 		public HashSet<int> UnlockedAreas = new HashSet<int>();
 		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
 		public List<StageProgress> Stages = new List<StageProgress>();
+		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
+		public Dictionary<int, int> AnimalLevels = new Dictionary<int, int>();	// mst_animal_id -> level (1 when absent)
 
 		public StageProgress Stage(int areaId, int stageId) {
 			StageProgress stage = Stages.FirstOrDefault(s => s.AreaId == areaId && s.StageId == stageId);
@@ -111,6 +113,10 @@ public partial class GameServer
 			{ "user/getItemList", GetItemList },
 			{ "game/scoreattack_end", ScoreAttackEnd },
 			{ "game/story_end", StoryEnd },
+			{ "info/getInfoList", GetInfoList },
+			{ "info/regist", InfoRegist },
+			{ "info/present", InfoPresent },
+			{ "topinfo/getInfoList", GetTopInfoList },
 			{ "star/getMyProgress", GetMyProgress },
 			{ "area/getAreaList", GetAreaList },
 			{ "area/newGetAreaInfo", GetAreaInfo },
@@ -122,6 +128,13 @@ public partial class GameServer
 			{ "logstoryview/regist", LogStoryView },
 			{ "Game/doContinue", DoContinue },
 			{ "shop/cubeShopList", CubeShopList },
+			{ "shop/chipShopList", f => ShopList(f, "chip_shop_list") },
+			{ "shop/itemShopList", f => ShopList(f, "item_shop_list") },
+			{ "shop/levelShopList", f => new Dictionary<string, object> { { "level_shop_list", LevelShopList(FindPlayer(f)) } } },
+			{ "shop/buyChip", BuyChip },
+			{ "shop/buyItem", BuyItem },
+			{ "shop/buyLevel", BuyLevel },
+			{ "shop/buyCube", BuyCube },
 			{ "weekdata/getWeekNo", GetWeekNo },
 			{ "ranking/getRanking", GetRanking },
 			{ "user/getPublicPlayer", GetPublicPlayer },
@@ -213,6 +226,9 @@ public partial class GameServer
 				type = "application/octet-stream";
 				body = file != null ? file.Content : new byte[0];
 				status = file != null ? 200 : 404;
+			} else if (request.HttpMethod == "GET" && path.StartsWith("image/")) {
+				type = "image/png";
+				body = new byte[0];
 			} else {
 				body = Encoding.UTF8.GetBytes(Call(path, ParseForm(text)));
 			}

@@ -227,6 +227,7 @@ public class Title : MenuContents
             }
         }
 
+        m_NoticeCountObj.SetActive(true);
         if (m_NoReadNoticeNum == 0)
         {
             m_NoticeCountObj.SetActive(false);
@@ -385,6 +386,7 @@ public class Title : MenuContents
                 facebookAccessResult = m_FacebookAccess.result;
 
             } while (DralaVanFacebook.Status == false && facebookAccessResult == FacebookAccess.Result.LoginFailed);
+            state.Dispose();
         }
 
         if (facebookAccessResult == FacebookAccess.Result.LoginFailed)
