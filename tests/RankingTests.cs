@@ -6,7 +6,7 @@ using Xunit;
 public class RankingTests
 {
 	/// <summary>A registered player (the server's player before the launch: set), logged in at the start screen with every
-	/// download; then the title's score button.</summary>
+	/// download, taps the title's score button.</summary>
 	static GameServer.Player OpenRanking(System.Action<GameServer.Player> set = null) {
 		Game.NewDataFolder();
 		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
@@ -20,7 +20,9 @@ public class RankingTests
 		Game.RunUntil(() => Status.instance.masterVersion == 1);
 		Game.Tap("DataUpdate.ButtonEndDownLoad");
 		Game.RunUntil(() => GameObject.Find("startObj") != null);
-		DralaVanFade.StartFadeOut(() => LoadingManager.LoadLevel(LoadingManager.eLevelKind.Ranking), 0.25f);
+		Game.Tap("StartScreen.OnClickButtonStart");
+		Game.RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Title.ButtonScore");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
 		return player;
 	}
@@ -127,6 +129,6 @@ public class RankingTests
 	public void BackReturnsToTheTitle() {
 		OpenRanking();
 		Game.Tap("Ranking.ButtonBack");
-		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
+		Game.RunUntil(() => Game.Find<Title>() != null);
 	}
 }
