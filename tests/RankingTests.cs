@@ -109,12 +109,19 @@ public class RankingTests
 	}
 
 	[Fact]
-	public void WithNoLifePlayOpensTheLifeShortageDialog() {
-		OpenRanking(p => p.Life = 0);
+	public void WithNoLifePlayOffersTheSubLifeWhichRefillsTheLivesBeforeOneIsUsed() {
+		GameServer.Player player = OpenRanking(p => {
+			p.Life = 0;
+			PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0);
+		});
 		Game.Tap("Ranking.ButtonPlay");
 		Assert.Contains("サブライフを使いますか？", Commands.Show());
-		Assert.Null(Game.Find<HowToPlay>());
 		Assert.Equal(Scene.Ranking, Application.loadedLevel);
+		Assert.Equal(0, player.Life);
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(0, player.LifeItemNum);
+		Assert.Equal(player.LifeMax - 1, player.Life);
 	}
 
 	[Fact]
