@@ -39,6 +39,7 @@ public static class SceneTable
 		Set(paz, "panelDownShakeNum", new int[3]);
 		Set(paz, "panelDownShakeTime", new float[3]);
 		Children<UISprite>(paz.uiTurnBar, "starList", 3);
+		Children<DralaVanUseItemButton>(Field<DralaVanUseItem>(paz, "useItem"), "itemButton", 6).ForEach(button => button.gameObject.AddComponent<BoxCollider>());
 		paz.uiTurnBar.gameObject.AddComponent<UISlider>();
 		// the lock and the pause guard cover the board in front of the panels; the guard is off until a pause
 		Set(paz, "lockCollider", Cover(Child(board, "lockCollider")));

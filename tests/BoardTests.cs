@@ -9,11 +9,15 @@ public class BoardTests
 
 	/// <summary>A registered player, past the download and the start screen, picks the stage as stage select and its info window
 	/// do (the stage data is the one game/story_start answers, the score attack's the app config's), and the board loads.</summary>
-	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story) {
+	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story,
+		ItemManager.ItemType[] items = null, System.Action<GameServer.Player> setup = null) {
 		Game.NewDataFolder();
 		GameServer server = Game.StartServer();
 		GameServer.Player player = server.NewPlayer("Hanako");
 		player.ScoreattackRelease = 1;
+		if (setup != null) {
+			setup(player);
+		}
 		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
 			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
 		Game.Launch();
@@ -41,6 +45,10 @@ public class BoardTests
 			{ "continue_cube", (int)server.Master["continue_cube"] } }), "");
 		Global.stageTypeData = new Data.GetStageType(data);
 		Global.spendLifeToken = "token";
+		foreach (ItemManager.ItemType item in items ?? new ItemManager.ItemType[0]) {
+			ItemManager.AddItem(item);
+			ItemManager.restAnimalType = Global.AnimalType.Cat;	// EliteForce's window: the cat
+		}
 		LoadingManager.LoadLevel(Scene.Game);
 		Game.RunUntil(() => Paz != null);
 		return player;
@@ -54,13 +62,19 @@ public class BoardTests
 		return Object.FindObjectsOfType<DralaVanPanel>().Single(p => p._x == x && p._y == y);
 	}
 
-	/// <summary>Three panels in a row the player can link (same colour or animal, neighbours), from what the board shows.</summary>
-	public static DralaVanPanel[] Three(System.Func<DralaVanPanel, bool> ok) {
+	/// <summary>n panels in a row the player can link (neighbours of the same colour or animal, or Mighty), from what the board
+	/// shows.</summary>
+	public static DralaVanPanel[] Path(int n, System.Func<DralaVanPanel, bool> ok) {
 		DralaVanPanel[] all = Object.FindObjectsOfType<DralaVanPanel>().Where(p => p.canDrag && ok(p)).ToArray();
-		System.Func<DralaVanPanel, DralaVanPanel, bool> link = (a, b) => a != b && (a.color == b.color || a.animal == b.animal)
+		System.Func<List<DralaVanPanel>, List<DralaVanPanel>> grow = null;
+		grow = path => path.Count == n ? path : all.Where(c => !path.Contains(c) && Linked(path.Last(), c))
+			.Select(c => grow(path.Concat(new[] { c }).ToList())).FirstOrDefault(p => p != null);
+		return all.Select(a => grow(new List<DralaVanPanel> { a })).First(p => p != null).ToArray();
+	}
+
+	static bool Linked(DralaVanPanel a, DralaVanPanel b) {
+		return (a.color == b.color || a.animal == b.animal || a.isMighty || b.isMighty)
 			&& Vector3.Distance(a.myTransform.localPosition, b.myTransform.localPosition) < 108f;
-		return all.SelectMany(a => all.Where(b => link(a, b)).SelectMany(b => all.Where(c => c != a && link(b, c))
-			.Select(c => new[] { a, b, c }))).First();
 	}
 
 	/// <summary>A finger through the panels' centres, a point a frame, as the host's drag does.</summary>
@@ -68,10 +82,12 @@ public class BoardTests
 		Input.Feed(panels.Select(p => (Vector2)p.myTransform.position).ToArray());
 	}
 
-	/// <summary>A drag, and the time the board takes to delete and refill.</summary>
+	/// <summary>A drag, and the time the board takes until it takes touches again (its lights back on; at most 10 s).</summary>
 	public static void Drag(params DralaVanPanel[] panels) {
 		Feed(panels);
-		Engine.RunSeconds(3f);
+		Engine.RunUntil(() => !Input.pending);
+		Engine.RunSeconds(0.2f);
+		Engine.RunUntil(() => GameObject.Find("m_PanelBackLightRoot") != null, 300);
 	}
 
 	public static string Label(string name, Component under = null) {
@@ -154,7 +170,7 @@ public class BoardTests
 		Assert.Equal(0, player.Cube);
 		Assert.Equal("001", Label("lbTimeNum"));
 
-		Drag(Three(p => p.color != Global.ColorId.Pink));
+		Drag(Path(3, p => p.color != Global.ColorId.Pink));
 		Game.RunUntil(() => Game.Find<GameOverResult>() != null && Game.Find<GameOverResult>().IsAnimEnd());
 		Game.Tap("GameOverResult.OnClickContinue");
 		Game.RunUntil(() => Commands.Show().Contains("キューブが足りません\n（所持数：0）"));
@@ -202,7 +218,7 @@ public class BoardTests
 	public void AScoreAttackGameEndsAfterItsLastBonusWithScoreAttackEndKeptUntilAnsweredAndItsResult() {
 		GameServer.Player player = Play(0, 0, Global.GameMode.ScoreAttack);
 		Started();
-		Drag(Three(p => true));
+		Drag(Path(3, p => true));
 		Game.Server.EmptyAnswers = 1;
 		Game.RunUntil(() => Game.Find<Beldarel.Alert>() != null);
 		Assert.True(DralaVanFile.Exists(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH));

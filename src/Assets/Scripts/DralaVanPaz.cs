@@ -743,7 +743,7 @@ public partial class DralaVanPaz : MonoBehaviour
         {
             for (int y = 0; y < 6; ++y)
             {
-                string name = GetPanelBackLightName(panels[x, y]);
+                string name = panels[x, y] == null ? null : GetPanelBackLightName(panels[x, y]);
                 UISprite light = m_PanelBackLights[x, y];
 
                 if (string.IsNullOrEmpty(name))

@@ -478,7 +478,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{
 			int x = idxs[i] % 7;
 			int y = idxs[i] / 7;
-			panels[x, y].PlayScaleAnime(1f, 0.8f);
+			if(panels[x, y] != null) panels[x, y].PlayScaleAnime(1f, 0.8f);
 			yield return new WaitForSeconds(0.02f);
 		}
 

@@ -234,7 +234,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		}
 
 		foreach (DralaVanPanel panel in panels) {
-			panel.StopAllEffect ();
+			if (panel != null) panel.StopAllEffect ();
 		}
 
 		TurnEnd ();

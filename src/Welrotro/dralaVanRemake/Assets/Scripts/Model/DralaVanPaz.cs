@@ -419,7 +419,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		appearPanels = null;
 
 		foreach ( var panel in panels ) {
-			panel.StopAllEffect();
+			if ( panel != null ) panel.StopAllEffect();
 		}
 		DeleteAllPanels();
 		
