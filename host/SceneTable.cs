@@ -16,6 +16,7 @@ public static class SceneTable
 			Field<UILabel>(nameEdit, "uilName").gameObject.AddComponent<UIInput>();
 		});
 		Engine.RegisterScene(Scene.Game, Game);
+		Resources.Register("Tutorial/Tutorial3_12", TutorialPrefab);
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
@@ -66,6 +67,29 @@ public static class SceneTable
 		press.trigger = UIButtonMessage.Trigger.OnPress;
 		board.SetActive(true);
 		new GameObject("BillingManager").AddComponent<BillingManager>();
+	}
+
+	/// <summary>The tutorial of stage 3-12 (Resources/Tutorial/Tutorial3_12), kept in an inactive holder as an asset: a window that
+	/// pauses the board, then a guide that lets only the bottom row's first three panels be linked, in order.</summary>
+	static UnityEngine.Object TutorialPrefab() {
+		GameObject holder = new GameObject("Resources");
+		holder.SetActive(false);
+		GameObject root = Child(holder, "Tutorial3_12");
+		GameObject window = Child(root, "window");
+		TutorialStep guide = Child(root, "guide").AddComponent<TutorialStep>();
+		Set(guide, "isDragOrderLimit", true);
+		Set(guide, "dragPosList", new[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(2f, 0f) });
+		Tutorial tutorial = root.AddComponent<Tutorial>();
+		Type stepType = typeof(Tutorial).GetNestedType("tStep", BindingFlags.NonPublic);
+		System.Array steps = System.Array.CreateInstance(stepType, 2);
+		for (int i = 0; i < 2; i++) {
+			object step = Activator.CreateInstance(stepType, true);
+			stepType.GetField("step").SetValue(step, i == 0 ? window : guide.gameObject);
+			stepType.GetField("anim").SetValue(step, i == 0 ? window.AddComponent<Animation>() : null);
+			steps.SetValue(step, i);
+		}
+		Set(tutorial, "stepList", steps);
+		return root;
 	}
 
 	/// <summary>A box over the whole board, nearer the camera than the panels.</summary>

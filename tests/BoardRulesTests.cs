@@ -201,4 +201,39 @@ public class BoardRulesTests
 		Game.RunUntil(() => Game.Server.Requests.Contains("game/scoreattack_end"));
 		Assert.Equal(Score().ToString(), Game.Server.LastForm["game/scoreattack_end"]["score"]);
 	}
+
+	[Fact]
+	public void ATutorialStageShowsItsStepsPausesTheBoardForItsWindowAndLetsOnlyItsGuidesLineBeDeleted() {
+		Play(3, 12);
+		Started();
+		Assert.NotNull(GameObject.Find("window"));
+		string time = Label("lbTimeNum");
+		Drag(Cells(0, 0, 1, 0, 2, 0));
+		Engine.RunSeconds(2f);
+		Assert.Equal(time, Label("lbTimeNum"));
+		Assert.Equal("0", Label("lbScoreNum"));
+		Game.Tap("Tutorial.StepClose");
+		Assert.Null(GameObject.Find("window"));
+		Assert.NotNull(GameObject.Find("guide"));
+		Drag(Cells(1, 0, 2, 0, 3, 0));
+		Drag(Cells(0, 0, 1, 0));
+		Assert.Equal("0", Label("lbScoreNum"));
+		Drag(Cells(0, 0, 1, 0, 2, 0));
+		Assert.Equal("40", Label("lbScoreNum"));
+		Assert.Null(GameObject.Find("guide"));
+		Assert.Equal(1, PlayerPrefs.GetInt(Global.PlayerPrefsKey.tutorialStep + 12));
+	}
+
+	[Fact]
+	public void ABoardWithGapsAfterItsRestoreLimitStillTakesItemsAndSparksAndPlaysToItsResult() {
+		Play(3, 13, setup: player => player.Items[26] = 1);
+		Started();
+		Drag(Cells(0, 0, 1, 0, 2, 0));
+		Assert.Equal(39, Board().Length);
+		UseItem(26, At(3, 3));
+		Assert.Equal(6, Board().Count(p => p.isMighty));
+		Drag(Path(3, p => true));
+		Feed(Path(3, p => true));
+		Game.RunUntil(() => Game.Find<GameOverResult>() != null && Game.Find<GameOverResult>().IsAnimEnd());
+	}
 }

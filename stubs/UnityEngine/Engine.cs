@@ -413,8 +413,20 @@ namespace UnityEngine
 				Object m;
 				return map.TryGetValue(o, out m) ? m : o;
 			}
+			if (value != null && IsSerializable(value.GetType())) {
+				// a [Serializable] class the component holds: copied, its references pointing into the copy
+				object copy = Activator.CreateInstance(value.GetType(), true);
+				for (Type t = value.GetType(); IsGameType(t); t = t.BaseType) {
+					foreach (FieldInfo f in t.GetFields(AllInstance | BindingFlags.DeclaredOnly)) {
+						if (Serialized(f)) {
+							f.SetValue(copy, Remap(f.GetValue(value), map));
+						}
+					}
+				}
+				return copy;
+			}
 			Array a = value as Array;
-			if (a != null && IsObjectType(a.GetType().GetElementType())) {
+			if (a != null && (IsObjectType(a.GetType().GetElementType()) || IsSerializable(a.GetType().GetElementType()))) {
 				Array copy = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++) {
 					copy.SetValue(Remap(a.GetValue(i), map), i);

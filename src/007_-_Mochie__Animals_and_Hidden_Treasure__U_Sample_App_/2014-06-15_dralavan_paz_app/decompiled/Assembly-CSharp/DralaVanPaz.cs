@@ -199,7 +199,7 @@ public partial class DralaVanPaz : MonoBehaviour
 				for (int index2 = 0; index2 < length2; ++index2)
 				{
 					DralaVanPanel dralaVanPanel = dralaVanPanelArray[index1, index2];
-					if (dralaVanPanel.specialType == Global.SpecialPanel.None)
+					if (dralaVanPanel != null && dralaVanPanel.specialType == Global.SpecialPanel.None)
 						otherPanels.Add(dralaVanPanel);
 				}
 			}

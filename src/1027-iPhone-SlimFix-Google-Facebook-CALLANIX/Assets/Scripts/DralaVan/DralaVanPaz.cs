@@ -413,6 +413,9 @@ public partial class DralaVanPaz : MonoBehaviour
 		aLogGetScore.Clear();
 		aLogLastBonusFlag.Clear();
 		aLogPanelDeleteNum.Clear();
+		aLogMatagiMalti.Clear();
+		aLogAllDeleteBonus.Clear();
+		aLogEatBonus.Clear();
 		EatEndObject.SetActive(false);
 		checkDeleteSpecialPanel = false;
 		countDownReady.gameObject.SetActive(false);
@@ -427,6 +430,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{	deleteColorNums[i] = 0;	}
 		deleteAnyNum = 0;
 		countOkawariPanelDelete = 0;
+		dragCount = 0;
 		isTimeStop = false;
 		movePossibleCount = 0;
 		timeStopFade.SetActive(false);

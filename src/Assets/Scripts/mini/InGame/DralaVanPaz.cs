@@ -213,7 +213,7 @@ public partial class DralaVanPaz : MonoBehaviour
 				usePanels.Clear();
 				isExecSpark = false;
 				foreach (DralaVanPanel panel in panels) {
-					if (panel.specialType == Global.SpecialPanel.Spark) {
+					if (panel != null && panel.specialType == Global.SpecialPanel.Spark) {
 						panel.SetPanelStatus (Global.SpecialPanel.SparkWait1, panel.color, panel.animal, Global.ColorId.None);
 						isExecSpark = true;
 					}

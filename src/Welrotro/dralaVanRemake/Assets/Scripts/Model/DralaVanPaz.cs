@@ -212,6 +212,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			
 			bool isExecSpark = false;
 			foreach ( var panel in panels ) {
+				if ( panel == null ) { continue; }
 				switch (panel.specialType) {
 				case Global.SpecialPanel.SparkWait1:
 				case Global.SpecialPanel.SparkWait2:
