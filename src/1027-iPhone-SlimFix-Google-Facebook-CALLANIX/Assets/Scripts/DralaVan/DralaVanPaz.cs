@@ -413,6 +413,9 @@ public partial class DralaVanPaz : MonoBehaviour
 		aLogGetScore.Clear();
 		aLogLastBonusFlag.Clear();
 		aLogPanelDeleteNum.Clear();
+		aLogMatagiMalti.Clear();
+		aLogAllDeleteBonus.Clear();
+		aLogEatBonus.Clear();
 		EatEndObject.SetActive(false);
 		checkDeleteSpecialPanel = false;
 		countDownReady.gameObject.SetActive(false);
@@ -427,6 +430,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{	deleteColorNums[i] = 0;	}
 		deleteAnyNum = 0;
 		countOkawariPanelDelete = 0;
+		dragCount = 0;
 		isTimeStop = false;
 		movePossibleCount = 0;
 		timeStopFade.SetActive(false);
@@ -478,7 +482,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{
 			int x = idxs[i] % 7;
 			int y = idxs[i] / 7;
-			panels[x, y].PlayScaleAnime(1f, 0.8f);
+			if(panels[x, y] != null) panels[x, y].PlayScaleAnime(1f, 0.8f);
 			yield return new WaitForSeconds(0.02f);
 		}
 
