@@ -82,7 +82,7 @@ public class RankingTests
 		Assert.Equal(4, Status.instance.life);
 
 		BoardTests.Started();
-		BoardTests.Drag(BoardTests.Three(p => true));
+		BoardTests.Drag(BoardTests.Path(3, p => true));
 		Game.RunUntil(() => BoardTests.Label("lbResultScoreNum") != "0" && BoardTests.Label("lbResultScoreNum") == BoardTests.Label("lbScoreNum"));
 		string score = BoardTests.Label("lbScoreNum");
 		Assert.Equal(score, player.WeekHiScore.ToString("#,0"));
