@@ -160,20 +160,7 @@ public partial class GameServer
 			if (Int(reward, "require_star") > total) {
 				next = next ?? reward;
 			} else if (player.StarRewards.Add(Int(reward, "mst_reward_id"))) {
-				int num = Int(reward, "item_num");
-				switch (Int(reward, "reward_category")) {
-				case 1:
-					int have;
-					player.Items.TryGetValue(Int(reward, "mst_item_id"), out have);
-					player.Items[Int(reward, "mst_item_id")] = have + num;
-					break;
-				case 2:
-					player.Cube += num;
-					break;
-				case 3:
-					player.Chip += num;
-					break;
-				}
+				Give(player, reward);
 				rewards.Add(reward);
 			}
 		}
@@ -353,20 +340,7 @@ public partial class GameServer
 			throw new ApiError(1101, "このプレゼントは受け取れません");
 		}
 		foreach (JsonNode reward in info["rewards"].AsArray()) {
-			int num = Int(reward, "item_num");
-			switch (Int(reward, "reward_category")) {
-			case 1:
-				int item;
-				player.Items.TryGetValue(Int(reward, "mst_item_id"), out item);
-				player.Items[Int(reward, "mst_item_id")] = item + num;
-				break;
-			case 2:
-				player.Cube += num;
-				break;
-			case 3:
-				player.Chip += num;
-				break;
-			}
+			Give(player, reward);
 		}
 		return new Dictionary<string, object> {
 			{ "rewards", info["rewards"] },
@@ -484,5 +458,23 @@ public partial class GameServer
 			{ "links", official["links"] },
 			{ "battle_result", official["battle_result"] },
 		} } };
+	}
+
+	/// <summary>A reward (star reward, present): reward_category 1 items, 2 cubes, 3 chips.</summary>
+	static void Give(Player player, JsonNode reward) {
+		int num = Int(reward, "item_num");
+		switch (Int(reward, "reward_category")) {
+		case 1:
+			int have;
+			player.Items.TryGetValue(Int(reward, "mst_item_id"), out have);
+			player.Items[Int(reward, "mst_item_id")] = have + num;
+			break;
+		case 2:
+			player.Cube += num;
+			break;
+		case 3:
+			player.Chip += num;
+			break;
+		}
 	}
 }
