@@ -7,48 +7,52 @@ public class BoardTests
 {
 	public static DralaVanPaz Paz { get { return Game.Find<DralaVanPaz>(); } }
 
-	/// <summary>A registered player, past the download and the start screen, picks the stage as stage select and its info window
-	/// do (the stage data is the one game/story_start answers, the score attack's the app config's), and the board loads.</summary>
+	/// <summary>A registered player plays the stage. A story stage as the player picks it: from the start screen, the title's
+	/// story button, the area (open), the stage (those before it cleared), the items in item select (EliteForce leaves out the
+	/// cat), play (area 3's stages have no story before them). A score attack as its start would set it (the stage from the app
+	/// config).</summary>
 	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story,
 		ItemManager.ItemType[] items = null, System.Action<GameServer.Player> setup = null) {
-		Game.NewDataFolder();
-		GameServer server = Game.StartServer();
-		GameServer.Player player = server.NewPlayer("Hanako");
-		player.ScoreattackRelease = 1;
-		if (setup != null) {
-			setup(player);
+		items = items ?? new ItemManager.ItemType[0];
+		GameServer.Player player = Game.LogIn(p => {
+			p.UnlockedAreas.Add(area);
+			for (int id = 1; id < stage; id++) {
+				p.Stage(area, id).Clear = 1;
+			}
+			items.ToList().ForEach(item => p.Items[(int)item] = 1);
+			if (setup != null) {
+				setup(p);
+			}
+		});
+		if (mode == Global.GameMode.Story) {
+			Game.OpenStageSelect();
+			Game.OpenStage(area, stage);
+			if (items.Length > 0) {
+				Game.ChooseItems(items);
+			}
+			Game.Tap("StageInfo.ButtonPlay");
+			if (items.Contains(ItemManager.ItemType.EliteForce)) {
+				Game.Tap("dialog.OnClickButton", "2");	// its window: the cat
+				Game.Tap("dialog.OnClickButton", "0");
+			}
+			Game.RunUntil(() => Paz != null);
+			return player;
 		}
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		Game.Launch();
-		Game.RunUntil(() => Game.Find<DataUpdate>() != null && Status.instance.masterVersion == 1);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
 		Data.Data_stageInfo info = null;
 		object data = null;
-		if (mode == Global.GameMode.Story) {
-			Game.Find<StartScreen>().StartCoroutine(StageSelect.LoadStageInfoCoroutine(area, stage, i => info = i));
-			Game.RunUntil(() => info != null);
-			data = MiniJSON.Json.Deserialize(server.Master["areas"][area - 1]["stages"][stage - 1]["stage_data"].ToJsonString());
-		} else {
-			AppConfig.LoadAppConfigData(json => {
-				Dictionary<string, object> config = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json);
-				info = new Data.Data_stageInfo(config["stage_info"]);
-				data = config["stage_data"];
-			});
-		}
+		AppConfig.LoadAppConfigData(json => {
+			Dictionary<string, object> config = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json);
+			info = new Data.Data_stageInfo(config["stage_info"]);
+			data = config["stage_data"];
+		});
 		Global.gameMode = mode;
 		Global.selectAreaId = area;
 		Global.selectStageId = stage;
 		Global.selectAreaType = AreaStatus.AreaType.Story;
 		Global.stageInfoStatus = new StageInfoStatus(info, new Data.Data_getAreaInfo(new Dictionary<string, object> {
-			{ "continue_cube", (int)server.Master["continue_cube"] } }), "");
+			{ "continue_cube", (int)Game.Server.Master["continue_cube"] } }), "");
 		Global.stageTypeData = new Data.GetStageType(data);
 		Global.spendLifeToken = "token";
-		foreach (ItemManager.ItemType item in items ?? new ItemManager.ItemType[0]) {
-			ItemManager.AddItem(item);
-			ItemManager.restAnimalType = Global.AnimalType.Cat;	// EliteForce's window: the cat
-		}
 		LoadingManager.LoadLevel(Scene.Game);
 		Game.RunUntil(() => Paz != null);
 		return player;

@@ -41,6 +41,50 @@ public static class Game
 		Engine.LoadScene(0);
 	}
 
+	/// <summary>A registered player who has seen the opening, on a phone that has not downloaded yet, logs in, downloading
+	/// everything (the stage files too), up to the start screen.</summary>
+	public static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
+		NewDataFolder();
+		GameServer.Player player = StartServer().NewPlayer("Hanako");
+		player.ScoreattackRelease = 1;
+		PlayerPrefs.SetInt(Global.PlayerPrefsKey.openingSkip, 1);
+		if (before != null) {
+			before(player);
+		}
+		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
+			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		Launch();
+		RunUntil(() => Status.instance.masterVersion == 1 && Find<DataUpdate>() != null);
+		Tap("DataUpdate.ButtonEndDownLoad");
+		RunUntil(() => GameObject.Find("startObj") != null);
+		return player;
+	}
+
+	/// <summary>From the start screen, stage select as the title's story button opens it, once the area list is up.</summary>
+	public static void OpenStageSelect() {
+		Tap("StartScreen.OnClickButtonStart");
+		RunUntil(() => Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		Tap("Title.ButtonStory");
+		RunUntil(() => Find<AreaSelect>() != null && GameObject.Find("window") != null);
+		Engine.RunSeconds(1);
+	}
+
+	/// <summary>The area's stage list (of the tab shown), then the stage info of the stage.</summary>
+	public static void OpenStage(int area, int stage) {
+		Tap(area + ".Selected");
+		RunUntil(() => Find<ButtonStage>() != null);
+		Tap(Find<StageSelect>().GetComponentsInChildren<ButtonStage>()[stage - 1], "Selected");
+	}
+
+	/// <summary>The stage info's item select: each item's button, then OK.</summary>
+	public static void ChooseItems(params ItemManager.ItemType[] items) {
+		Tap("StageInfo.ButtonItem");
+		foreach (ItemManager.ItemType item in items) {
+			Tap(Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>().Single(b => b.mst.mst_item_id == (ulong)item), "ButtonPush");
+		}
+		Tap("ItemSelect.OnClickItem");
+	}
+
 	/// <summary>Runs frames until the condition holds (at most ten minutes of game time).</summary>
 	public static void RunUntil(Func<bool> condition) {
 		Assert.True(Engine.RunUntil(condition), "the game did not get there (scene " + Application.loadedLevel + ")"
@@ -49,6 +93,11 @@ public static class Game
 
 	public static void Tap(string typeAndMethod, string arg = null) {
 		Commands.Tap(typeAndMethod, arg);
+		Engine.RunSeconds(Commands.SettleSeconds);
+	}
+
+	public static void Tap(Component target, string method) {
+		target.SendMessage(method);
 		Engine.RunSeconds(Commands.SettleSeconds);
 	}
 

@@ -3,48 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Game;
 
 public class StageSelectTests
 {
-	/// <summary>A registered player whose phone has not downloaded yet logs in, downloading everything (the stage files too).</summary>
-	static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
-		Game.NewDataFolder();
-		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
-		player.ScoreattackRelease = 1;
-		PlayerPrefs.SetInt(Global.PlayerPrefsKey.openingSkip, 1);
-		if (before != null) {
-			before(player);
-		}
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		Game.Launch();
-		Game.RunUntil(() => Status.instance.masterVersion == 1 && Game.Find<DataUpdate>() != null);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
-		return player;
-	}
-
-	/// <summary>Stage select, as the title's story button opens it, once the area list is up.</summary>
-	static void Open() {
-		Game.Tap("StartScreen.OnClickButtonStart");
-		Game.RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
-		Game.Tap("Title.ButtonStory");
-		Game.RunUntil(() => Game.Find<AreaSelect>() != null && GameObject.Find("window") != null);
-		Engine.RunSeconds(1);
-	}
-
-	/// <summary>Area 1's stage list, then the stage info of stage n.</summary>
-	static void OpenStage(int n) {
-		Game.Tap("1.Selected");
-		Game.RunUntil(() => Game.Find<ButtonStage>() != null);
-		Tap(Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>()[n - 1], "Selected");
-	}
-
-	static void Tap(Component target, string method) {
-		target.SendMessage(method);
-		Engine.RunSeconds(Commands.SettleSeconds);
-	}
-
 	static string Label(string name) {
 		return GameObject.Find(name).GetComponent<UILabel>().text;
 	}
@@ -54,7 +16,7 @@ public class StageSelectTests
 		GameServer.Player player = LogIn();
 		player.Stage(1, 1).Star = 3;
 		Game.Server.Master["areas"].AsArray().Single(a => (int)a["area_id"] == 21)["area_disappear_date"] = DateTime.Now.AddHours(5.5).ToString("yyyy-MM-dd HH:mm:ss");
-		Open();
+		OpenStageSelect();
 		string[] story = Game.Find<AreaSelect>().GetComponentsInChildren<ButtonArea>().Select(b => b.name).ToArray();
 		Assert.Contains("2", story);
 		Assert.DoesNotContain("11", story);
@@ -80,7 +42,7 @@ public class StageSelectTests
 		player.StarRewards.Add(1);
 		player.Chip = 100;
 		player.Cube = 0;
-		Open();
+		OpenStageSelect();
 		Game.Tap("2.Selected");
 		Assert.Equal("勲章を3枚集める\n（現在3枚）", Label("explanationLabel"));
 		Game.Tap("m_Dialog.OnClickButton", "1");
@@ -109,7 +71,7 @@ public class StageSelectTests
 		cleared.Clear = 1;
 		cleared.Star = 2;
 		cleared.HighScore = 2500;
-		Open();
+		OpenStageSelect();
 		Game.Tap("1.Selected");
 		ButtonStage[] stages = Game.Find<StageSelect>().GetComponentsInChildren<ButtonStage>();
 		Assert.Equal(new[] { true, true, false }, stages.Select(b => b.GetComponentInChildren<UIButton>().isEnabled));
@@ -133,8 +95,8 @@ public class StageSelectTests
 			p.Items[2] = 1;
 			p.Items[5] = 1;
 		});
-		Open();
-		OpenStage(1);
+		OpenStageSelect();
+		OpenStage(1, 1);
 		Game.Tap("StageInfo.ButtonItem");
 		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
 		Assert.Equal(new ulong[] { 1, 2, 3, 5 }, items.Select(b => b.mst.mst_item_id));
@@ -158,8 +120,8 @@ public class StageSelectTests
 	[Fact]
 	public void PlayUsesALifeAndStartsTheStageWithItsStoryFirst() {
 		GameServer.Player player = LogIn();
-		Open();
-		OpenStage(1);
+		OpenStageSelect();
+		OpenStage(1, 1);
 		Game.Tap("StageInfo.ButtonPlay");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
 		Assert.Equal(4, player.Life);
@@ -173,13 +135,10 @@ public class StageSelectTests
 	[Fact]
 	public void EliteForceAsksWhichAnimalToLeaveOutBeforeAStageWithoutStory() {
 		GameServer.Player player = LogIn(p => p.Items[4] = 1);
-		Open();
+		OpenStageSelect();
 		Game.Tap("AreaSelect.ButtonTabEX");
-		Game.Tap("11.Selected");
-		Tap(Game.Find<ButtonStage>(), "Selected");
-		Game.Tap("StageInfo.ButtonItem");
-		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>().Single(b => b.mst.mst_item_id == 4), "ButtonPush");
-		Game.Tap("ItemSelect.OnClickItem");
+		OpenStage(11, 1);
+		ChooseItems(ItemManager.ItemType.EliteForce);
 		Game.Tap("StageInfo.ButtonPlay");
 		Game.Tap("dialog.OnClickButton", "2");
 		Game.Tap("dialog.OnClickButton", "0");
@@ -196,8 +155,8 @@ public class StageSelectTests
 			p.LifeItemNum = 0;
 			p.Cube = 4;
 		});
-		Open();
-		OpenStage(1);
+		OpenStageSelect();
+		OpenStage(1, 1);
 		Game.Tap("StageInfo.ButtonPlay");
 		Assert.Equal("サブライフを使いますか？", Label("questionLabel"));
 		Game.Tap("ItemCheckWindow.OnButtonOK");
@@ -221,7 +180,7 @@ public class StageSelectTests
 			p.Life = 3;
 			p.RegainTime = 600;
 		});
-		Open();
+		OpenStageSelect();
 		Assert.Equal("3", Label("labelLife"));
 		Assert.Equal("01", Label("labelHealItem"));
 		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-1800.5);
@@ -247,7 +206,7 @@ public class StageSelectTests
 			p.Life = 3;
 			p.RegainTime = 600;
 		});
-		Open();
+		OpenStageSelect();
 		Status.instance.lifeRegainTime = DateTime.Now.AddSeconds(-65);
 		Engine.RunFrames(1);
 		Assert.Equal(4, Status.instance.life);
@@ -257,7 +216,7 @@ public class StageSelectTests
 	[Fact]
 	public void BackReturnsToTheTitle() {
 		LogIn();
-		Open();
+		OpenStageSelect();
 		Game.Tap("AreaSelect.OnClickClose");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
 	}

@@ -208,7 +208,8 @@ public partial class GameServer
 		return new Dictionary<string, object> { { "area_list", list } };
 	}
 
-	/// <summary>Data_getAreaInfo of every stage: the player's progress; story_exist when mst_story has lines for it.</summary>
+	/// <summary>Data_getAreaInfo of every stage: the player's progress; story_exist when mst_story has lines for it; continue_cube
+	/// what Game/doContinue takes.</summary>
 	object GetAreaInfo(Dictionary<string, string> form) {
 		Player player = FindPlayer(form);
 		JsonNode story = MasterData("mst_story");
@@ -224,7 +225,7 @@ public partial class GameServer
 					{ "stageStar", stage.Star },
 					{ "highscore", stage.HighScore },
 					{ "clear_cd", stage.Clear },
-					{ "continue_cube", Int(node, "continue_cube") },
+					{ "continue_cube", Int(Master, "continue_cube") },
 					{ "story_exist", story.AsArray().Any(s => Int(s, "area_id") == areaId && Int(s, "stage_id") == stageId) ? 1 : 0 },
 				});
 			}
