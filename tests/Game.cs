@@ -44,6 +44,14 @@ public static class Game
 	/// <summary>A registered player who has seen the opening, on a phone that has not downloaded yet, logs in, downloading
 	/// everything (the stage files too), up to the start screen.</summary>
 	public static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
+		GameServer.Player player = NewPlayer(before);
+		LaunchToStart();
+		return player;
+	}
+
+	/// <summary>A registered player past the first tutorial who has seen the opening, on a phone that has not downloaded yet
+	/// (before: what else the server and the phone keep before the launch).</summary>
+	public static GameServer.Player NewPlayer(Action<GameServer.Player> before = null) {
 		NewDataFolder();
 		GameServer.Player player = StartServer().NewPlayer("Hanako");
 		player.ScoreattackRelease = 1;
@@ -53,17 +61,26 @@ public static class Game
 		}
 		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
 			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
+		return player;
+	}
+
+	/// <summary>Launches the app, which downloads what the server lists, up to the start screen.</summary>
+	public static void LaunchToStart() {
 		Launch();
-		RunUntil(() => Status.instance.masterVersion == 1 && Find<DataUpdate>() != null);
+		RunUntil(() => Status.instance.masterVersion == 1);
 		Tap("DataUpdate.ButtonEndDownLoad");
 		RunUntil(() => GameObject.Find("startObj") != null);
-		return player;
+	}
+
+	/// <summary>From the start screen, the start button, until the title is up.</summary>
+	public static void ToTitle() {
+		Tap("StartScreen.OnClickButtonStart");
+		RunUntil(() => Find<Title>() != null && DralaVanFade.IsEndFadeIn());
 	}
 
 	/// <summary>From the start screen, stage select as the title's story button opens it, once the area list is up.</summary>
 	public static void OpenStageSelect() {
-		Tap("StartScreen.OnClickButtonStart");
-		RunUntil(() => Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		ToTitle();
 		Tap("Title.ButtonStory");
 		RunUntil(() => Find<AreaSelect>() != null && GameObject.Find("window") != null);
 		Engine.RunSeconds(1);

@@ -8,20 +8,8 @@ public class RankingTests
 	/// <summary>A registered player (the server's player before the launch: set), logged in at the start screen with every
 	/// download, taps the title's score button.</summary>
 	static GameServer.Player OpenRanking(System.Action<GameServer.Player> set = null) {
-		Game.NewDataFolder();
-		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
-		player.ScoreattackRelease = 1;
-		if (set != null) {
-			set(player);
-		}
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		Game.Launch();
-		Game.RunUntil(() => Status.instance.masterVersion == 1);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
-		Game.Tap("StartScreen.OnClickButtonStart");
-		Game.RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		GameServer.Player player = Game.LogIn(set);
+		Game.ToTitle();
 		Game.Tap("Title.ButtonScore");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
 		return player;

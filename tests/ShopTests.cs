@@ -7,22 +7,14 @@ public class ShopTests
 {
 	/// <summary>A registered player past the first tutorial on a phone where the game never ran (and no purchase is owned).</summary>
 	static GameServer.Player NewPlayer() {
-		Game.NewDataFolder();
 		GoogleIAB.Reset();
-		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
-		player.ScoreattackRelease = 1;
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		return player;
+		return Game.NewPlayer();
 	}
 
 	/// <summary>Launches the app, goes from the title to the shop by the button (the Facebook advice ends as not logged in)
 	/// and waits for the shop's window.</summary>
 	static void ToShop(string button = "Title.ButtonShop") {
-		Game.Launch();
-		Game.RunUntil(() => Status.instance.masterVersion == 1);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		Game.LaunchToStart();
 		Game.Tap("StartScreen.OnClickButtonStart");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title && DralaVanWebView.isShowing);
 		Game.Tap("DialogBase.OnClickButton", "0");

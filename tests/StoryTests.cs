@@ -6,16 +6,7 @@ public class StoryTests
 {
 	/// <summary>A registered player whose phone has not downloaded the master yet, at the start screen once it has.</summary>
 	static GameServer.Player LaunchToStart(int scoreattackRelease = 0) {
-		Game.NewDataFolder();
-		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
-		player.ScoreattackRelease = scoreattackRelease;
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		Game.Launch();
-		Game.RunUntil(() => Game.Find<DataUpdate>() != null && Status.instance.masterVersion == 1);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
-		return player;
+		return Game.LogIn(p => p.ScoreattackRelease = scoreattackRelease);
 	}
 
 	/// <summary>The start button of a player in the first tutorial, who cleared that many of its stages: its dialog is open.</summary>

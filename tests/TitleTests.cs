@@ -8,20 +8,12 @@ public class TitleTests
 {
 	/// <summary>A registered player past the first tutorial whose phone has no master data yet, with the server stand-in.</summary>
 	static GameServer.Player NewPlayer() {
-		Game.NewDataFolder();
-		GameServer.Player player = Game.StartServer().NewPlayer("Hanako");
-		player.ScoreattackRelease = 1;
-		DralaVanFile.Start(file => file.SaveText(1, "user", MiniJSON.Json.Serialize(new Dictionary<string, object> {
-			{ "UserID", player.UserId }, { "LoginHash", player.LoginHash }, { "MasterVersion", 0 }, { "FacebookUserID", "" } }), false));
-		return player;
+		return Game.NewPlayer(p => PlayerPrefs.DeleteKey(Global.PlayerPrefsKey.openingSkip));
 	}
 
 	/// <summary>Launches the app, downloads the master data, taps start and waits for the title's first-launch page.</summary>
 	static void ToTitle() {
-		Game.Launch();
-		Game.RunUntil(() => Status.instance.masterVersion == 1);
-		Game.Tap("DataUpdate.ButtonEndDownLoad");
-		Game.RunUntil(() => GameObject.Find("startObj") != null);
+		Game.LaunchToStart();
 		Game.Tap("StartScreen.OnClickButtonStart");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title && DralaVanWebView.isShowing);
 	}
