@@ -100,6 +100,18 @@ public class BoardRulesTests
 	}
 
 	[Fact]
+	public void SparksSideBySideDeleteEachPanelOnce() {
+		Play(3, 6);
+		Started();
+		foreach (DralaVanPanel spark in new[] { At(4, 0), At(5, 0) }) {
+			spark.SetPanelStatus(SpecialPanel.Spark, spark.color, spark.animal, Global.ColorId.None);
+		}
+		Drag(At(6, 0), At(5, 0), At(4, 0));
+		Engine.RunSeconds(3f);
+		Assert.Equal(42, Board().Length);
+	}
+
+	[Fact]
 	public void AnimalsThatLikeTheFoodGlowAndEatingItScoresItsBonusAndBringsTheNextFood() {
 		Play(3, 7);
 		Started();

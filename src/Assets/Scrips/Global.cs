@@ -160,8 +160,6 @@ public static class Global
 		HpPanel8,
 		HpPanel9,
 		HpPanelEnd = HpPanel9,
-		Hard1 = HpPanelBegin,	// 堅いパネル（HPパネル）の範囲
-		Hard3 = HpPanelEnd,
 		Spark,
 		SparkWait1,
 		SparkWait2,

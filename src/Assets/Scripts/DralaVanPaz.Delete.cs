@@ -13,6 +13,11 @@ public partial class DralaVanPaz : MonoBehaviour
 	int sparkDeleteCount;
 
 	/// <summary>
+	/// 消している途中のパネル（重なったスパークが同じパネルを二度消さない）
+	/// </summary>
+	HashSet<DralaVanPanel> deletingPanels = new HashSet<DralaVanPanel>();
+
+	/// <summary>
 	/// つないだパネル（usePanels）を消す
 	/// </summary>
 	/// <param name="isCount">消した数を数え、特殊パネルの効果を出し、動物を食べ物へ跳ばす</param>
@@ -49,9 +54,9 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		foreach (DralaVanPanel panel in list)
 		{
-			if (panels[panel._x, panel._y] != panel || (!panel.canDelete && !isForce))
+			if (panels[panel._x, panel._y] != panel || (!panel.canDelete && !isForce) || deletingPanels.Contains(panel))
 			{
-				continue;	// 消し済み、または固定パネル
+				continue;	// 消し済み、固定パネル、または別のスパークが消している
 			}
 			float wait = CalcPanelDeleteWaitTime(Mathf.Max(0f, panel.selectNo));
 			endTime = Mathf.Max(endTime, wait + panelHideTime);
@@ -75,6 +80,7 @@ public partial class DralaVanPaz : MonoBehaviour
 				continue;
 			}
 			panel.StopScaleAnime();
+			deletingPanels.Add(panel);
 			hideList.Add(new PanelActionData(panel, wait));
 			if (!isCount)
 			{
@@ -129,6 +135,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		foreach (PanelActionData data in hideList)
 		{
 			panels[data.panel._x, data.panel._y] = null;
+			deletingPanels.Remove(data.panel);
 			data.panel.PanelBreakCall();
 			ReleasePanel(data.panel);
 		}
@@ -179,7 +186,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			sparkTargetPanelEffect.Play(data.panel.myTransform.position, CalcPanelDeleteWaitTime(data.selectNo));
 			list.Add(data.panel);
 		}
-		int deleteNum = list.FindAll(p => IsDeleteTarget(p, false, true)).Count;
+		int deleteNum = list.FindAll(p => IsDeleteTarget(p, false, true) && !deletingPanels.Contains(p)).Count;
 
 		yield return StartCoroutine(DeletePanels(list, true, false, true));
 

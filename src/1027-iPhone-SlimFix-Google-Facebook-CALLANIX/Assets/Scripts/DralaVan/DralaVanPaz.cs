@@ -121,7 +121,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			// 新しく使用されるパネルが既に使用リストに登録されている場合（同じ経路を通る技）
 			if(usePanels.Contains(target)) return true;
 
-			if((int)Global.SpecialPanel.Hard1 <= (int)target.specialType && (int)target.specialType <= (int)Global.SpecialPanel.Hard3)
+			if((int)Global.SpecialPanel.HpPanelBegin <= (int)target.specialType && (int)target.specialType <= (int)Global.SpecialPanel.HpPanelEnd)
 			{
 				seHardPanelSelectData.Play();
 			}
@@ -390,6 +390,8 @@ public partial class DralaVanPaz : MonoBehaviour
 		InitScoreNum();
 		SetGameTime(0f);
 		DeleteAllPanels();
+		sparkDeleteCount = 0;
+		deletingPanels.Clear();
 		moveArrow.enabled = false;
 		moveLine.enabled = false;
 		tempPressPos = Vector3.zero;

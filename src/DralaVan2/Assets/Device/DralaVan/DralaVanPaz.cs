@@ -610,7 +610,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			}
 		}
 
-		if (Global.SpecialPanel.Hard1 <= target.specialType && target.specialType <= Global.SpecialPanel.Hard3) {
+		if (Global.SpecialPanel.HpPanelBegin <= target.specialType && target.specialType <= Global.SpecialPanel.HpPanelEnd) {
 			seHardPanelSelectData.Play();
 		} else {
 			sePanelSelectData.Play();
