@@ -13,5 +13,6 @@ public static class Program
 		while ((line = Console.ReadLine()) != null && Commands.Run(line)) {
 		}
 		LocalNotificationManager.GetInstance().Flush();
+		PlayerPrefs.Save();
 	}
 }

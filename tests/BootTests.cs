@@ -35,6 +35,5 @@ public class BootTests
 		Assert.Equal(Status.NULL_MASTER_VERSION, Status.instance.masterVersion);
 		Assert.Equal((Global.PanelSlideSpeed)2, Global.panelSlideSpeed);
 		Assert.NotNull(Global.animals);
-		Assert.Equal(Status.NULL_MASTER_VERSION, Status.instance.masterVersion);
 	}
 }

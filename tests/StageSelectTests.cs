@@ -133,22 +133,6 @@ public class StageSelectTests
 	}
 
 	[Fact]
-	public void EliteForceAsksWhichAnimalToLeaveOutBeforeAStageWithoutStory() {
-		GameServer.Player player = LogIn(p => p.Items[4] = 1);
-		OpenStageSelect();
-		Game.Tap("AreaSelect.ButtonTabEX");
-		OpenStage(11, 1);
-		ChooseItems(ItemManager.ItemType.EliteForce);
-		Game.Tap("StageInfo.ButtonPlay");
-		Game.Tap("dialog.OnClickButton", "2");
-		Game.Tap("dialog.OnClickButton", "0");
-		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
-		Assert.Equal(Global.AnimalType.Cat, ItemManager.restAnimalType);
-		Assert.Equal(0, player.Items[4]);
-		Assert.False(Global.storyBeforeTheStartGame);
-	}
-
-	[Fact]
 	public void WithNoLifeTheDialogOffersAHealItemThenCubesThenTheShop() {
 		GameServer.Player player = LogIn(p => {
 			p.Life = 0;

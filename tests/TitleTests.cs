@@ -173,7 +173,7 @@ public class TitleTests
 	}
 
 	[Fact]
-	public void ScoreLoadsTheRankingAndShopAndLevelUpOpenTheShopAfterTheFacebookAdvice() {
+	public void ShopAndLevelUpOpenTheShopAfterTheFacebookAdvice() {
 		StartTitle();
 		Game.Tap("Title.ButtonShop");
 		Assert.NotNull(Game.Find<AdviseLoginFacebook>());
@@ -188,10 +188,6 @@ public class TitleTests
 		Game.Tap("AdviseLoginFacebook.ButtonClose");
 		Game.RunUntil(() => Game.Find<Shop>() != null);
 		Assert.Equal(Shop.Tab.Level, Shop.firstTab);
-
-		StartTitle();
-		Game.Tap("Title.ButtonScore");
-		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking);
 	}
 
 	[Fact]

@@ -46,7 +46,12 @@ public class UIButtonMessage : MonoBehaviour
 	}
 }
 
+/// <summary>Enabled is its collider's state, as in NGUI: a disabled button takes no touch.</summary>
 public class UIButton : UIButtonColor
 {
-	public bool isEnabled { get; set; } = true;
+	public bool isEnabled {
+		get { return Collider().enabled; }
+		set { Collider().enabled = value; }
+	}
+	Collider Collider() { return collider ?? gameObject.AddComponent<BoxCollider>(); }
 }

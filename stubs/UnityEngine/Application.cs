@@ -99,7 +99,10 @@ namespace UnityEngine
 		}
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void Save() { File.WriteAllText(s_Path ?? Path.Combine(Application.persistentDataPath, "prefs.json"), JsonSerializer.Serialize(Values)); }
+		public static void Save() {
+			string json = JsonSerializer.Serialize(Values);
+			File.WriteAllText(s_Path, json);
+		}
 		/// <summary>Forgets what is in memory, so the next read comes from the file.</summary>
 		public static void Reload() { s_Values = null; }
 	}

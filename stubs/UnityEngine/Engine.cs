@@ -17,7 +17,7 @@ namespace UnityEngine
 
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
-		static readonly List<Object> s_DestroyQueue = new List<Object>();
+		static readonly Dictionary<Object, double> s_DestroyQueue = new Dictionary<Object, double>();
 		static readonly Dictionary<int, Action> s_Scenes = new Dictionary<int, Action>();
 		static readonly Dictionary<string, MethodInfo> s_Methods = new Dictionary<string, MethodInfo>();
 		static int s_PendingLevel = -1;
@@ -43,6 +43,7 @@ namespace UnityEngine
 			frameCount = 0;
 			s_Time = 0;
 			Time.timeScale = 1f;
+			Random.seed = 0;
 			Errors.Clear();
 			Input.Clear();
 		}
@@ -97,10 +98,9 @@ namespace UnityEngine
 		}
 
 		static void EndFrame() {
-			while (s_DestroyQueue.Count > 0) {
-				Object o = s_DestroyQueue[0];
-				s_DestroyQueue.RemoveAt(0);
-				Kill(o);
+			foreach (KeyValuePair<Object, double> pair in s_DestroyQueue.Where(p => p.Value <= s_Time).ToArray()) {
+				s_DestroyQueue.Remove(pair.Key);
+				Kill(pair.Key);
 			}
 			if (s_PendingLevel >= 0) {
 				int level = s_PendingLevel;
@@ -295,14 +295,15 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Destroy(Object obj, bool immediate) {
+		/// <summary>At once, or at the end of the frame that many seconds on.</summary>
+		internal static void Destroy(Object obj, bool immediate, float delay = 0f) {
 			if (obj == null) {
 				return;
 			}
 			if (immediate) {
 				Kill(obj);
-			} else if (!s_DestroyQueue.Contains(obj)) {
-				s_DestroyQueue.Add(obj);
+			} else if (!s_DestroyQueue.ContainsKey(obj)) {
+				s_DestroyQueue[obj] = s_Time + delay;
 			}
 		}
 
@@ -484,6 +485,8 @@ namespace UnityEngine
 				return m.Invoke(mb, args);
 			} catch (TargetInvocationException e) {
 				Report(e.InnerException);
+			} catch (ArgumentException e) {
+				Report(e);	// a message sent with an argument the method does not take
 			}
 			return null;
 		}

@@ -103,7 +103,14 @@ namespace UnityEngine
 		int m_State;
 		string m_StateName = "";
 
-		public static int StringToHash(string name) { return name.GetHashCode(); }
+		/// <summary>The same number for the same name in every run (FNV-1a).</summary>
+		public static int StringToHash(string name) {
+			uint hash = 2166136261;
+			foreach (char c in name) {
+				hash = (hash ^ c) * 16777619;
+			}
+			return (int)hash;
+		}
 		public void SetBool(string name, bool value) { m_Params[StringToHash(name)] = value; }
 		public void SetInteger(string name, int value) { m_Params[StringToHash(name)] = value; }
 		public void SetInteger(int id, int value) { m_Params[id] = value; }

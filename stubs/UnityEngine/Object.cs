@@ -32,7 +32,7 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		public static void Destroy(Object obj) { Engine.Destroy(obj, false); }
-		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, false); }
+		public static void Destroy(Object obj, float t) { Engine.Destroy(obj, false, t); }
 		public static void DestroyImmediate(Object obj) { Engine.Destroy(obj, true); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.Destroy(obj, true); }
 		public static void DontDestroyOnLoad(Object obj) {
@@ -160,7 +160,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) {
 			bool received = false;
-			foreach (Component c in m_Components.ToArray()) {
+			foreach (Component c in activeInHierarchy ? m_Components.ToArray() : new Component[0]) {
 				if (c is MonoBehaviour && c) {
 					received |= Engine.Message((MonoBehaviour)c, methodName, value);
 				}
