@@ -11,7 +11,6 @@ public class FBResult
 
 public static class FB
 {
-	public static bool IsInitialized { get; private set; }
 	public static bool IsLoggedIn { get { return false; } }
 	public static string UserId { get { return ""; } }
 
@@ -24,7 +23,6 @@ public static class FB
 	}
 
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null, string authResponse = null) {
-		IsInitialized = true;
 		UnityEngine.Debug.Log("[FB] Init");
 		if (onInitComplete != null) {
 			onInitComplete();

@@ -92,8 +92,7 @@ public static class GoogleIAB
 		Later(() => GoogleIABManager.InventorySucceeded(owned, infos));
 	}
 
-	public static void purchaseProduct(string sku) { purchaseProduct(sku, ""); }
-	public static void purchaseProduct(string sku, string developerPayload) {
+	public static void purchaseProduct(string sku) {
 		Debug.Log("[GoogleIAB] purchase " + sku + (s_Paid.Contains(sku) ? ": paid" : ": unpaid"));
 		if (!s_Paid.Remove(sku)) {
 			Later(() => GoogleIABManager.PurchaseFailed("User canceled"));
@@ -101,7 +100,7 @@ public static class GoogleIAB
 		}
 		string orderId = "order." + (s_Owned.Count + 1);
 		string json = MiniJSON.Json.Serialize(new Dictionary<string, object> { { "orderId", orderId }, { "productId", sku }, { "purchaseState", 0 } });
-		GooglePurchase purchase = new GooglePurchase { productId = sku, orderId = orderId, developerPayload = developerPayload, originalJson = json,
+		GooglePurchase purchase = new GooglePurchase { productId = sku, orderId = orderId, originalJson = json,
 			signature = Convert.ToBase64String(HMACSHA256.HashData(Encoding.UTF8.GetBytes(s_Key), Encoding.UTF8.GetBytes(json))) };
 		s_Owned.Add(purchase);
 		Later(() => GoogleIABManager.PurchaseSucceeded(purchase));

@@ -5,7 +5,6 @@ using UnityEngine;
 public class UICamera : MonoBehaviour
 {
 	public bool useTouch = true;
-	public bool useMouse = true;
 
 	static GameObject s_Pressed;
 

@@ -13,7 +13,6 @@ public class UIWidget : MonoBehaviour
 	public Pivot pivot { get; set; } = Pivot.Center;
 	public int depth { get; set; }
 	public virtual Vector2 relativeSize { get { return new Vector2(1f, 1f); } }
-	public void MarkAsChanged() { }
 }
 
 public class UISprite : UIWidget

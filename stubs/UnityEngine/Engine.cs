@@ -387,7 +387,6 @@ namespace UnityEngine
 			dst.m_Placeholder = src.m_Placeholder;
 			dst.m_PlaceholderDepth = src.m_PlaceholderDepth;
 			dst.tag = src.tag;
-			dst.layer = src.layer;
 			map[src] = dst;
 			foreach (Component c in src.m_Components) {
 				map[c] = c is Transform ? dst.transform : NewComponent(dst, c.GetType());
@@ -576,9 +575,6 @@ namespace UnityEngine
 			if (y is WaitForSeconds) {
 				return s_Time - c.m_WaitStart >= ((WaitForSeconds)y).m_Seconds - 1e-4;
 			}
-			if (y is CustomYieldInstruction) {
-				return !((CustomYieldInstruction)y).keepWaiting;
-			}
 			if (y is WWW) {
 				return ((WWW)y).isDone;
 			}
@@ -586,22 +582,6 @@ namespace UnityEngine
 				return ((Coroutine)y).m_Done;
 			}
 			return true;
-		}
-
-		internal static void Invoke(MonoBehaviour mb, string name, float time, float repeat) {
-			Coroutine c = StartCoroutine(mb, InvokeLater(mb, name, time, repeat), null);
-			if (c != null) {
-				c.m_Invoke = name;
-			}
-		}
-		static IEnumerator InvokeLater(MonoBehaviour mb, string name, float time, float repeat) {
-			yield return new WaitForSeconds(time);
-			do {
-				Call(mb, name, null);
-				if (repeat >= 0) {
-					yield return new WaitForSeconds(repeat);
-				}
-			} while (repeat >= 0);
 		}
 	}
 
@@ -613,7 +593,6 @@ namespace UnityEngine
 		internal readonly IEnumerator m_Routine;
 		internal readonly string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-		internal string m_Invoke;
 		internal object m_Wait;
 		internal int m_WaitFrame;
 		internal double m_WaitStart;

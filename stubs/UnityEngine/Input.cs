@@ -11,11 +11,8 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public static class Input
@@ -28,11 +25,10 @@ namespace UnityEngine
 		/// <summary>Feeds one finger over the next frames: down on the first point, moving through the others, up on the last.</summary>
 		public static void Feed(params Vector2[] points) {
 			for (int i = 0; i < points.Length; i++) {
-				Vector2 delta = i == 0 ? Vector2.zero : points[i] - points[i - 1];
-				s_Queue.Enqueue(new Touch { position = points[i], deltaPosition = delta, phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved, tapCount = 1 });
+				s_Queue.Enqueue(new Touch { position = points[i], phase = i == 0 ? TouchPhase.Began : TouchPhase.Moved });
 			}
 			if (points.Length > 0) {
-				s_Queue.Enqueue(new Touch { position = points[points.Length - 1], phase = TouchPhase.Ended, tapCount = 1 });
+				s_Queue.Enqueue(new Touch { position = points[points.Length - 1], phase = TouchPhase.Ended });
 			}
 		}
 		/// <summary>A key pressed for one frame (KeyCode.Escape is Android's back button).</summary>
@@ -51,13 +47,8 @@ namespace UnityEngine
 		}
 
 		public static int touchCount { get { return s_Touches.Length; } }
-		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 		public static Touch GetTouch(int index) { return s_Touches[index]; }
 		public static bool GetKeyDown(KeyCode key) { return s_KeyDown == key; }
-		public static Vector3 mousePosition { get { return s_Touches.Length > 0 ? (Vector3)s_Touches[0].position : Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return button == 0 && s_Touches.Length > 0 && s_Touches[0].phase != TouchPhase.Ended; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && s_Touches.Length > 0 && s_Touches[0].phase == TouchPhase.Began; }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && s_Touches.Length > 0 && s_Touches[0].phase == TouchPhase.Ended; }
 	}
 
 	public class Camera : Behaviour
@@ -68,9 +59,6 @@ namespace UnityEngine
 				return all.FirstOrDefault(c => c.tag == "MainCamera") ?? all.FirstOrDefault();
 			}
 		}
-		public float orthographicSize { get; set; } = 1f;
-		public bool orthographic { get; set; } = true;
-		public float depth { get; set; }
 
 		public Ray ScreenPointToRay(Vector3 position) { return new Ray(new Vector3(position.x, position.y, -10000f), new Vector3(0f, 0f, 1f)); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }

@@ -32,7 +32,6 @@ namespace UnityEngine
 
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; } = true;
 
 		/// <summary>A state named in the prefab; unknown names give a blank clip.</summary>
 		public AnimationState this[string name] {
@@ -94,7 +93,6 @@ namespace UnityEngine
 	public struct AnimationInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 
 	public class Animator : Behaviour
@@ -123,7 +121,7 @@ namespace UnityEngine
 		}
 		/// <summary>The clip of the current state: a blank clip named after the state.</summary>
 		public AnimationInfo[] GetCurrentAnimationClipState(int layerIndex) {
-			return new[] { new AnimationInfo { clip = new AnimationClip { name = m_StateName }, weight = 1f } };
+			return new[] { new AnimationInfo { clip = new AnimationClip { name = m_StateName } } };
 		}
 	}
 

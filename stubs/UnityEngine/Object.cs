@@ -14,7 +14,6 @@ namespace UnityEngine
 		string m_Name = "";
 
 		public virtual string name { get { return m_Name; } set { m_Name = value; } }
-		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID() { return m_Id; }
 
@@ -64,7 +63,6 @@ namespace UnityEngine
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 
 	public sealed class GameObject : Object
@@ -102,7 +100,6 @@ namespace UnityEngine
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 
 		public void SetActive(bool value) {
 			if (m_Active == value) {
@@ -145,15 +142,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type).FirstOrDefault(); }
 		public T GetComponentInChildren<T>() { return (T)(object)GetComponentInChildren(typeof(T)); }
-		public T GetComponentInParent<T>() {
-			for (Transform t = transform; t != null; t = t.parent) {
-				T c = t.gameObject.GetComponent<T>();
-				if (c != null && !c.Equals(null)) {
-					return c;
-				}
-			}
-			return default(T);
-		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
@@ -169,34 +157,18 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 			}
 		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-			foreach (Component c in GetComponentsInChildren(typeof(MonoBehaviour))) {
-				Engine.Message((MonoBehaviour)c, methodName, value);
-			}
-		}
 
 		public static GameObject Find(string name) {
 			foreach (GameObject go in Engine.Objects) {
 				if (!go.activeInHierarchy) {
 					continue;
 				}
-				if (name.Contains("/")) {
-					string path = name.TrimStart('/');
-					if (go.transform.parent == null && path.StartsWith(go.name + "/")) {
-						Transform t = go.transform.Find(path.Substring(go.name.Length + 1));
-						if (t != null && t.gameObject.activeInHierarchy) {
-							return t.gameObject;
-						}
-					}
-				} else if (go.name == name) {
+				if (go.name == name) {
 					return go;
 				}
 			}
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return Engine.Objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return Engine.Objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
 	}
 
 	public class Component : Object
@@ -211,7 +183,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
@@ -222,12 +193,10 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return m_GameObject.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return m_GameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { m_GameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { m_GameObject.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_GameObject.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { m_GameObject.BroadcastMessage(methodName, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -253,25 +222,15 @@ namespace UnityEngine
 		internal bool m_Started;
 		internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
 
-		public bool useGUILayout { get; set; }
-
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
 		public Coroutine StartCoroutine(string methodName, object value) {
 			return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, value), methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) { return StartCoroutine(routine); }
 		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, c => c.m_MethodName == methodName); }
 		public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, c => c.m_Routine == routine); }
 		public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, c => c == routine); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this, c => true); }
 
-		public void Invoke(string methodName, float time) { Engine.Invoke(this, methodName, time, -1); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { Engine.Invoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { Engine.StopCoroutines(this, c => c.m_Invoke != null); }
-		public void CancelInvoke(string methodName) { Engine.StopCoroutines(this, c => c.m_Invoke == methodName); }
-		public bool IsInvoking(string methodName) { return m_Coroutines.Any(c => c.m_Invoke == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

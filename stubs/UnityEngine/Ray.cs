@@ -17,7 +17,6 @@ namespace UnityEngine {
 		public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
 
 		// The point distance units along the ray.
-		public Vector3 GetPoint(float distance) { return m_Origin + m_Direction * distance; }
 
 		public override string ToString() {
 			return string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", m_Origin, m_Direction);

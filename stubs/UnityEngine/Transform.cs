@@ -57,26 +57,6 @@ namespace UnityEngine
 			return child.transform;
 		}
 		public IEnumerator GetEnumerator() { return new List<Transform>(m_Children).GetEnumerator(); }
-		public bool IsChildOf(Transform p) {
-			for (Transform t = this; t != null; t = t.m_Parent) {
-				if (t == p) {
-					return true;
-				}
-			}
-			return false;
-		}
-		public void DetachChildren() {
-			foreach (Transform t in new List<Transform>(m_Children)) {
-				t.parent = null;
-			}
-		}
-		public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-		public void SetAsLastSibling() {
-			if (m_Parent != null) {
-				m_Parent.m_Children.Remove(this);
-				m_Parent.m_Children.Add(this);
-			}
-		}
 
 		public Transform Find(string name) {
 			Transform t = this;
@@ -108,7 +88,6 @@ namespace UnityEngine
 			get { return m_Parent == null ? localPosition : m_Parent.TransformPoint(localPosition); }
 			set { localPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
@@ -117,7 +96,6 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z));
 		}
-		public void Translate(Vector3 v) { position += v; }
 		public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 	}
