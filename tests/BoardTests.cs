@@ -9,8 +9,7 @@ public class BoardTests
 
 	/// <summary>A registered player plays the stage. A story stage as the player picks it: from the start screen, the title's
 	/// story button, the area (open), the stage (those before it cleared), the items in item select (EliteForce leaves out the
-	/// cat), play (area 3's stages have no story before them). A score attack as its start would set it (the stage from the app
-	/// config).</summary>
+	/// cat), play (area 3's stages have no story before them). A score attack from the ranking scene's play button.</summary>
 	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story,
 		ItemManager.ItemType[] items = null, System.Action<GameServer.Player> setup = null) {
 		items = items ?? new ItemManager.ItemType[0];
@@ -20,6 +19,7 @@ public class BoardTests
 				p.Stage(area, id).Clear = 1;
 			}
 			items.ToList().ForEach(item => p.Items[(int)item] = 1);
+			PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0);	// the score attack's how-to-play seen
 			if (setup != null) {
 				setup(p);
 			}
@@ -38,22 +38,8 @@ public class BoardTests
 			Game.RunUntil(() => Paz != null);
 			return player;
 		}
-		Data.Data_stageInfo info = null;
-		object data = null;
-		AppConfig.LoadAppConfigData(json => {
-			Dictionary<string, object> config = (Dictionary<string, object>)MiniJSON.Json.Deserialize(json);
-			info = new Data.Data_stageInfo(config["stage_info"]);
-			data = config["stage_data"];
-		});
-		Global.gameMode = mode;
-		Global.selectAreaId = area;
-		Global.selectStageId = stage;
-		Global.selectAreaType = AreaStatus.AreaType.Story;
-		Global.stageInfoStatus = new StageInfoStatus(info, new Data.Data_getAreaInfo(new Dictionary<string, object> {
-			{ "continue_cube", (int)Game.Server.Master["continue_cube"] } }), "");
-		Global.stageTypeData = new Data.GetStageType(data);
-		Global.spendLifeToken = "token";
-		LoadingManager.LoadLevel(Scene.Game);
+		Game.OpenRanking();
+		Game.Tap("Ranking.ButtonPlay");
 		Game.RunUntil(() => Paz != null);
 		return player;
 	}

@@ -78,6 +78,13 @@ public static class Game
 		RunUntil(() => Find<Title>() != null && DralaVanFade.IsEndFadeIn());
 	}
 
+	/// <summary>From the start screen, the ranking scene as the title's score button opens it.</summary>
+	public static void OpenRanking() {
+		ToTitle();
+		Tap("Title.ButtonScore");
+		RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
+	}
+
 	/// <summary>From the start screen, stage select as the title's story button opens it, once the area list is up.</summary>
 	public static void OpenStageSelect() {
 		ToTitle();

@@ -9,9 +9,7 @@ public class RankingTests
 	/// download, taps the title's score button.</summary>
 	static GameServer.Player OpenRanking(System.Action<GameServer.Player> set = null) {
 		GameServer.Player player = Game.LogIn(set);
-		Game.ToTitle();
-		Game.Tap("Title.ButtonScore");
-		Game.RunUntil(() => Application.loadedLevel == Scene.Ranking && DralaVanFade.IsEndFadeIn());
+		Game.OpenRanking();
 		return player;
 	}
 
