@@ -43,17 +43,26 @@ public static class Commands
 	}
 
 	/// <summary>Sends Method to the active object holding a Type component (else to the active object named Type), as a tapped
-	/// NGUI button does.</summary>
+	/// NGUI button does; Type#n.Method to the nth of them (from 1), in the order the scene holds them.</summary>
 	public static void Tap(string typeAndMethod, string arg = null) {
-		int dot = typeAndMethod.LastIndexOf('.');
-		string typeName = typeAndMethod.Substring(0, dot), method = typeAndMethod.Substring(dot + 1);
-		Component target = UnityEngine.Object.FindObjectsOfType<Component>().FirstOrDefault(c => c.GetType().Name == typeName)
-			?? UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(c => c.name == typeName);
+		int dot = typeAndMethod.LastIndexOf('.'), hash = typeAndMethod.LastIndexOf('#', dot);
+		string typeName = typeAndMethod.Substring(0, hash < 0 ? dot : hash), method = typeAndMethod.Substring(dot + 1);
+		int n = hash < 0 ? 1 : int.Parse(typeAndMethod.Substring(hash + 1, dot - hash - 1), CultureInfo.InvariantCulture);
+		Component target = Targets(typeName).Skip(n - 1).FirstOrDefault();
 		if (target == null) {
-			Console.WriteLine("tap: no active " + typeName);
+			Console.WriteLine("tap: no active " + typeName + (hash < 0 ? "" : " #" + n));
 			return;
 		}
 		target.SendMessage(method, Argument(target.GetType(), method, arg), SendMessageOptions.RequireReceiver);
+	}
+
+	/// <summary>The active components of that type (else the active objects of that name, each by its first script), in the order
+	/// the scene holds them: its root objects as they were made, each with its children in order.</summary>
+	public static Component[] Targets(string typeName) {
+		Component[] all = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null)
+			.SelectMany(g => g.GetComponentsInChildren<Component>()).ToArray();
+		Component[] typed = all.Where(c => c.GetType().Name == typeName).ToArray();
+		return typed.Length > 0 ? typed : all.OfType<MonoBehaviour>().Where(c => c.name == typeName).GroupBy(c => c.gameObject).Select(g => g.First()).ToArray();
 	}
 
 	/// <summary>The typed argument as the receiving method takes it (a number, a flag or a string).</summary>

@@ -135,7 +135,7 @@ public class BoardRulesTests
 
 	/// <summary>Taps the item's button (as NGUI sends its click), then the panels.</summary>
 	static void UseItem(int id, params DralaVanPanel[] panels) {
-		Button(id).SendMessage("OnClicked");
+		Commands.Tap("DralaVanUseItemButton#" + Game.Nth<DralaVanUseItemButton>(b => b == Button(id)) + ".OnClicked");
 		foreach (DralaVanPanel panel in panels) {
 			Feed(panel);
 			Engine.RunSeconds(1f);

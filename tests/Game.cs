@@ -97,14 +97,14 @@ public static class Game
 	public static void OpenStage(int area, int stage) {
 		Tap(area + ".Selected");
 		RunUntil(() => Find<ButtonStage>() != null);
-		Tap(Find<StageSelect>().GetComponentsInChildren<ButtonStage>()[stage - 1], "Selected");
+		Tap("ButtonStage#" + stage + ".Selected");
 	}
 
 	/// <summary>The stage info's item select: each item's button, then OK.</summary>
 	public static void ChooseItems(params ItemManager.ItemType[] items) {
 		Tap("StageInfo.ButtonItem");
 		foreach (ItemManager.ItemType item in items) {
-			Tap(Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>().Single(b => b.mst.mst_item_id == (ulong)item), "ButtonPush");
+			Tap("ButtonItemSelect#" + Nth<ButtonItemSelect>(b => b.mst.mst_item_id == (ulong)item) + ".ButtonPush");
 		}
 		Tap("ItemSelect.OnClickItem");
 	}
@@ -120,9 +120,9 @@ public static class Game
 		Engine.RunSeconds(Commands.SettleSeconds);
 	}
 
-	public static void Tap(Component target, string method) {
-		target.SendMessage(method);
-		Engine.RunSeconds(Commands.SettleSeconds);
+	/// <summary>Which of the active T the one wanted is, counted as the host's tap counts them (from 1).</summary>
+	public static int Nth<T>(Func<T, bool> wanted) where T : Component {
+		return Array.FindIndex(Commands.Targets(typeof(T).Name), c => wanted((T)c)) + 1;
 	}
 
 	public static T Find<T>() where T : UnityEngine.Object {

@@ -85,7 +85,7 @@ public class RankingTests
 			PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0);
 		});
 		Game.Tap("Ranking.ButtonItem");
-		Object.FindObjectsOfType<ButtonItemSelect>().Single(b => b.mst.mst_item_id == (ulong)ItemManager.ItemType.EliteForce).SendMessage("ButtonPush");
+		Game.Tap("ButtonItemSelect#" + Game.Nth<ButtonItemSelect>(b => b.mst.mst_item_id == (ulong)ItemManager.ItemType.EliteForce) + ".ButtonPush");
 		Game.Tap("ItemSelect.OnClickItem");
 		Game.Tap("Ranking.ButtonPlay");
 		Game.Tap("DialogBase.OnClickButton", "2");

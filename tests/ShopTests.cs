@@ -25,8 +25,7 @@ public class ShopTests
 
 	/// <summary>Taps the buy button of the nth item of the tab shown.</summary>
 	static void TapItem<T>(int n) where T : Component {
-		Object.FindObjectsOfType<T>()[n].SendMessage("ButtonBuy");
-		Engine.RunSeconds(Commands.SettleSeconds);
+		Game.Tap(typeof(T).Name + "#" + (n + 1) + ".ButtonBuy");
 	}
 
 	static string AlertText() {

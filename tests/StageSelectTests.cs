@@ -77,7 +77,7 @@ public class StageSelectTests
 		Assert.Equal(new[] { true, true, false }, stages.Select(b => b.GetComponentInChildren<UIButton>().isEnabled));
 		Assert.Equal(2, stages[0].GetComponentsInChildren<UISprite>().Count(s => s.name.StartsWith("starIcons") && s.enabled));
 
-		Tap(stages[0], "Selected");
+		Tap("ButtonStage#1.Selected");
 		Assert.Equal("ステージ 1", Label("stageNumLabel"));
 		Assert.Equal("1000点以上取ろう", Label("clearTargetListLabel0"));
 		Assert.Equal("20", Label("numTurnOrTime"));
@@ -101,9 +101,9 @@ public class StageSelectTests
 		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
 		Assert.Equal(new ulong[] { 1, 2, 3, 5 }, items.Select(b => b.mst.mst_item_id));
 		Assert.Equal(ButtonItemSelect.ButtonStatus.HOLLOW, items[2].checkStatus);
-		Tap(items[0], "ButtonPush");
-		Tap(items[1], "ButtonPush");
-		Tap(items[3], "ButtonPush");
+		Tap("ButtonItemSelect#1.ButtonPush");
+		Tap("ButtonItemSelect#2.ButtonPush");
+		Tap("ButtonItemSelect#4.ButtonPush");
 		Assert.Equal(ButtonItemSelect.ButtonStatus.UNCHECKED, items[0].checkStatus);
 		Game.Tap("ItemSelect.OnClickItem");
 		ItemManager.ItemType[] chosen = { ItemManager.ItemType.FeverExtend, ItemManager.ItemType.SpearCounter };
@@ -111,7 +111,7 @@ public class StageSelectTests
 		Assert.Equal("2", Label("selectItemNumLabel"));
 
 		Game.Tap("StageInfo.ButtonItem");
-		Tap(Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>()[0], "ButtonPush");
+		Tap("ButtonItemSelect#1.ButtonPush");
 		Game.Tap("ItemSelect.OnClickBack");
 		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
 		Assert.Empty(Engine.Errors);

@@ -102,8 +102,7 @@ public class TitleTests
 
 	/// <summary>Taps the notice whose title is shown.</summary>
 	static void TapNotice(string title) {
-		Object.FindObjectsOfType<UILabel>().First(l => l.text == title).transform.parent.SendMessage("OnClickItem");
-		Engine.RunSeconds(Commands.SettleSeconds);
+		Game.Tap("NoticePanel#" + Game.Nth<NoticePanel>(p => p.GetComponentsInChildren<UILabel>().Any(l => l.text == title)) + ".OnClickItem");
 	}
 
 	[Fact]
