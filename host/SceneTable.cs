@@ -17,15 +17,29 @@ public static class SceneTable
 		});
 		Engine.RegisterScene(Scene.Title, () => {
 			Common();
+			AddStatusBar();
 			// the menus MenuManager swaps under the centre anchor; ChangeMenuTitle shows the scene's Title again by its name
 			MenuManager manager = new GameObject("MenuManager").AddComponent<MenuManager>();
 			Field<GameObject>(manager, "_prefabTitle").name = "Title";
-			ShopContent(Menu<Shop>(manager, "_prefabShop"));
+			Shop shop = Menu<Shop>(manager, "_prefabShop");
+			shop.status = true;
+			ShopContent(shop);
 			Menu<Help>(manager, "_prefabHelp");
 			Menu<MenuContents>(manager, "_prefabUserInfo");	// no script of its own: its back button sends BackToTitle
 			Menu<Forum>(manager, "_prefabForum");
 			Menu<StoryArchive>(manager, "_prefabStoryArchive");
-			Menu<TipsList>(manager, "_prefabTipsList");
+			// a tip's panel is its button, which sends ButtonTips with itself to the list; the popup (a prefab) shows the tip's
+			// title and text
+			TipsList tips = Menu<TipsList>(manager, "_prefabTipsList");
+			TipsListPanel tip = Engine.PrefabContent<TipsListPanel>(Field<GameObject>(tips, "pfPanel"));
+			UIButtonMessage tipButton = tip.gameObject.AddComponent<UIButtonMessage>();
+			tipButton.functionName = "ButtonTips";
+			Set(tip, "uibm", tipButton);
+			Popup popup = Field<Popup>(tips, "pfPopup");
+			popup.transform.parent = Child(tips.gameObject, "Prefabs").transform;
+			popup.transform.parent.gameObject.SetActive(false);
+			Field<UILabel>(tips, "lbTitle").transform.parent = popup.transform;
+			Field<UILabel>(tips, "lbText").transform.parent = popup.transform;
 			Menu<Customize>(manager, "_prefabCustomize");
 			Friend friend = Menu<Friend>(manager, "_prefabFriend");
 			RequestApplyFrend request = Field<GameObject>(friend, "pfAdd").AddComponent<RequestApplyFrend>();
@@ -40,6 +54,7 @@ public static class SceneTable
 			go.SetActive(false);
 			Title title = go.AddComponent<Title>();
 			// the title's screen is in m_Offset, which the notices hide
+			RewardWindowContent(Field<RewardWindow>(Field<Notice>(title, "m_NoticePrefab"), "presentWindowPrefab"));
 			GameObject offset = Field<GameObject>(title, "m_Offset");
 			offset.SetActive(true);
 			foreach (string shown in new[] { "m_VersionLabel", "m_UniqueIdLabel", "m_Banner", "m_SaleIcon" }) {
@@ -98,13 +113,22 @@ public static class SceneTable
 			Children<UISprite>(animals, "animalIcons", 5);
 			DialogBase dialog = Field<DialogBase>(animals, "dialog");
 			Set(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
-			Children<UnLockRequirementItem>(Field<UnLockWindow>(select, "unLockWindow"), "requirementItem", 3);
+			UnLockWindow unlock = Field<UnLockWindow>(select, "unLockWindow");
+			Children<UnLockRequirementItem>(unlock, "requirementItem", 3);
+			Under(unlock, "m_Dialog", "requirementItem0", "requirementItem1", "requirementItem2", "m_ForceUnlockButton", "m_NormalUnLockButton",
+				"m_ForcePriceLabel", "m_NormalPriceLabel", "totalStarLabel", "nextRewardStarLabel", "areaSprite", "areaAboutLabel", "starNumsObj",
+				"forceUnlockLabel", "m_StageNumLabel", "m_DifficultySprite", "m_RewardLabel");
+			Under(unlock, "messageDialog", "messageLabel");
+			Under(unlock, "twoSelectionDialog", "twoSelectionDialogLabel", "leadShopObj");
+			RewardWindowContent(Field<RewardWindow>(select, "getRewardWindowPrefab"));
+			ShopContent(Field<Shop>(select, "shopPrefab"));
 			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
 			line.itemButtonGrid.maxPerLine = 4;
 			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
 		});
 		Engine.RegisterScene(Scene.Game, Game);
-		Resources.Register("Tutorial/Tutorial3_12", TutorialPrefab);
+		Resources.Register("Tutorial/Tutorial3_12", () => TutorialPrefab("Tutorial3_12"));
+		Resources.Register("Tutorial/Tutorial100_1", () => TutorialPrefab("Tutorial100_1"));
 		Engine.RegisterScene(Scene.Maintenance, () => {
 			Common();
 			new GameObject("Maintenance").AddComponent<Maintenance>();
@@ -123,7 +147,7 @@ public static class SceneTable
 		});
 		Engine.RegisterScene(Scene.FirstTutorial, () => {
 			Common();
-			new GameObject("TutorialSetup").AddComponent<TutorialSetup>();
+			RewardWindowContent(Field<RewardWindow>(new GameObject("TutorialSetup").AddComponent<TutorialSetup>(), "rewardWindowPrefab"));
 		});
 		Engine.RegisterScene(Scene.Ranking, () => {
 			Common();
@@ -152,6 +176,7 @@ public static class SceneTable
 			AnimalSelectWindow animalSelect = Field<AnimalSelectWindow>(ranking, "animalSelectWindow");
 			Children<UIButton>(animalSelect, "animalButtons", 5);
 			Children<UISprite>(animalSelect, "animalIcons", 5);
+			ShopContent(Field<Shop>(ranking, "shopPrefab"));
 			scene.SetActive(true);
 		});
 	}
@@ -202,12 +227,12 @@ public static class SceneTable
 		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
-	/// <summary>The tutorial of stage 3-12 (Resources/Tutorial/Tutorial3_12), kept in an inactive holder as an asset: a window that
+	/// <summary>A stage's tutorial (Resources/Tutorial/Tutorial{area}_{stage}), kept in an inactive holder as an asset: a window that
 	/// pauses the board, then a guide that lets only the bottom row's first three panels be linked, in order.</summary>
-	static UnityEngine.Object TutorialPrefab() {
+	static UnityEngine.Object TutorialPrefab(string name) {
 		GameObject holder = new GameObject("Resources");
 		holder.SetActive(false);
-		GameObject root = Child(holder, "Tutorial3_12");
+		GameObject root = Child(holder, name);
 		GameObject window = Child(root, "window");
 		TutorialStep guide = Child(root, "guide").AddComponent<TutorialStep>();
 		Set(guide, "isDragOrderLimit", true);
@@ -292,6 +317,23 @@ public static class SceneTable
 		Set(tutorial, "m_EndExplainDialog", new[] { Child(tutorial.gameObject, "EndExplainDialog").AddComponent<DialogBase>() });
 		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
+
+	/// <summary>The reward window prefab's content: what it shows is in the window that it closes.</summary>
+	static void RewardWindowContent(RewardWindow reward) {
+		Under(reward, "window", "rewardLabel", "rewardSprite", "rewardNameLabel", "rewardNumLabel", "congratulationsSprite", "beforeOpenObject",
+			"openedObject", "boxCoverAnime", "backLightTransform");
+	}
+
+	/// <summary>Puts the objects of the owner's fields (or children) of those names under the object of its field window.</summary>
+	static void Under(Component owner, string window, params string[] names) {
+		Transform parent = Transform(Field<object>(owner, window));
+		foreach (string name in names) {
+			FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			(field != null ? Transform(field.GetValue(owner)) : owner.transform.Find(name)).parent = parent;
+		}
+	}
+
+	static Transform Transform(object o) { return o is GameObject ? ((GameObject)o).transform : ((Component)o).transform; }
 
 	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>
 	static System.Collections.Generic.List<T> Children<T>(Component owner, string name, int n) where T : Component {

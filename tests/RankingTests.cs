@@ -48,6 +48,22 @@ public class RankingTests
 	}
 
 	[Fact]
+	public void ItemSelectsShopOpensOnTheItemTabBuysAndBackReturnsToItemSelect() {
+		GameServer.Player player = OpenRanking();
+		Game.Tap("Ranking.ButtonItem");
+		Game.Tap("ItemSelect.ButtonShop");
+		Game.RunUntil(() => GameObject.Find("itemShopPrefab(Clone)") != null && Game.Find<Loading>() == null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Shop.OnClickChipTab");
+		Game.Tap("ShopChipTabItem.ButtonBuy");
+		Game.Tap("Shop.OnClickBuyCheckYes");
+		Assert.Equal(new[] { 9, 2000 }, new[] { player.Cube, player.Chip });
+		Game.Tap("Shop.OnClickBack");
+		Game.RunUntil(() => Game.Find<Shop>() == null && Game.Find<ItemSelect>() != null && DralaVanFade.IsEndFadeIn());
+		Assert.Contains("statusBar/labelChip: 2,000\n", Commands.Show());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void PlayUsesTheChosenItemsAndALifeShowsHowToPlayTheFirstTimeAndStartsAScoreAttackGame() {
 		GameServer.Player player = OpenRanking(p => p.Items[(int)ItemManager.ItemType.FeverBooster] = 2);
 		Game.Tap("Ranking.ButtonItem");

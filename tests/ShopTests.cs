@@ -73,6 +73,7 @@ public class ShopTests
 		Game.Tap("Shop.OnClickBuyCheckYes");
 		Assert.Equal(new[] { 9, 2000 }, new[] { player.Cube, player.Chip });
 		Assert.Equal(new[] { 9, 2000 }, new[] { Status.instance.cube, Status.instance.chip });
+		Assert.Contains("StatusBar/labelCube: 9\n  label StatusBar/labelChip: 2,000\n", Commands.Show());
 
 		TapItem<ShopChipTabItem>(1);
 		Game.Tap("Shop.OnClickBuyCheckYes");

@@ -25,6 +25,7 @@ public class StageSelectTests
 		Assert.Equal("勲章6個（残り3個）でチップ×500をGET！！", Label("nextRewardLabel"));
 		Game.Tap("RewardWindow.OnClickOpen");
 		Game.Tap("RewardWindow.OnClickClose");
+		Assert.DoesNotContain("rewardNameLabel", Commands.Show());
 		Assert.Equal(11, Status.instance.cube);
 		Assert.Equal(11, player.Cube);
 
@@ -59,8 +60,29 @@ public class StageSelectTests
 		Game.Tap("m_Dialog.OnClickButton", "2");
 		Game.Tap("twoSelectionDialog.OnClickButton", "0");
 		Assert.Contains(2, player.UnlockedAreas);
+		Assert.DoesNotContain("m_ForcePriceLabel", Commands.Show());
 		Assert.Equal(2, Status.instance.cube);
 		Assert.False(GameObject.Find("2").GetComponentsInChildren<UISprite>().Single(s => s.name == "lockSprite").enabled);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheShopOfferedForShortCubesOpensOnTheCubeTabBuysAndBackReturnsToTheUnlockWindow() {
+		GameServer.Player player = LogIn();
+		player.Cube = 2;
+		OpenStageSelect();
+		Game.Tap("3.Selected");
+		Game.Tap("m_Dialog.OnClickButton", "2");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Game.RunUntil(() => GameObject.Find("cubeTabPrefab(Clone)") != null && Game.Find<Loading>() == null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Shop.OnClickChipTab");
+		Game.Tap("ShopChipTabItem.ButtonBuy");
+		Game.Tap("Shop.OnClickBuyCheckYes");
+		Assert.Equal(new[] { 1, 2000 }, new[] { player.Cube, player.Chip });
+		Game.Tap("Shop.OnClickBack");
+		Game.RunUntil(() => Game.Find<Shop>() == null && DralaVanFade.IsEndFadeIn());
+		Assert.Contains("m_Dialog/m_ForcePriceLabel: 5\n", Commands.Show());
 		Assert.Empty(Engine.Errors);
 	}
 

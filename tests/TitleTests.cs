@@ -204,6 +204,18 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void ATipOpensItsPopupWithItsNumberAndClosesIt() {
+		StartTitle();
+		Game.Tap("MenuManager.ChangeMenuTipsList");
+		Assert.Null(Game.Find<Popup>());
+		Game.Tap("TipsListPanel#7.OnClick");
+		Assert.Contains("pfPopup(Clone)/lbTitle: 7\n", Commands.Show());
+		Game.Tap("Popup.ButtonClose");
+		Assert.Null(Game.Find<Popup>());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void PopupsOpenWithTheirContentAndRunTheOkAndCancelCallbacks() {
 		StartTitle();
 		MenuManager.instance.ChangeMenuFriend();

@@ -259,7 +259,7 @@ public partial class GameServer
 			items.ForEach(i => player.Items[i]--);
 		}
 		JsonNode config = MasterData("app_config");
-		JsonNode stage = Master["areas"].AsArray().Where(a => Int(a, "area_id") == Int(form, "area_id"))
+		JsonNode stage = Master["areas"].AsArray().Append(Master["tutorial"]).Where(a => Int(a, "area_id") == Int(form, "area_id"))
 			.SelectMany(a => a["stages"].AsArray()).FirstOrDefault(s => Int(s, "stage_id") == Int(form, "stage_id"));
 		return new Dictionary<string, object> {
 			{ "result", result },

@@ -58,7 +58,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 		i.wait = instance.StartCoroutine( instance.reqWait( i ) );
 
 		instance.m_ReqList.Enqueue( i );
-		if( instance.m_ReqC == null ) {
+		if( instance.m_ReqList.Count == 1 ) {
 			instance.m_ReqC = instance.StartCoroutine( instance.GetAssetBundleCoroutine() );
 		}
 
