@@ -43,17 +43,21 @@ public static class Game
 
 	/// <summary>A registered player who has seen the opening, on a phone that has not downloaded yet, logs in, downloading
 	/// everything (the stage files too), up to the start screen.</summary>
-	public static GameServer.Player LogIn(Action<GameServer.Player> before = null) {
-		GameServer.Player player = NewPlayer(before);
+	public static GameServer.Player LogIn(Action<GameServer.Player> before = null, Action<System.Text.Json.Nodes.JsonObject> data = null) {
+		GameServer.Player player = NewPlayer(before, data);
 		LaunchToStart();
 		return player;
 	}
 
 	/// <summary>A registered player past the first tutorial who has seen the opening, on a phone that has not downloaded yet
-	/// (before: what else the server and the phone keep before the launch).</summary>
-	public static GameServer.Player NewPlayer(Action<GameServer.Player> before = null) {
+	/// (before: what else the server and the phone keep before the launch; data: the server's data.json as it is changed).</summary>
+	public static GameServer.Player NewPlayer(Action<GameServer.Player> before = null, Action<System.Text.Json.Nodes.JsonObject> data = null) {
 		NewDataFolder();
-		GameServer.Player player = StartServer().NewPlayer("Hanako");
+		StartServer();
+		if (data != null) {
+			data(Server.Master);
+		}
+		GameServer.Player player = Server.NewPlayer("Hanako");
 		player.ScoreattackRelease = 1;
 		PlayerPrefs.SetInt(Global.PlayerPrefsKey.openingSkip, 1);
 		if (before != null) {

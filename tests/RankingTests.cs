@@ -13,6 +13,10 @@ public class RankingTests
 		return player;
 	}
 
+	static string Week(System.DateTime start) {
+		return start.Month + "月" + start.Day + "日～" + start.AddDays(6).Month + "月" + start.AddDays(6).Day + "日";
+	}
+
 	[Fact]
 	public void OpensOnThisWeeksRankingTabsSwitchWeeksAndAnOfficialPlayersRowOpensTheProfile() {
 		OpenRanking(p => {
@@ -21,15 +25,17 @@ public class RankingTests
 			p.LastWeekHiScore = 45000;
 			Game.Server.NewPlayer("Taro").WeekHiScore = 60000;
 		});
+		// the weeks of the server's calendar start on Mondays
+		System.DateTime monday = System.DateTime.Today.AddDays(-(((int)System.DateTime.Today.DayOfWeek + 6) % 7));
 		string screen = Commands.Show();
-		Assert.Contains("nowRankingTab/dateLabel: 3月17日～3月23日\n", screen);
+		Assert.Contains("nowRankingTab/dateLabel: " + Week(monday) + "\n", screen);
 		Assert.Contains("nowRankingTab/rankLabel: 3\n", screen);
 		Assert.Contains("weekScoreLabel: 3,000\n", screen);
 		Assert.Contains("highScoreLabel: 8,000\n", screen);
 
 		Game.Tap("Ranking.OnClickLastRankingTab");
 		screen = Commands.Show();
-		Assert.Contains("lastRankingTab/dateLabel: 3月10日～3月16日\n", screen);
+		Assert.Contains("lastRankingTab/dateLabel: " + Week(monday.AddDays(-7)) + "\n", screen);
 		Assert.Contains("lastRankingTab/rankLabel: 1\n", screen);
 		Assert.DoesNotContain("nowRankingTab", screen);
 
@@ -48,24 +54,31 @@ public class RankingTests
 	}
 
 	[Fact]
-	public void ItemSelectsShopOpensOnTheItemTabBuysAndBackReturnsToItemSelect() {
-		GameServer.Player player = OpenRanking();
+	public void ItemSelectsShopOpensOnTheItemTabAndAnItemBoughtThereIsChosenBackInItemSelectAndUsed() {
+		GameServer.Player player = OpenRanking(p => PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0));
 		Game.Tap("Ranking.ButtonItem");
 		Game.Tap("ItemSelect.ButtonShop");
 		Game.RunUntil(() => GameObject.Find("itemShopPrefab(Clone)") != null && Game.Find<Loading>() == null && DralaVanFade.IsEndFadeIn());
-		Game.Tap("Shop.OnClickChipTab");
-		Game.Tap("ShopChipTabItem.ButtonBuy");
-		Game.Tap("Shop.OnClickBuyCheckYes");
-		Assert.Equal(new[] { 9, 2000 }, new[] { player.Cube, player.Chip });
+		Game.Tap("ShopItemTabItem#3.ButtonBuy");
+		Game.Tap("ShopBuyItemWindow.OnClickYes");
+		Assert.Equal(new[] { 7, 1 }, new[] { player.Cube, player.Items[(int)ItemManager.ItemType.FeverBooster] });
 		Game.Tap("Shop.OnClickBack");
 		Game.RunUntil(() => Game.Find<Shop>() == null && Game.Find<ItemSelect>() != null && DralaVanFade.IsEndFadeIn());
-		Assert.Contains("statusBar/labelChip: 2,000\n", Commands.Show());
+		Assert.Contains("statusBar/labelCube: 7\n", Commands.Show());
+		Game.Tap("ButtonItemSelect#1.ButtonPush");
+		Game.Tap("ItemSelect.OnClickItem");
+		Game.Tap("Ranking.ButtonPlay");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(0, player.Items[(int)ItemManager.ItemType.FeverBooster]);
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
 	public void PlayUsesTheChosenItemsAndALifeShowsHowToPlayTheFirstTimeAndStartsAScoreAttackGame() {
-		GameServer.Player player = OpenRanking(p => p.Items[(int)ItemManager.ItemType.FeverBooster] = 2);
+		GameServer.Player player = OpenRanking(p => {
+			p.Items[(int)ItemManager.ItemType.FeverBooster] = 2;
+			p.AnimalLevels[(int)Global.AnimalType.Dog] = 3;	// bought in the shop
+		});
 		Game.Tap("Ranking.ButtonItem");
 		Game.Tap("ButtonItemSelect.ButtonPush");
 		Game.Tap("ItemSelect.OnClickItem");
@@ -82,6 +95,7 @@ public class RankingTests
 		Game.RunUntil(() => Application.loadedLevel == Scene.Game && BoardTests.Paz != null);
 		Assert.Equal(Global.GameMode.ScoreAttack, Global.gameMode);
 		Assert.Equal(4, Status.instance.life);
+		Assert.Equal(3, Global.GetAnimalData(Global.AnimalType.Dog).level);
 
 		BoardTests.Started();
 		BoardTests.Drag(BoardTests.Path(3, p => true));

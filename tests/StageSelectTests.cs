@@ -72,6 +72,7 @@ public class StageSelectTests
 		player.Cube = 2;
 		OpenStageSelect();
 		Game.Tap("3.Selected");
+		Assert.Equal("チップを500枚使ってアンロック", Label("explanationLabel"));
 		Game.Tap("m_Dialog.OnClickButton", "2");
 		Game.Tap("twoSelectionDialog.OnClickButton", "0");
 		Game.Tap("twoSelectionDialog.OnClickButton", "0");
@@ -84,6 +85,15 @@ public class StageSelectTests
 		Game.RunUntil(() => Game.Find<Shop>() == null && DralaVanFade.IsEndFadeIn());
 		Assert.Contains("m_Dialog/m_ForcePriceLabel: 5\n", Commands.Show());
 		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void APlayerWhoStartsWithStagesClearedOpensTheNextStage() {
+		LogIn(p => p.UnlockedAreas.Add(3), master => master["new_player"]["cleared_stages"] = System.Text.Json.Nodes.JsonNode.Parse(
+			"[ { \"area_id\": 3, \"stage_id\": 1 }, { \"area_id\": 3, \"stage_id\": 2 }, { \"area_id\": 3, \"stage_id\": 3 } ]"));
+		OpenStageSelect();
+		OpenStage(3, 4);
+		Assert.Equal("ステージ 4", Label("stageNumLabel"));
 	}
 
 	[Fact]
@@ -121,7 +131,7 @@ public class StageSelectTests
 		OpenStage(1, 1);
 		Game.Tap("StageInfo.ButtonItem");
 		ButtonItemSelect[] items = Game.Find<ItemSelect>().GetComponentsInChildren<ButtonItemSelect>();
-		Assert.Equal(new ulong[] { 1, 2, 3, 5 }, items.Select(b => b.mst.mst_item_id));
+		Assert.Equal(new ulong[] { 1, 2, 3, 5, 21, 22, 23, 26, 27, 33 }, items.Select(b => b.mst.mst_item_id));
 		Assert.Equal(ButtonItemSelect.ButtonStatus.HOLLOW, items[2].checkStatus);
 		Tap("ButtonItemSelect#1.ButtonPush");
 		Tap("ButtonItemSelect#2.ButtonPush");
@@ -208,7 +218,7 @@ public class StageSelectTests
 
 	[Fact]
 	public void ALifeComingBackLateKeepsTheScheduleOfTheNextOne() {
-		LogIn(p => {
+		GameServer.Player player = LogIn(p => {
 			p.Life = 3;
 			p.RegainTime = 600;
 		});
@@ -217,6 +227,13 @@ public class StageSelectTests
 		Engine.RunFrames(1);
 		Assert.Equal(4, Status.instance.life);
 		Assert.InRange((Status.instance.lifeRegainTime - DateTime.Now).TotalSeconds, 1730, 1736);
+		// the server gives it back as well: the next start answers 3 lives, one used of 4
+		player.LifeCounted = player.LifeCounted.AddSeconds(-665);
+		OpenStage(1, 1);
+		Game.Tap("StageInfo.ButtonPlay");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Story);
+		Assert.Equal(new[] { 3, 3 }, new[] { player.Life, Status.instance.life });
+		Assert.InRange(player.RegainTime, 1730, 1736);
 	}
 
 	[Fact]

@@ -7,7 +7,8 @@ using System.Text.Json.Nodes;
 
 public partial class GameServer
 {
-	/// <summary>Creates a registered player with the starting values of data.json's "new_player".</summary>
+	/// <summary>Creates a registered player with the starting values of data.json's "new_player" (its items held and stages
+	/// cleared too).</summary>
 	public Player NewPlayer(string name) {
 		JsonNode start = Master["new_player"];
 		Player player = new Player {
@@ -26,18 +27,37 @@ public partial class GameServer
 		foreach (JsonNode item in start["items"].AsArray()) {
 			player.Items[Int(item, "mst_item_id")] = Int(item, "item_num");
 		}
+		foreach (JsonNode stage in start["cleared_stages"].AsArray()) {
+			player.Stage(Int(stage, "area_id"), Int(stage, "stage_id")).Clear = 1;
+		}
 		Players[player.UserId] = player;
 		return player;
 	}
 
-	/// <summary>The player named by the form's user_id or usr_user_id.</summary>
+	/// <summary>The player named by the form's user_id or usr_user_id, with the lives that came back since they were counted.</summary>
 	Player FindPlayer(Dictionary<string, string> form) {
 		int id = form.ContainsKey("usr_user_id") ? Int(form, "usr_user_id") : Int(form, "user_id");
 		Player player;
 		if (!Players.TryGetValue(id, out player)) {
 			throw new ApiError(1001, "ユーザーが見つかりません");
 		}
+		Regain(player);
 		return player;
+	}
+
+	/// <summary>Below the maximum a life comes back when RegainTime runs out, then one each regain_time_schedule seconds.</summary>
+	static void Regain(Player player) {
+		int elapsed = (int)(DateTime.Now - player.LifeCounted).TotalSeconds;
+		player.LifeCounted = player.LifeCounted.AddSeconds(elapsed);
+		for (int next = player.RegainTime > 0 ? player.RegainTime : player.RegainTimeSchedule; player.Life < player.LifeMax; next = player.RegainTimeSchedule) {
+			if (elapsed < next) {
+				player.RegainTime = next - elapsed;
+				return;
+			}
+			elapsed -= next;
+			player.Life++;
+		}
+		player.RegainTime = 0;
 	}
 
 	/// <summary>first_flag 1: the minimum list; else every file newer than the game's master_version.</summary>
@@ -265,7 +285,8 @@ public partial class GameServer
 			{ "result", result },
 			{ "life_data", LifeData(player) },
 			{ "item_list", ItemList(player) },
-			{ "animal_list", new List<object>() },
+			{ "animal_list", Master["level_shop"]["animals"].AsArray().Select(a => (object)new Dictionary<string, object> {
+				{ "usr_animal_id", (int)a }, { "mst_animal_id", (int)a }, { "user_animal_lv", AnimalLevel(player, (int)a) } }).ToList() },
 			{ "stage_data", (stage == null ? null : stage["stage_data"]) ?? config["stage_data"] },
 			{ "game_image", config["game_image"] },
 		};
@@ -407,9 +428,21 @@ public partial class GameServer
 		return new Dictionary<string, object> { { "cube_shop_list", Master["cube_shop_list"] } };
 	}
 
-	/// <summary>Data_getWeekNo: the week of data.json.</summary>
+	/// <summary>Data_getWeekNo: this week and last week by today's date. Weeks start on the weekday of data.json's week_start_date
+	/// and are numbered on from that week's numbers.</summary>
 	object GetWeekNo(Dictionary<string, string> form) {
-		return Master["week"];
+		JsonNode week = Master["week"];
+		DateTime first = DateTime.Parse(Str(week, "week_start_date"), System.Globalization.CultureInfo.InvariantCulture);
+		int weeks = (int)Math.Floor((DateTime.Today - first).TotalDays / 7);
+		DateTime start = first.AddDays(7 * weeks);
+		return new Dictionary<string, object> {
+			{ "trn_week_data_id", Int(week, "trn_week_data_id") + weeks },
+			{ "week_no", Int(week, "week_no") + weeks },
+			{ "week_start_date", start.ToString("yyyy-MM-dd") },
+			{ "week_end_date", start.AddDays(6).ToString("yyyy-MM-dd") },
+			{ "pre_week_start_date", start.AddDays(-7).ToString("yyyy-MM-dd") },
+			{ "pre_week_end_date", start.AddDays(-1).ToString("yyyy-MM-dd") },
+		};
 	}
 
 	/// <summary>Data_ranking: the players the server knows and the official players of data.json by this week's high score

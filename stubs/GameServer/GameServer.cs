@@ -27,6 +27,7 @@ public partial class GameServer
 		public int Life;				// stored_life
 		public int LifeMax;
 		public int RegainTime;			// seconds to the next life, as answered
+		public DateTime LifeCounted = DateTime.Now;	// when RegainTime was last counted down
 		public int RegainTimeSchedule;	// seconds per life
 		public int LifeItemNum;
 		public int WeekHiScore;

@@ -1,5 +1,6 @@
 // The start of the game-server stand-in (the game's server is not part of this project): serves on 127.0.0.1 until killed.
-// Prints each request. Port: args[0], else the environment variable GAME_SERVER_PORT, else 8080.
+// Prints each request. Port: args[0], else the environment variable GAME_SERVER_PORT, else 8080. Master data: args[1], else the
+// data.json beside it.
 using System;
 using System.Threading;
 
@@ -11,7 +12,7 @@ static class Program
 		if (!string.IsNullOrEmpty(text)) {
 			port = int.Parse(text);
 		}
-		GameServer server = new GameServer();
+		GameServer server = new GameServer(args.Length > 1 ? args[1] : null);
 		server.Log = true;
 		Console.WriteLine("GameServer: " + server.Start(port));
 		Thread.Sleep(Timeout.Infinite);
