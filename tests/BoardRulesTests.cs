@@ -215,6 +215,17 @@ public class BoardRulesTests
 	}
 
 	[Fact]
+	public void AScoreAttackLineOfFourteenLeavesASpecialPanelOnTheRefilledBoard() {
+		Play(0, 0, Global.GameMode.ScoreAttack, setup: player => Game.Server.MasterData("app_config")["stage_data"]["stage_panels"] =
+			new System.Text.Json.Nodes.JsonArray(Enumerable.Range(0, 14).Select(i => System.Text.Json.Nodes.JsonNode.Parse(
+				"{ \"panel_x\": " + i % 7 + ", \"panel_y\": " + i / 7 + ", \"panel_id\": 10021000 }")).ToArray()));
+		Started();
+		Assert.DoesNotContain(Board(), p => p.specialType == SpecialPanel.MightyPanel || p.specialType == SpecialPanel.ChangeColor);
+		Drag(Cells(0, 0, 1, 0, 2, 0, 3, 0, 4, 0, 5, 0, 6, 0, 6, 1, 5, 1, 4, 1, 3, 1, 2, 1, 1, 1, 0, 1));
+		Assert.Contains(Board(), p => p.specialType == SpecialPanel.MightyPanel || p.specialType == SpecialPanel.ChangeColor);
+	}
+
+	[Fact]
 	public void ATutorialStageShowsItsStepsPausesTheBoardForItsWindowAndLetsOnlyItsGuidesLineBeDeleted() {
 		Play(3, 12);
 		Started();

@@ -227,13 +227,12 @@ public class BoardTests
 		Game.Tap("DralaVanPaz.OnClickedPauseButton");
 		Game.Tap("DralaVanPaz.OnClickRetry");
 		Started();
-		Drag(At(0, 0), At(1, 0), At(2, 0));
-		Assert.Equal("40", Label("lbScoreNum"));
-		Feed(At(3, 0), At(4, 0), At(5, 0), At(6, 0));
+		Feed(Enumerable.Range(0, 6).Select(x => At(x, 0)).ToArray());
 		Game.RunUntil(() => Game.Server.Requests.Contains("game/story_end"));
 		Dictionary<string, string> form = Game.Server.LastForm["game/story_end"];
 		Assert.Equal("1", form["clear_id"]);
-		Assert.Equal("3,4", form["panel_delete_num"]);
-		Assert.All(new[] { "get_score", "last_bonus_flag", "matagi_malti", "all_delete_bonus" }, key => Assert.Equal(2, form[key].Split(',').Length));
+		Assert.Equal("640", form["score"]);	// as a first try's
+		Assert.Equal("6", form["panel_delete_num"]);
+		Assert.All(new[] { "get_score", "last_bonus_flag", "matagi_malti", "all_delete_bonus" }, key => Assert.Single(form[key].Split(',')));
 	}
 }

@@ -32,12 +32,14 @@ public class RankingTests
 		Assert.Contains("nowRankingTab/rankLabel: 3\n", screen);
 		Assert.Contains("weekScoreLabel: 3,000\n", screen);
 		Assert.Contains("highScoreLabel: 8,000\n", screen);
+		Assert.Equal("1", Game.Server.LastForm["ranking/getRanking"]["play_cd"]);
 
 		Game.Tap("Ranking.OnClickLastRankingTab");
 		screen = Commands.Show();
 		Assert.Contains("lastRankingTab/dateLabel: " + Week(monday.AddDays(-7)) + "\n", screen);
 		Assert.Contains("lastRankingTab/rankLabel: 1\n", screen);
 		Assert.DoesNotContain("nowRankingTab", screen);
+		Assert.Equal("1", Game.Server.LastForm["ranking/getRanking"]["play_cd"]);
 
 		Game.Tap("Ranking.OnClickSpaceRankingTab");
 		Assert.Contains("spaceRankingTab/rankLabel: 3\n", Commands.Show());

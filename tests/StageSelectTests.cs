@@ -121,7 +121,7 @@ public class StageSelectTests
 	}
 
 	[Fact]
-	public void ItemSelectTakesOneItemPerLineOKKeepsThemAndBackLeavesThemAsTheyWere() {
+	public void ItemSelectTakesOneItemPerLineAndOKOrBackKeepsThem() {
 		LogIn(p => {
 			p.Items[1] = 1;
 			p.Items[2] = 1;
@@ -145,7 +145,7 @@ public class StageSelectTests
 		Game.Tap("StageInfo.ButtonItem");
 		Tap("ButtonItemSelect#1.ButtonPush");
 		Game.Tap("ItemSelect.OnClickBack");
-		Assert.Equal(chosen, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
+		Assert.Equal(new[] { ItemManager.ItemType.SpearCounter, ItemManager.ItemType.FeverBooster }, Enumerable.Range(0, ItemManager.itemCount).Select(ItemManager.GetItem));
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -26,6 +26,13 @@ public partial class DralaVanPaz : MonoBehaviour
 	IEnumerator DeleteUsePanels(bool isCount, bool isForce, bool isSpark)
 	{
 		List<DralaVanPanel> list = new List<DralaVanPanel>(usePanels);
+		// 長くつないだ線は、つなぎ終えた場所に特殊パネルを残す（空いた場所を埋める時に作る）
+		if (isCount && !isSpark && list.Count > 0 && CheckCreateSpecialPanel(list.Count))
+		{
+			panelChange = true;
+			panelChangeX = list[list.Count - 1]._x;
+			panelChangeY = list[list.Count - 1]._y;
+		}
 		usePanels.Clear();
 		ClearUseLine();
 		yield return StartCoroutine(DeletePanels(list, isCount, isForce, isSpark));

@@ -5,7 +5,6 @@ using UnityEngine;
 /// </summary>
 public class LastRankingTab : SpaceRankingTab {
 
-	protected override int playCd { get { return 0; } }
 	protected override int weekOffset { get { return 1; } }
 
 	public override YieldInstruction Init(System.Action<RankingItemOfficial> clickProfileCallBack, Data_getWeekNo weekData, System.Action callBack = null) {

@@ -4,6 +4,4 @@ using UnityEngine;
 /// 今週のランキングタブ
 /// </summary>
 public class NowRankingTab : SpaceRankingTab {
-
-	protected override int playCd { get { return 0; } }
 }

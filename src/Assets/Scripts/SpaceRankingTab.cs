@@ -10,7 +10,6 @@ public class SpaceRankingTab : RankingTabBase {
 	}
 
 	private readonly int ITEM_LIST_NUM = 100;
-	protected virtual int playCd { get { return 1; } }
 	protected virtual int weekOffset { get { return 0; } }
 
 	protected override IEnumerator InitCroutine(System.Action callBack = null) {
@@ -19,7 +18,7 @@ public class SpaceRankingTab : RankingTabBase {
 		bool waitFlag = true;
 		Dictionary<string, object> hash = new Dictionary<string, object>();
 		hash["user_id"] = Status.instance.userId;
-		hash["play_cd"] = playCd;
+		hash["play_cd"] = 1;
 		hash["week_offset"] = weekOffset; // 0==今週
 		hash["offset"] = 1; // 1位以降
 		hash["limit"] = ITEM_LIST_NUM;

@@ -431,6 +431,8 @@ public partial class DralaVanPaz : MonoBehaviour
 		for(int i = 0; i < 17; i ++)
 		{	deleteColorNums[i] = 0;	}
 		deleteAnyNum = 0;
+		playGameTime = 0f;
+		restorePanelCount = insertAppearIndex = insertReplaceIndex = 0;
 		countOkawariPanelDelete = 0;
 		dragCount = 0;
 		isTimeStop = false;

@@ -205,6 +205,7 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 
 	void OnClickBack()
 	{
+		ApplyTempItemList();
 		SoundManager.PlaySE(SoundManager.eSeResource.Back);
 		if(null != m_ClickBackCallBack) {
 			m_ClickBackCallBack();
