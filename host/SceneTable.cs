@@ -326,14 +326,14 @@ public static class SceneTable
 
 	/// <summary>Puts the objects of the owner's fields (or children) of those names under the object of its field window.</summary>
 	static void Under(Component owner, string window, params string[] names) {
-		Transform parent = Transform(Field<object>(owner, window));
+		Transform parent = TransformOf(Field<object>(owner, window));
 		foreach (string name in names) {
 			FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			(field != null ? Transform(field.GetValue(owner)) : owner.transform.Find(name)).parent = parent;
+			(field != null ? TransformOf(field.GetValue(owner)) : owner.transform.Find(name)).parent = parent;
 		}
 	}
 
-	static Transform Transform(object o) { return o is GameObject ? ((GameObject)o).transform : ((Component)o).transform; }
+	static Transform TransformOf(object o) { return o is GameObject ? ((GameObject)o).transform : ((Component)o).transform; }
 
 	/// <summary>A serialized array field the scene fills: n children of the owner, each holding a T.</summary>
 	static System.Collections.Generic.List<T> Children<T>(Component owner, string name, int n) where T : Component {

@@ -49,7 +49,8 @@ public partial class GameServer
 	static void Regain(Player player) {
 		int elapsed = (int)(DateTime.Now - player.LifeCounted).TotalSeconds;
 		player.LifeCounted = player.LifeCounted.AddSeconds(elapsed);
-		for (int next = player.RegainTime > 0 ? player.RegainTime : player.RegainTimeSchedule; player.Life < player.LifeMax; next = player.RegainTimeSchedule) {
+		int next = player.RegainTime > 0 ? player.RegainTime : player.RegainTimeSchedule;
+		for (; player.Life < player.LifeMax; next = player.RegainTimeSchedule) {
 			if (elapsed < next) {
 				player.RegainTime = next - elapsed;
 				return;
