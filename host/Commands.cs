@@ -94,9 +94,11 @@ public static class Commands
 			if (w is DialogBase || w is Popup || w is PopupContents || w is Beldarel.Alert) {
 				sb.Append("  window " + Path(w.transform) + " (" + w.GetType().Name + ")\n");
 			}
-			foreach (Transform step in w is Tutorial ? (System.Collections.IEnumerable)w.transform : new Transform[0]) {
-				if (step.gameObject.activeSelf) {
-					sb.Append("  window " + Path(step) + " (Tutorial step)\n");
+			if (w is Tutorial) {
+				foreach (Transform step in w.transform) {
+					if (step.gameObject.activeSelf) {
+						sb.Append("  window " + Path(step) + " (Tutorial step)\n");
+					}
 				}
 			}
 		}

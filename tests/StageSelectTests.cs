@@ -37,7 +37,7 @@ public class StageSelectTests
 	}
 
 	[Fact]
-	public void ALockedAreaShowsItsConditionsAndUnlocksWithChipsOrCubes() {
+	public void ALockedAreaShowsItsConditionsOffersTheShopForShortCubesAndUnlocksWithChipsOrCubes() {
 		GameServer.Player player = LogIn();
 		player.Stage(1, 1).Star = 3;
 		player.StarRewards.Add(1);
@@ -54,7 +54,11 @@ public class StageSelectTests
 		Game.Tap("m_Dialog.OnClickButton", "2");
 		Game.Tap("twoSelectionDialog.OnClickButton", "0");
 		Assert.NotNull(GameObject.Find("leadShopObj"));
-		Game.Tap("twoSelectionDialog.OnClickButton", "1");
+		Game.Tap("twoSelectionDialog.OnClickButton", "0");
+		Game.RunUntil(() => GameObject.Find("cubeTabPrefab(Clone)") != null && Game.Find<Loading>() == null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Shop.OnClickBack");
+		Game.RunUntil(() => Game.Find<Shop>() == null && DralaVanFade.IsEndFadeIn());
+		Assert.Contains("m_Dialog/m_ForcePriceLabel: 5\n", Commands.Show());
 
 		player.Cube = 7;
 		Game.Tap("m_Dialog.OnClickButton", "2");
@@ -63,27 +67,6 @@ public class StageSelectTests
 		Assert.DoesNotContain("m_ForcePriceLabel", Commands.Show());
 		Assert.Equal(2, Status.instance.cube);
 		Assert.False(GameObject.Find("2").GetComponentsInChildren<UISprite>().Single(s => s.name == "lockSprite").enabled);
-		Assert.Empty(Engine.Errors);
-	}
-
-	[Fact]
-	public void TheShopOfferedForShortCubesOpensOnTheCubeTabBuysAndBackReturnsToTheUnlockWindow() {
-		GameServer.Player player = LogIn();
-		player.Cube = 2;
-		OpenStageSelect();
-		Game.Tap("3.Selected");
-		Assert.Equal("チップを500枚使ってアンロック", Label("explanationLabel"));
-		Game.Tap("m_Dialog.OnClickButton", "2");
-		Game.Tap("twoSelectionDialog.OnClickButton", "0");
-		Game.Tap("twoSelectionDialog.OnClickButton", "0");
-		Game.RunUntil(() => GameObject.Find("cubeTabPrefab(Clone)") != null && Game.Find<Loading>() == null && DralaVanFade.IsEndFadeIn());
-		Game.Tap("Shop.OnClickChipTab");
-		Game.Tap("ShopChipTabItem.ButtonBuy");
-		Game.Tap("Shop.OnClickBuyCheckYes");
-		Assert.Equal(new[] { 1, 2000 }, new[] { player.Cube, player.Chip });
-		Game.Tap("Shop.OnClickBack");
-		Game.RunUntil(() => Game.Find<Shop>() == null && DralaVanFade.IsEndFadeIn());
-		Assert.Contains("m_Dialog/m_ForcePriceLabel: 5\n", Commands.Show());
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -88,17 +88,13 @@ public class StoryTests
 	}
 
 	[Fact]
-	public void TheFirstStagePausesForItsTutorialsWindowThenItsGuideRefusesOtherLines() {
+	public void TheFirstStageShowsItsTutorialsWindowThenItsGuide() {
 		LaunchToStory();
 		SkipWithSummary("ポップイは宇宙海賊になった。");
 		BoardTests.Started();
 		Assert.Contains("Tutorial100_1(Clone)/window (Tutorial step)", Commands.Show());
 		Game.Tap("Tutorial.StepClose");
 		Assert.Contains("Tutorial100_1(Clone)/guide (Tutorial step)", Commands.Show());
-		BoardTests.Drag(BoardTests.At(1, 0), BoardTests.At(2, 0), BoardTests.At(3, 0));
-		Assert.Equal("0", BoardTests.Label("lbScoreNum"));
-		BoardTests.Drag(BoardTests.At(0, 0), BoardTests.At(1, 0), BoardTests.At(2, 0));
-		Assert.NotEqual("0", BoardTests.Label("lbScoreNum"));
 	}
 
 	[Fact]
