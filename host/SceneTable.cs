@@ -108,6 +108,9 @@ public static class SceneTable
 			Children<UISprite>(info, "clearTargetIcons", 3);
 			Children<UILabel>(info, "numCompleteScore", 3);
 			Children<UISprite>(info, "completeIcons", 3);
+			Under(info, "window", "stageNumLabel", "clearTargetListLabel", "clearTargetIcons", "numCompleteScore", "completeIcons", "highScore",
+				"itemIconNull", "itemIcon", "numTurnOrTime", "restrictIcon", "restrictTextSprite", "isContinueSprite", "isFerverSprite",
+				"isSwitchBoardSprite", "isSparkSprite", "emptyItemIcon", "selectItemNumLabel");
 			AnimalSelectWindow animals = Field<AnimalSelectWindow>(info, "animalSelectWindow");
 			Children<UIButton>(animals, "animalButtons", 5);
 			Children<UISprite>(animals, "animalIcons", 5);
@@ -122,9 +125,7 @@ public static class SceneTable
 			Under(unlock, "twoSelectionDialog", "twoSelectionDialogLabel", "leadShopObj");
 			RewardWindowContent(Field<RewardWindow>(select, "getRewardWindowPrefab"));
 			ShopContent(Field<Shop>(select, "shopPrefab"));
-			ItemLine line = Field<GameObject>(Field<ItemSelect>(select, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
-			line.itemButtonGrid.maxPerLine = 4;
-			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+			ItemSelectContent(Field<ItemSelect>(select, "itemSelectPrefab"));
 		});
 		Engine.RegisterScene(Scene.Game, Game);
 		Resources.Register("Tutorial/Tutorial3_12", () => TutorialPrefab("Tutorial3_12"));
@@ -170,9 +171,7 @@ public static class SceneTable
 			Field<GameObject>(ranking, "nowRankingObject").SetActive(true);
 			Field<OfficialPlayerProfileWindow>(ranking, "officialPlayerProfileWindow").gameObject.SetActive(false);
 			Field<HowToPlay>(ranking, "howToPlay").gameObject.SetActive(false);
-			ItemLine line = Field<GameObject>(Field<ItemSelect>(ranking, "itemSelectPrefab"), "itemLinePrefab").AddComponent<ItemLine>();
-			line.itemButtonGrid.maxPerLine = 4;
-			Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+			ItemSelectContent(Field<ItemSelect>(ranking, "itemSelectPrefab"));
 			AnimalSelectWindow animalSelect = Field<AnimalSelectWindow>(ranking, "animalSelectWindow");
 			Children<UIButton>(animalSelect, "animalButtons", 5);
 			Children<UISprite>(animalSelect, "animalIcons", 5);
@@ -306,6 +305,8 @@ public static class SceneTable
 			}
 		}
 		Field<UILabel>(shop, "buyChipCheckNumLabel").transform.parent = Field<GameObject>(shop, "buyChipCheckItems").transform;
+		Under(Field<ShopBuyItemWindow>(shop, "buyItemWindow"), "window", "plusButtonSprite", "minusButtonSprite", "plusButton", "minusButton",
+			"buyNumLabel", "buyItemIcon", "itemNameLabel", "priceLabel");
 		EggShop egg = Field<EggShop>(shop, "eggShopPrefab");
 		foreach (string popup in new[] { "popupBuy", "popupNGCube", "popupNGChip", "popupNGItem", "popupOK" }) {
 			Field<PopupContents>(egg, popup).gameObject.SetActive(false);
@@ -318,18 +319,32 @@ public static class SceneTable
 		new GameObject("BillingManager").AddComponent<BillingManager>();
 	}
 
+	/// <summary>The item select prefab's content: its line prefab (four buttons a line), and what it shows in the window that it
+	/// closes.</summary>
+	static void ItemSelectContent(ItemSelect select) {
+		ItemLine line = Field<GameObject>(select, "itemLinePrefab").AddComponent<ItemLine>();
+		line.itemButtonGrid.maxPerLine = 4;
+		Engine.PrefabContent<ButtonItemSelect>(Field<GameObject>(line, "buttonItemSelectPrefab"));
+		Under(select, "window", "itemListPanel", "useItemNumLabel", "itemExplanationLabel", "pleaseSelectLabel", "explanationIcon",
+			"customizeIcon", "selectIcon", "cantUseLabelTransform", "m_SaleIcon");
+	}
+
 	/// <summary>The reward window prefab's content: what it shows is in the window that it closes.</summary>
 	static void RewardWindowContent(RewardWindow reward) {
 		Under(reward, "window", "rewardLabel", "rewardSprite", "rewardNameLabel", "rewardNumLabel", "congratulationsSprite", "beforeOpenObject",
 			"openedObject", "boxCoverAnime", "backLightTransform");
 	}
 
-	/// <summary>Puts the objects of the owner's fields (or children) of those names under the object of its field window.</summary>
+	/// <summary>Puts the objects of the owner's fields (each of an array's) or children of those names under the object of its field
+	/// window.</summary>
 	static void Under(Component owner, string window, params string[] names) {
 		Transform parent = TransformOf(Field<object>(owner, window));
 		foreach (string name in names) {
 			FieldInfo field = owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			(field != null ? TransformOf(field.GetValue(owner)) : owner.transform.Find(name)).parent = parent;
+			object value = field != null ? field.GetValue(owner) : owner.transform.Find(name);
+			foreach (object o in value as Array ?? new[] { value }) {
+				TransformOf(o).parent = parent;
+			}
 		}
 	}
 

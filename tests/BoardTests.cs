@@ -11,7 +11,7 @@ public class BoardTests
 	/// story button, the area (open), the stage (those before it cleared), the items in item select (EliteForce leaves out the
 	/// cat), play (area 3's stages have no story before them). A score attack from the ranking scene's play button.</summary>
 	public static GameServer.Player Play(int area, int stage, Global.GameMode mode = Global.GameMode.Story,
-		ItemManager.ItemType[] items = null, System.Action<GameServer.Player> setup = null) {
+		ItemManager.ItemType[] items = null, System.Action<GameServer.Player> setup = null, System.Action<System.Text.Json.Nodes.JsonObject> data = null) {
 		items = items ?? new ItemManager.ItemType[0];
 		GameServer.Player player = Game.LogIn(p => {
 			p.UnlockedAreas.Add(area);
@@ -23,7 +23,7 @@ public class BoardTests
 			if (setup != null) {
 				setup(p);
 			}
-		});
+		}, data);
 		if (mode == Global.GameMode.Story) {
 			Game.OpenStageSelect();
 			Game.OpenStage(area, stage);

@@ -85,6 +85,7 @@ public class RankingTests
 		Game.Tap("ButtonItemSelect.ButtonPush");
 		Game.Tap("ItemSelect.OnClickItem");
 		Assert.Contains("selectItemNumLabel: 1\n", Commands.Show());
+		Assert.DoesNotContain("itemSelectPrefab(Clone)", Commands.Show());
 		Game.Tap("Ranking.ButtonPlay");
 		Assert.Equal(4, player.Life);
 		Assert.Equal(1, player.Items[(int)ItemManager.ItemType.FeverBooster]);

@@ -103,6 +103,7 @@ public class ShopTests
 		Assert.Equal(8, player.Cube);
 		Assert.Equal(8, Status.instance.cube);
 		Assert.Contains("haveLabel: 所持数×99", Commands.Show());
+		Assert.DoesNotContain("buyItemWindow", Commands.Show());
 
 		TapItem<ShopItemTabItem>(0);
 		Assert.Contains("buyNumLabel: 0", Commands.Show());

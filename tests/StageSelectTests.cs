@@ -37,6 +37,36 @@ public class StageSelectTests
 	}
 
 	[Fact]
+	public void ClearingAnAreasLastStageGivesItsClearRewardOnce() {
+		GameServer.Player player = BoardTests.Play(1, 3, setup: p => p.StarRewards.Add(1), data: d => {
+			System.Text.Json.Nodes.JsonNode stage = System.Text.Json.Nodes.JsonNode.Parse(d["areas"][2]["stages"][0].ToJsonString());
+			stage["stage_id"] = 3;
+			d["areas"][0]["stages"][2] = stage;	// 3-1's board: one line of pinks clears it
+		});
+		BoardTests.Started();
+		BoardTests.Drag(Enumerable.Range(0, 6).Select(x => BoardTests.At(x, 0)).ToArray());
+		RunUntil(() => Game.Find<StageClearResult>() != null);
+		int chip = player.Chip;
+		Game.Tap("DralaVanPaz.PressedBackStageSelect");
+		RunUntil(() => Game.Find<RewardWindow>() != null && GameObject.Find("beforeOpenObject") != null);
+		Game.Tap("RewardWindow.OnClickOpen");
+		Assert.Contains("rewardLabel: はじまりの星クリア！", Commands.Show());
+		Game.Tap("RewardWindow.OnClickClose");
+		Assert.Equal(chip + 500, player.Chip);
+		Assert.Equal(chip + 500, Status.instance.chip);
+
+		Game.Tap("AdviseLoginFacebook.ButtonClose");
+		Game.Tap("StageSelect.OnClickBack");
+		Game.Tap("AreaSelect.OnClickClose");
+		RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+		Game.Tap("Title.ButtonStory");
+		RunUntil(() => Game.Find<AreaSelect>() != null && GameObject.Find("window") != null);
+		Assert.Null(Game.Find<RewardWindow>());
+		Assert.Equal(chip + 500, player.Chip);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void ALockedAreaShowsItsConditionsOffersTheShopForShortCubesAndUnlocksWithChipsOrCubes() {
 		GameServer.Player player = LogIn();
 		player.Stage(1, 1).Star = 3;
@@ -100,6 +130,8 @@ public class StageSelectTests
 		Assert.Equal("2,500", Label("highScore"));
 		Assert.Equal(new[] { true, true, false }, Game.Find<StageInfo>().GetComponentsInChildren<UISprite>()
 			.Where(s => s.name.StartsWith("completeIcons")).Select(s => s.enabled));
+		Game.Tap("StageInfo.OnClickBack");
+		Assert.DoesNotContain("stageInfoWindow", Commands.Show());
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -171,7 +171,8 @@ public partial class GameServer
 	}
 
 	/// <summary>Data_getMyProgress: the stars of the player's stages, the star rewards of data.json's "star_rewards" reached and not
-	/// given yet (given now: chips, cubes or items), and the next one.</summary>
+	/// given yet (given now: chips, cubes or items), and the next one; area_rewards: the clear_reward_data of the areas whose
+	/// stages are all cleared, given once.</summary>
 	object GetMyProgress(Dictionary<string, string> form) {
 		Player player = FindPlayer(form);
 		int total = player.Stages.Sum(s => s.Star);
@@ -185,11 +186,20 @@ public partial class GameServer
 				rewards.Add(reward);
 			}
 		}
+		List<object> areaRewards = new List<object>();
+		foreach (JsonNode area in Master["areas"].AsArray()) {
+			int id = Int(area, "area_id");
+			if (area["clear_reward_data"] != null && area["stages"].AsArray().All(s => player.Stage(id, Int(s, "stage_id")).Clear == 1)
+				&& player.AreaRewards.Add(id)) {
+				Give(player, area["clear_reward_data"]);
+				areaRewards.Add(area["clear_reward_data"]);
+			}
+		}
 		return new Dictionary<string, object> {
 			{ "total_star", total },
 			{ "next_reward", next == null ? 0 : Int(next, "require_star") },
 			{ "rewards", rewards },
-			{ "area_rewards", new List<object>() },
+			{ "area_rewards", areaRewards },
 			{ "item_list", ItemList(player) },
 			{ "user_cube", player.Cube },
 			{ "user_chip", player.Chip },

@@ -37,6 +37,7 @@ public partial class GameServer
 		public Dictionary<int, int> Items = new Dictionary<int, int>();	// mst_item_id -> count
 		public HashSet<int> UnlockedAreas = new HashSet<int>();
 		public HashSet<int> StarRewards = new HashSet<int>();		// mst_reward_id of the star rewards given
+		public HashSet<int> AreaRewards = new HashSet<int>();		// area_id of the areas whose clear reward was given
 		public List<StageProgress> Stages = new List<StageProgress>();
 		public HashSet<int> ReadInfos = new HashSet<int>();	// mst_info_id of the notices read (a present: received)
 		public Dictionary<int, int> AnimalLevels = new Dictionary<int, int>();	// mst_animal_id -> level (1 when absent)
