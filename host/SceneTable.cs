@@ -118,7 +118,7 @@ public static class SceneTable
 			Set(dialog, "anim", Child(dialog.gameObject, "anim").AddComponent<Animation>());
 			UnLockWindow unlock = Field<UnLockWindow>(select, "unLockWindow");
 			Children<UnLockRequirementItem>(unlock, "requirementItem", 3);
-			Under(unlock, "m_Dialog", "requirementItem0", "requirementItem1", "requirementItem2", "m_ForceUnlockButton", "m_NormalUnLockButton",
+			Under(unlock, "m_Dialog", "requirementItem", "m_ForceUnlockButton", "m_NormalUnLockButton",
 				"m_ForcePriceLabel", "m_NormalPriceLabel", "totalStarLabel", "nextRewardStarLabel", "areaSprite", "areaAboutLabel", "starNumsObj",
 				"forceUnlockLabel", "m_StageNumLabel", "m_DifficultySprite", "m_RewardLabel");
 			Under(unlock, "messageDialog", "messageLabel");

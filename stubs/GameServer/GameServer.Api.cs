@@ -189,10 +189,10 @@ public partial class GameServer
 		List<object> areaRewards = new List<object>();
 		foreach (JsonNode area in Master["areas"].AsArray()) {
 			int id = Int(area, "area_id");
-			if (area["clear_reward_data"] != null && area["stages"].AsArray().All(s => player.Stage(id, Int(s, "stage_id")).Clear == 1)
-				&& player.AreaRewards.Add(id)) {
-				Give(player, area["clear_reward_data"]);
-				areaRewards.Add(area["clear_reward_data"]);
+			JsonNode reward = area["clear_reward_data"];
+			if (reward != null && area["stages"].AsArray().All(s => player.Stage(id, Int(s, "stage_id")).Clear == 1) && player.AreaRewards.Add(id)) {
+				Give(player, reward);
+				areaRewards.Add(reward);
 			}
 		}
 		return new Dictionary<string, object> {
