@@ -22,14 +22,24 @@ public static class Commands
 		case "quit":
 			return false;
 		case "tap":
-			Tap(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
+			Tap(words.Length > 1 ? words[1] : "", words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
 			break;
 		case "touch":
 		case "drag":
+			float number;
+			if (!words.Skip(1).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out number))) {
+				Console.WriteLine(words[0] + ": x y ...");
+				return true;
+			}
 			Drag(words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray());
 			break;
 		case "wait":
-			Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture));
+			float seconds;
+			if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) {
+				Console.WriteLine("wait: seconds");
+				return true;
+			}
+			Engine.RunSeconds(seconds);
 			return true;
 		case "show":
 			Console.Write(Show());
@@ -45,7 +55,12 @@ public static class Commands
 	/// <summary>Sends Method to the active object holding a Type component (else to the active object named Type), as a tapped
 	/// NGUI button does; Type#n.Method to the nth of them (from 1), in the order the scene holds them.</summary>
 	public static void Tap(string typeAndMethod, string arg = null) {
-		int dot = typeAndMethod.LastIndexOf('.'), hash = typeAndMethod.LastIndexOf('#', dot);
+		int dot = typeAndMethod.LastIndexOf('.');
+		if (dot < 0) {
+			Console.WriteLine("tap: Type.Method [arg]");
+			return;
+		}
+		int hash = typeAndMethod.LastIndexOf('#', dot);
 		string typeName = typeAndMethod.Substring(0, hash < 0 ? dot : hash), method = typeAndMethod.Substring(dot + 1);
 		int n = hash < 0 ? 1 : int.Parse(typeAndMethod.Substring(hash + 1, dot - hash - 1), CultureInfo.InvariantCulture);
 		Component target = Targets(typeName).Skip(n - 1).FirstOrDefault();

@@ -32,6 +32,9 @@ public class StartScreenTests
 		Game.RunUntil(() => Game.Find<DialogBase>() != null);
 		Assert.True(File.Exists(Path.Combine(dir, "Assets/master/mst_tips")));
 		Assert.False(File.Exists(Path.Combine(dir, "Download/downloadList")));
+		// the app closed at the terms starts at them again (the user file holds no login hash yet)
+		Game.Launch();
+		Game.RunUntil(() => Game.Find<DialogBase>() != null);
 
 		Game.Tap("DialogBase.OnClickButton", "2");
 		Game.Tap("DialogBase.OnClickButton", "3");

@@ -89,6 +89,6 @@ public class Data_base
 	public bool tryGetData(string name, out object obj)
 	{
 		obj = null;
-		return m_HashTable != null ? m_HashTable.TryGetValue(name, out obj) : false;
+		return m_HashTable != null ? m_HashTable.TryGetValue(name, out obj) && obj != null : false;
 	}
 }
