@@ -277,6 +277,7 @@ public class PlayerParameter {
 		weekScore = param.weekScore;
 		facebookUserId = param.facebookUserId;
 		userId = param.userId;
+		userUniqueId = param.userUniqueId;
 		loginHash = param.loginHash;
 		masterVersion = param.masterVersion;
 		rankNo = param.rankNo;

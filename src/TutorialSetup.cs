@@ -124,6 +124,13 @@ public class TutorialSetup : MonoBehaviour
 				areaBackGround = ab;
 			}));
 
+		// ステージ情報が取得できなければスタート画面に戻る
+		if (areaInfoList == null)
+		{
+			LoadingManager.LoadLevel(1);
+			yield break;
+		}
+
 		// 遊ぶステージ番号を抽出
 		var stageIndex = areaInfoList.Length;
 		for (var i = 0; i < areaInfoList.Length; ++i)
@@ -140,7 +147,7 @@ public class TutorialSetup : MonoBehaviour
 		if (s_IsSkipAll)
 		{
 			// チュートリアルスキップ
-			yield return StartCoroutine(SkipCoroutine(areaInfoList[stageIndex].stage_id));
+			yield return StartCoroutine(SkipCoroutine(stageIndex < areaInfoList.Length ? areaInfoList[stageIndex].stage_id : 0));
 			yield break;
 		}
 
@@ -402,7 +409,7 @@ public class TutorialSetup : MonoBehaviour
 			yield return null;
 		}
 
-		if (callBack != null)
+		if (callBack != null && stageObj != null)
 		{
 			callBack((stageObj as List<object>).Select(o => new Data.Data_getAreaInfo(o)).ToArray(), stageImageName, areaBackGround);
 		}

@@ -102,6 +102,14 @@ public class StartScreenTests
 		Status.instance.masterVersion = 0;
 		Status.instance.LoadUserData();
 		Assert.Equal(2, Status.instance.masterVersion);
+
+		// an answer without a download list: nothing to download, the update ends as well
+		LaunchRegistered(1);
+		Game.Server.MasterVersion = 2;
+		Game.Server.Apis["download/downloadList"] = f => new Dictionary<string, object>();
+		Game.RunUntil(() => Status.instance.masterVersion == 2);
+		Game.Tap("DataUpdate.ButtonEndDownLoad");
+		Game.RunUntil(AtStart);
 	}
 
 	[Fact]

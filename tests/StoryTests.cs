@@ -131,5 +131,27 @@ public class StoryTests
 		Game.Tap("DialogBase.OnClickButton", "0");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
 		Assert.Equal("0", Game.Server.LastForm["user/tutorialSkip"]["stage_id"]);
+
+		// a stage given up (DralaVanPaz.GiveUP) skips the rest, every stage cleared or not
+		player = LaunchToStart();
+		for (int i = 1; i <= 3; i++) {
+			player.Stage(100, i).Clear = 1;
+		}
+		TutorialSetup.s_IsSkipAll = true;
+		Game.Tap("StartScreen.OnClickButtonStart");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
+		Assert.Equal("0", Game.Server.LastForm["user/tutorialSkip"]["stage_id"]);
+	}
+
+	[Fact]
+	public void AFailedStageListTakesTheFirstTutorialBackToTheStartScreen() {
+		LaunchToStart();
+		Game.Server.ForceCode = 1;
+		Commands.Tap("StartScreen.OnClickButtonStart");
+		Game.RunUntil(() => Game.Server.Requests.Contains("user/getTutorialStageInfo"));
+		Game.Server.ForceCode = 0;
+		Game.RunUntil(() => Application.loadedLevel == Scene.StartScreen && GameObject.Find("startObj") != null);
+		Game.Tap("StartScreen.OnClickButtonStart");
+		Game.RunUntil(() => Application.loadedLevel == Scene.FirstTutorial && Game.Find<DialogBase>() != null);
 	}
 }

@@ -183,7 +183,10 @@ public class TutorialStep : MonoBehaviour
 	 */
 	void Start()
 	{
-		stickTrans.gameObject.SetActive(isEnableStickAnim);
+		if (stickTrans != null)
+		{
+			stickTrans.gameObject.SetActive(isEnableStickAnim);
+		}
 	}
 
 	void OnEnable()

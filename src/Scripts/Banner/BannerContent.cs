@@ -46,6 +46,7 @@ public class BannerContent : MonoBehaviour {
 
 		yield return www;
 		bannerImg.mainTexture = www.texture;
+		www.Dispose();
 		this.finishSetting = true;
 	}
 	

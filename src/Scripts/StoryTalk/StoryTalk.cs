@@ -116,6 +116,11 @@ public class StoryTalk : MonoBehaviour
             AssetBundleManager.Unload(m_BackgroundBundle, true);
             m_BackgroundBundle = null;
         }
+        if (m_FaceIconAtlasBundle != null)
+        {
+            AssetBundleManager.Unload(m_FaceIconAtlasBundle, true);
+            m_FaceIconAtlasBundle = null;
+        }
         m_FaceIconAtlas = null;
     }
 

@@ -690,6 +690,9 @@ public class Title : MenuContents
 			m_SaleIcon.Hide();
 		}
 
+		// 前回のキャンペーンバナー切り替えコルーチンを止める
+		StopCoroutine("CampaignSwitchingCoroutine");
+
 		// キャンペーン画像ダウンロード
 		yield return StartCoroutine(DownloadCampaignImageCoroutine());
 
@@ -699,7 +702,7 @@ public class Title : MenuContents
 			m_CampaignObj.SetActive(true);
 
 			// キャンペーンバナー切り替えコルーチン開始
-			StartCoroutine(CampaignSwitchingCoroutine());
+			StartCoroutine("CampaignSwitchingCoroutine");
 		}
 		else
 		{
@@ -752,6 +755,10 @@ public class Title : MenuContents
 	{
 		if (Global.IsOpeningScoreattackEvent())
 		{
+			if (m_CampaignTextureList != null)
+			{
+				m_CampaignTextureList.ForEach(Destroy);
+			}
 			m_CampaignTextureList = new List<Texture2D>();
 
 			foreach (Data_login.ScoreattackEvent ev in Global.scoreattackEventList)
@@ -764,6 +771,7 @@ public class Title : MenuContents
 				{
 					m_CampaignTextureList.Add(dl.texture);
 				}
+				dl.Dispose();
 			}
 		}
 	}

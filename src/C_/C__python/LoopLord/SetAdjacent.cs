@@ -74,18 +74,18 @@ public class SetAdjacent : MonoBehaviour {
 		case UIWidget.Pivot.Top:
 		case UIWidget.Pivot.TopRight:
 			top = neighbor.transform.localPosition.y;
-			bottom = neighbor.transform.localPosition.y + height;
+			bottom = neighbor.transform.localPosition.y - height;
 			break;
 		case UIWidget.Pivot.Left:
 		case UIWidget.Pivot.Center:
 		case UIWidget.Pivot.Right:
-			top = neighbor.transform.localPosition.y - height / 2.0f;
-			bottom = neighbor.transform.localPosition.y + height / 2.0f;
+			top = neighbor.transform.localPosition.y + height / 2.0f;
+			bottom = neighbor.transform.localPosition.y - height / 2.0f;
 			break;
 		case UIWidget.Pivot.BottomLeft:
 		case UIWidget.Pivot.Bottom:
 		case UIWidget.Pivot.BottomRight:
-			top = neighbor.transform.localPosition.y - height;
+			top = neighbor.transform.localPosition.y + height;
 			bottom = neighbor.transform.localPosition.y;
 			break;
 		}

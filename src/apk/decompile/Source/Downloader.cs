@@ -75,7 +75,10 @@ public class Downloader : MonoBehaviour
 	{
 		m_DownloadList = new DownloadList();
 		m_DownloadList.SetData(obj, this);
-		m_NowDownloading.AddRange(m_DownloadList.datas);
+		if (m_DownloadList.datas != null)
+		{
+			m_NowDownloading.AddRange(m_DownloadList.datas);
+		}
 		if (m_UpdateMasterVersion != ServerAccess.master_version)
 		{
 			if (DralaVanFile.Exists("Download/master_version"))

@@ -105,6 +105,9 @@ public class DralaVanFile
 	}
 
 	private static byte[] Decrypt(byte[] data) {
+		if (data.Length < 16) {
+			return null;
+		}
 		using (Aes aes = Aes.Create()) {
 			aes.Key = cryptKey;
 			return aes.DecryptCbc(new ReadOnlySpan<byte>(data, 16, data.Length - 16), new ReadOnlySpan<byte>(data, 0, 16));

@@ -41,7 +41,7 @@ public class DralaVanWebView : MonoBehaviour {
 		isShowing = true;
 
 		GameObject obj = new GameObject( "DralaVanWebView" );
-		s_MonoInstance	=	obj.AddComponent<MonoBehaviour>();
+		s_MonoInstance	=	obj.AddComponent<DralaVanWebView>();
 
 		s_MonoInstance.StartCoroutine( UpdateViewCoroutine() );
 	}

@@ -497,8 +497,14 @@ public class StartScreen : MonoBehaviour
 		//タッチガード有効化
 		touchGuard.enabled = true;
 		//ログイン
-		yield return login.Request(null);
+		bool result = false;
+		yield return login.Request(r => {result = r;});
 		//タッチガード無効化
 		touchGuard.enabled = false;
+		if(result == false)
+		{
+			errorMessage.text = login.errorMessage;
+			errorMessageDialog.Open();
+		}
 	}
 }

@@ -88,6 +88,7 @@ public class Opening : MonoBehaviour
 			break;
 		// YES
 		case 1:
+			StopCoroutine("WaitEndCoroutine");
 			Next ();
 			break;
 		case 2: //オプション
