@@ -6,9 +6,9 @@ using Xunit;
 public class ShopTests
 {
 	/// <summary>A registered player past the first tutorial on a phone where the game never ran (and no purchase is owned).</summary>
-	static GameServer.Player NewPlayer() {
+	static GameServer.Player NewPlayer(System.Action<System.Text.Json.Nodes.JsonObject> data = null) {
 		GoogleIAB.Reset();
-		return Game.NewPlayer();
+		return Game.NewPlayer(null, data);
 	}
 
 	/// <summary>Launches the app, goes from the title to the shop by the button (the Facebook advice ends as not logged in)
@@ -87,7 +87,8 @@ public class ShopTests
 
 	[Fact]
 	public void TheItemWindowCountsWithinLimitsAndBuyingAddsTheItemsForTheirCubes() {
-		GameServer.Player player = NewPlayer();
+		GameServer.Player player = NewPlayer(data => data["item_shop_list"].AsArray().Add(System.Text.Json.Nodes.JsonNode.Parse(
+			"{\"mst_item_shop_id\":90,\"product_name\":\"セット\",\"description\":\"\",\"image_path\":\"item021\",\"add_item\":[{\"mst_item_id\":21,\"item_num\":1},{\"mst_item_id\":22,\"item_num\":1}],\"bonus_item\":[],\"price\":3}")));
 		player.Items[21] = 97;
 		ToShop();
 		Game.Tap("Shop.OnClickItemTab");
@@ -102,7 +103,7 @@ public class ShopTests
 		Assert.Equal(99, player.Items[21]);
 		Assert.Equal(8, player.Cube);
 		Assert.Equal(8, Status.instance.cube);
-		Assert.Contains("haveLabel: 所持数×99", Commands.Show());
+		Assert.Single(Commands.Show().Split('\n'), l => l.EndsWith("haveLabel: 所持数×99"));	// not the set's
 		Assert.DoesNotContain("buyItemWindow", Commands.Show());
 
 		TapItem<ShopItemTabItem>(0);
@@ -156,6 +157,13 @@ public class ShopTests
 		Assert.NotNull(GameObject.Find("popupNGCube(Clone)"));
 		Game.Tap("Popup.ButtonOk");
 		Assert.NotNull(GameObject.Find("cubeTabPrefab(Clone)"));
+
+		// priced in chips, an egg asks the chips held, not the cubes spent
+		Game.Tap("Shop.OnClickEggTab");
+		Game.Find<EggShop>().priceType = EggShop.PriceType.CHIP;
+		Game.Tap("EggPanel.ButtonBuy");
+		Game.Tap("Popup.ButtonOk");
+		Assert.NotNull(GameObject.Find("popupOK(Clone)"));
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ public class EggPanel : MonoBehaviour {
 
 	public Kind kind {
 		get {
-			if (lbPriceCube.gameObject.activeInHierarchy)
+			if (lbPriceCube.gameObject.activeSelf)
 				return Kind.Pratinum;
 			return Kind.Pure;
 		}

@@ -80,7 +80,7 @@ public class EggShop : MonoBehaviour
                 break;
 
             case PriceType.CHIP:
-                CheckPrice(Status.instance.cube, Popup.Kind.Dialog, popupNGChip);
+                CheckPrice(Status.instance.chip, Popup.Kind.Dialog, popupNGChip);
                 break;
 
             case PriceType.ITEM:

@@ -157,7 +157,7 @@ public class ShopBuyItemWindow : MonoBehaviour
     public YieldInstruction Open(UIAtlas iconAtlas, ShopItemTabItem itemTabItem, Action callBack = null)
     {
         this.itemTabItem = itemTabItem;
-        this.limitBuyNum = MAX_BUY_NUM - itemTabItem.haveNum;
+        this.limitBuyNum = MAX_BUY_NUM - Mathf.Max(itemTabItem.haveNum, 0);
 
         ChangeBuyNum(1);
         this.itemNameLabel.text = itemTabItem.itemData.product_name;

@@ -32,7 +32,7 @@ public class ShopItemTab : MonoBehaviour
             this.underConstruction.SetActive(false);
         }
 
-        for (int i = 0; i < itemDataList.Length; i++)
+        for (int i = 0; itemDataList != null && i < itemDataList.Length; i++)
         {
             mst_item mstItem = mstItemList.FirstOrDefault(m => (int)m.mst_item_id == itemDataList[i].add_item[0].mst_item_id);
             if (mstItem == null)

@@ -75,6 +75,10 @@ public class ShopItemTabItem : MonoBehaviour
 
                 this.saleScheduleLabel.text = Shop.ConvertSaleScheduleText(saleEndTime) + "まで";
             }
+            else
+            {
+                this.nameLabel.text += ("×" + itemData.add_item.Length.ToString());
+            }
         }
 
         else
@@ -93,7 +97,7 @@ public class ShopItemTabItem : MonoBehaviour
     {
         foreach (Data_user_item itm in Status.instance.itemList)
         {
-            if (itm.mst_item_id == mstItem.mst_item_id)
+            if (this.haveNum != EMPTY_HAVE_NUM && itm.mst_item_id == mstItem.mst_item_id)
             {
                 this.userItem = itm;
                 SetHaveNum((int)this.userItem.item_num);

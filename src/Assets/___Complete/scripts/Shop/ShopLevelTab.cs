@@ -34,7 +34,7 @@ public class ShopLevelTab : MonoBehaviour
             this.underConstruction.SetActive(false);
         }
 
-        for (int i = 0; i < levelDataList.Length; i++)
+        for (int i = 0; levelDataList != null && i < levelDataList.Length; i++)
         {
             CreateItem(i, levelDataList[i], buttonBuyCallBack);
         }
