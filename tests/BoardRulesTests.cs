@@ -226,6 +226,20 @@ public class BoardRulesTests
 	}
 
 	[Fact]
+	public void APanelAtItsAppearMaxComesBackOnceLinesTakeItUnderItsMax() {
+		Play(3, 2, data: d => {
+			System.Text.Json.Nodes.JsonNode board = d["areas"][2]["stages"][1]["stage_data"];
+			board["appear_rate"] = System.Text.Json.Nodes.JsonNode.Parse("[ { \"panel_id\": 10021000, \"panel_rate\": 100 }, { \"panel_id\": 10085000, \"panel_rate\": 100 }, { \"panel_id\": 10063000, \"panel_rate\": 1 } ]");
+			board["appear_max"] = System.Text.Json.Nodes.JsonNode.Parse("[ { \"panel_id\": 10021000, \"panel_max\": 7 }, { \"panel_id\": 10085000, \"panel_max\": 0 } ]");
+		});
+		Started();
+		// the bottom row holds the seven pinks allowed, so the rows above came from the rest of the rates
+		Assert.Equal(7, Board().Count(p => p.panelId == 10021000));
+		Drag(Cells(0, 0, 1, 0, 2, 0));
+		Assert.True(Board().Count(p => p.panelId == 10021000) > 4);
+	}
+
+	[Fact]
 	public void ATutorialStageShowsItsStepsPausesTheBoardForItsWindowAndLetsOnlyItsGuidesLineBeDeleted() {
 		Play(3, 12);
 		Started();

@@ -1073,16 +1073,17 @@ public partial class DralaVanPaz : MonoBehaviour
                     target.PlayScaleAnime(1.2f, 0.5f);
                     this.feverUsePanels.Add(target);
                     this.usePanels.Add(target);
+                    int nextMode = mode;
                     if (begin.color != target.color)
                     {
-                        mode ^= 1;
+                        nextMode ^= 1;
                     }
                     if (begin.animal != target.animal)
                     {
-                        mode ^= 2;
+                        nextMode ^= 2;
                     }
                     yield return new WaitForSeconds(panelFevTime);
-                    yield return StartCoroutine(this.CheckFeverBlock(range_x, range_y, target.selectNo, selectCount - 1, mode));
+                    yield return StartCoroutine(this.CheckFeverBlock(range_x, range_y, target.selectNo, selectCount - 1, nextMode));
                 }
             }
         }

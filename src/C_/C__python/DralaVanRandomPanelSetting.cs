@@ -18,7 +18,7 @@ public class DralaVanRandomPanelSetting<KeyType> {
 
 	// コピーコンストラクタ
 	public DralaVanRandomPanelSetting( DralaVanRandomPanelSetting<KeyType> instance ) {
-		numeratorList = new List<RandomRange> ( instance.numeratorList );
+		numeratorList = new List<RandomRange> ( instance.numeratorList.Select ( data => new RandomRange { key = data.key, numerator = data.numerator } ) );
 		this.denominator = instance.denominator;
 	}
 	

@@ -540,7 +540,7 @@ public partial class DralaVanPaz : MonoBehaviour
         /// <param name="ids">使わないID情報</param>
         public void IgnoreIds(List<int> ids)
         {
-            if(this.ignoreSelect == null) this.ignoreSelect = new RandomSelect<int>(this.randomSelect);
+            this.ignoreSelect = new RandomSelect<int>(this.randomSelect);
             this.ignoreSelect.Remove(d => ids.Contains(d));
         }
 

@@ -120,13 +120,13 @@ public partial class DralaVanPaz : MonoBehaviour
 		};
 
 		Global.ColorId[] appearColors;
-		if (Global.stageTypeData.appear_rate != null) {
-			appearColors = Global.stageTypeData.appear_rate
+		if (stageData.appear_rate != null) {
+			appearColors = stageData.appear_rate
 				.Where(p => p.panel_rate > 0 && isNormalColor(p.panel_id))
 				.Select(p => PanelIdToColorId(p.panel_id))
 				.ToArray();
-		} else if (Global.stageTypeData.appear_list != null) {
-			appearColors = Global.stageTypeData.appear_list
+		} else if (stageData.appear_list != null) {
+			appearColors = stageData.appear_list
 				.Where(id => isNormalColor(id))
 				.Select(id => PanelIdToColorId(id))
 				.ToArray();
@@ -134,7 +134,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			appearColors = new Global.ColorId[]{};
 		}
 
-		var stagePanelsColors = Global.stageTypeData.stage_panels
+		var stagePanelsColors = stageData.stage_panels
 			.Where(p => isNormalColor(p.panel_id))
 			.Select(p => PanelIdToColorId(p.panel_id))
 			.ToArray();

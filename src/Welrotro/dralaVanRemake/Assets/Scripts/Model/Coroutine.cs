@@ -62,6 +62,7 @@ namespace Piyo
 		}
 
 		private static void Run(string key, IEnumerator routine) {
+			Stop(key);
 			if (runner == null) {
 				GameObject obj = new GameObject("Piyo.Coroutine");
 				UnityEngine.Object.DontDestroyOnLoad(obj);
