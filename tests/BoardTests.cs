@@ -220,6 +220,21 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void AScoreAttackEndAnsweredWithoutAnItemListStillShowsTheResult() {
+		Play(0, 0, Global.GameMode.ScoreAttack);
+		System.Func<Dictionary<string, string>, object> end = Game.Server.Apis["game/scoreattack_end"];
+		Game.Server.Apis["game/scoreattack_end"] = f => {
+			Dictionary<string, object> answer = (Dictionary<string, object>)end(f);
+			answer.Remove("item_list");
+			return answer;
+		};
+		Started();
+		Drag(Path(3, p => true));
+		Game.RunUntil(() => Label("lbResultScoreNum") != "0" && Label("lbResultScoreNum") == Label("lbScoreNum"));
+		Assert.Empty(Status.instance.itemList);
+	}
+
+	[Fact]
 	public void ARetriedGameStartsAfreshItsScoringAndTheLogsStoryEndSends() {
 		Play(3, 1);
 		Started();

@@ -137,6 +137,14 @@ public class RankingTests
 		Assert.Contains("サブライフを使いますか？", Commands.Show());
 		Assert.Equal(Scene.Ranking, Application.loadedLevel);
 		Assert.Equal(0, player.Life);
+		// a failed restore heals nothing: the cubes are offered next, and play asks again after cancel
+		Game.Server.ForceCode = 500;
+		Game.Tap("ItemCheckWindow.OnButtonOK");
+		Game.Server.ForceCode = 0;
+		Assert.Contains("キューブ×5で回復しますか？", Commands.Show());
+		Game.Tap("ItemCheckWindow.OnButtonCancel");
+		Game.Tap("Ranking.ButtonPlay");
+		Assert.Contains("サブライフを使いますか？", Commands.Show());
 		Game.Tap("ItemCheckWindow.OnButtonOK");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
 		Assert.Equal(0, player.LifeItemNum);
@@ -149,6 +157,16 @@ public class RankingTests
 		Game.Tap("Ranking.ButtonPlay");
 		Assert.Null(Game.Find<HowToPlay>());
 		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+	}
+
+	[Fact]
+	public void PlayTappedTwiceBeforeTheAnswerStartsOneGameWithOneLife() {
+		GameServer.Player player = OpenRanking(p => PlayerPrefs.SetInt(Global.PlayerPrefsKey.rankingTutorialFlag, 0));
+		Commands.Tap("Ranking.ButtonPlay");
+		Commands.Tap("Ranking.ButtonPlay");
+		Game.RunUntil(() => Application.loadedLevel == Scene.Game);
+		Assert.Equal(1, Game.Server.Requests.Count(r => r == "game/scoreattack_start"));
+		Assert.Equal(4, player.Life);
 	}
 
 	[Fact]

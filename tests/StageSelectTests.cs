@@ -258,4 +258,32 @@ public class StageSelectTests
 		Game.Tap("AreaSelect.OnClickClose");
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
 	}
+
+	[Fact]
+	public void AProgressAnsweredWithoutAnItemListStillOpensTheAreaList() {
+		LogIn();
+		Func<Dictionary<string, string>, object> progress = Game.Server.Apis["star/getMyProgress"];
+		Game.Server.Apis["star/getMyProgress"] = f => {
+			Dictionary<string, object> answer = (Dictionary<string, object>)progress(f);
+			answer.Remove("item_list");
+			return answer;
+		};
+		OpenStageSelect();
+		Assert.Equal("0", Label("totalStarLabel"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void AFailedProgressAreaListOrAreaInfoRequestGoesBackToTheTitle() {
+		LogIn();
+		ToTitle();
+		foreach (string api in new[] { "star/getMyProgress", "area/getAreaList", "area/newGetAreaInfo" }) {
+			Func<Dictionary<string, string>, object> answer = Game.Server.Apis[api];
+			Game.Server.Apis[api] = f => { throw new GameServer.ApiError(500, "error"); };
+			Game.Tap("Title.ButtonStory");
+			RunUntil(() => Game.Find<Title>() != null && DralaVanFade.IsEndFadeIn());
+			Game.Server.Apis[api] = answer;
+		}
+		Assert.Empty(Engine.Errors);
+	}
 }

@@ -20,6 +20,7 @@ public class RankScore : MonoBehaviour
 		string str = num.ToString(format);
 		for(int i = 0; i < uisScore.Length; ++i)
 		{
+			uisScore[i].gameObject.SetActive(true);
 			if('0' <= str[i] && str[i] <= '9')
 			{
 				uisScore[i].spriteName = spriteName[str[i] - '0'];

@@ -643,6 +643,8 @@ public class StageSelect : MonoBehaviour
     private void Failed(string error)
     {
         Debug.Log("error :: " + error);
+        StopAllCoroutines();
+        StartCoroutine(MoveTitleCoroutine());
     }
 
     private void StartGame()

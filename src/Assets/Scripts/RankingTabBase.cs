@@ -120,6 +120,7 @@ public abstract class RankingTabBase : MonoBehaviour {
 		} else {
 			tex = www.texture;
 		}
+		www.Dispose();
 		if(callBack != null) callBack(tex);
 	}
 

@@ -52,7 +52,7 @@ public class Data_getMyProgress : Data_base
 			area_rewards = new Data_rewards[0];
 		}
 
-		item_list = (getData("item_list") as List<object>).Select(o => new Data_user_item(o)).ToList();
+		item_list = (getData("item_list") as List<object> ?? new List<object>()).Select(o => new Data_user_item(o)).ToList();
 		user_cube = Data.GetInt(this, "user_cube");
 		user_chip = Data.GetInt(this, "user_chip");
 		next_reward_item_name = Data.GetString(this, "next_reward_item_name");

@@ -851,7 +851,7 @@ public static class Data
 			//プレイヤーのチケットの状態情報(life_data)
 			life_data = new LifeData(getData("life_data"));
 			//取得したアイテムリスト(item_list)
-			item_list = (getData("item_list") as List<object>).Select(o => new Data_user_item(o)).ToList();
+			item_list = (getData("item_list") as List<object> ?? new List<object>()).Select(o => new Data_user_item(o)).ToList();
 		}
 
 		public class UserData : Data_base

@@ -114,7 +114,7 @@ public class ItemCheckWindow : MonoBehaviour
 
 	// ライフを回復させるコルーチン
 	private IEnumerator HealLifeCoroutine(int spendType, System.Action<bool> resultCallBack) {
-		bool result = true;
+		bool result = false;
 		Connecting.PlusCount(0.5f);
 		yield return StartCoroutine( RequestAllHealLife(spendType, (bool r) => {
 			result = r;

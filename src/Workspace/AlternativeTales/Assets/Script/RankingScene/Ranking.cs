@@ -328,6 +328,12 @@ public class Ranking : MonoBehaviour
     /// </summary>
     void BactToTitle()
     {
+        foreach (var sound in soundList)
+        {
+            sound.RequestUnload();
+        }
+        soundList.Clear();
+
         LoadingManager.LoadLevel( 2 );
     }
 
@@ -342,6 +348,7 @@ public class Ranking : MonoBehaviour
 
         SoundManager.PlaySE(SoundManager.eSeResource.Decide);
 
+        this.isPressPlayButton = true;
         RequestGameStart();
     }
 
@@ -361,7 +368,7 @@ public class Ranking : MonoBehaviour
         }
         hash[ "item_id" ] = selectItems;
 
-        ServerAccess.Request( "game/scoreattack_start", hash, SuccessGameStartRequest, null );
+        ServerAccess.Request( "game/scoreattack_start", hash, SuccessGameStartRequest, s => isPressPlayButton = false );
     }
 
     /// <summary>
@@ -370,6 +377,7 @@ public class Ranking : MonoBehaviour
     void SuccessGameStartRequest( object obj )
     {
         var data = new Data.ScoreAttackStart( obj );
+        isPressPlayButton = false;
 
         if( data.result == Data.ScoreAttackStart.SUCCESS )        // ゲームスタートシーンに移行
         {
