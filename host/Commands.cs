@@ -26,16 +26,16 @@ public static class Commands
 			break;
 		case "touch":
 		case "drag":
-			float number;
-			if (!words.Skip(1).All(w => float.TryParse(w, NumberStyles.Float, CultureInfo.InvariantCulture, out number))) {
+			float[] xy = words.Skip(1).Select(Number).ToArray();
+			if (xy.Any(float.IsNaN)) {
 				Console.WriteLine(words[0] + ": x y ...");
 				return true;
 			}
-			Drag(words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray());
+			Drag(xy);
 			break;
 		case "wait":
-			float seconds;
-			if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds)) {
+			float seconds = words.Length > 1 ? Number(words[1]) : float.NaN;
+			if (float.IsNaN(seconds)) {
 				Console.WriteLine("wait: seconds");
 				return true;
 			}
@@ -50,6 +50,12 @@ public static class Commands
 		}
 		Engine.RunSeconds(SettleSeconds);
 		return true;
+	}
+
+	/// <summary>The number a command gives in a word (NaN where the word is none).</summary>
+	static float Number(string word) {
+		float number;
+		return float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : float.NaN;
 	}
 
 	/// <summary>Sends Method to the active object holding a Type component (else to the active object named Type), as a tapped
