@@ -89,7 +89,7 @@ public class EggShop : MonoBehaviour
         }
     }
 
-    void CheckPrice(float value, Popup.Kind pupupKind, PopupContents popupNG)
+    void CheckPrice(float value, Popup.Kind popupKind, PopupContents popupNG)
     {
         if (value >= 1f)
         {
@@ -97,7 +97,7 @@ public class EggShop : MonoBehaviour
         }
         else
         {
-            PopupManager.OpenPopup(pupupKind, popupNG.gameObject).callbackOK = GoToRequisiteShop;
+            PopupManager.OpenPopup(popupKind, popupNG.gameObject).callbackOK = GoToRequisiteShop;
         }
     }
 

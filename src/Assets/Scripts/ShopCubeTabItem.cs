@@ -15,8 +15,8 @@ public class ShopCubeTabItem : MonoBehaviour {
 	private System.Action<Data_cubeShop> buttonBuyCallBack;
 	private Data_cubeShop cubeData;
 	
-	public void Init(DateTime nowTime, Data_cubeShop cubeData, Action<Data_cubeShop> buttonBayCallBack) {
-		this.buttonBuyCallBack = buttonBayCallBack;
+	public void Init(DateTime nowTime, Data_cubeShop cubeData, Action<Data_cubeShop> buttonBuyCallBack) {
+		this.buttonBuyCallBack = buttonBuyCallBack;
 		this.cubeData = cubeData;
 		
 		this.priceLabel.text = cubeData.product_price.ToString();

@@ -13,7 +13,7 @@ public class AnimalPanelIcon
 		HAMSTER	= 4,
 	};
 
-	const string IconTextureFolderPass = "Assets/Resources/";
+	const string IconTextureFolderPath = "Assets/Resources/";
 	
 	readonly string[] IconTextureNameList = 
 	{
@@ -52,9 +52,9 @@ public class AnimalPanelIcon
 		for( int index = 0; index < IconTextureNameList.Length; index++ )
 		{
 			iconTextureList[index] = new Texture2D( 0, 0 );
-			if( File.Exists( IconTextureFolderPass + IconTextureNameList[index] ) )	// 開発用の画像が無ければ空のまま
+			if( File.Exists( IconTextureFolderPath + IconTextureNameList[index] ) )	// 開発用の画像が無ければ空のまま
 			{
-				iconTextureList[index].LoadImage(LoadBytes( IconTextureFolderPass + IconTextureNameList[index] ));
+				iconTextureList[index].LoadImage(LoadBytes( IconTextureFolderPath + IconTextureNameList[index] ));
 			}
 		}
 	}

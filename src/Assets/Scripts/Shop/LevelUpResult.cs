@@ -88,13 +88,13 @@ public class LevelUpResult : MonoBehaviour
 
     public YieldInstruction Open(ShopLevelTabItem levelTabItem, Action callBack = null)
     {
-        int gakuy = Mathf.Clamp(levelTabItem.levelData.mst_animal_id, 1, 5);
-        this.charaSprite.spriteName = string.Format(Shop.CHARA_SPRITE_NAME_FORMAT, gakuy);
+        int animalId = Mathf.Clamp(levelTabItem.levelData.mst_animal_id, 1, 5);
+        this.charaSprite.spriteName = string.Format(Shop.CHARA_SPRITE_NAME_FORMAT, animalId);
         this.charaSprite.transform.localScale = Global.GetSpriteDefaultScale(this.charaSprite);
 
         this.beforeLevelLabel.text = "Lv." + levelTabItem.levelData.user_animal_lv.ToString();
         this.afterLevelLabel.text = "Lv." + levelTabItem.levelData.after_user_animal_lv.ToString();
-        this.levelUpText.text = LEVEL_UP_TEXTS[gakuy-1];
+        this.levelUpText.text = LEVEL_UP_TEXTS[animalId-1];
 
         // 次のレベルが10で割れない場合は、級アップ.
         if (levelTabItem.levelData.after_user_animal_lv % 10 != 0)
