@@ -152,8 +152,8 @@ public class Shop : MenuContents
     [SerializeField]
     private Transform backBoard;
 
-    private bool isWavLaw1 = false;
-    private bool isWavLaw2 = false;
+    private bool isLaw1Open = false;
+    private bool isLaw2Open = false;
 
     #region NGUI Impl
     private void SetTab(Tab tab)
@@ -710,10 +710,10 @@ public class Shop : MenuContents
     private void OnClickBack()
     {
         SoundManager.PlaySE(SoundManager.eSeResource.Back);
-		if(this.isWavLaw1 || this.isWavLaw2){
+		if(this.isLaw1Open || this.isLaw2Open){
             WebView.Close();
-            this.isWavLaw1 = false;
-            this.isWavLaw2 = false;
+            this.isLaw1Open = false;
+            this.isLaw2Open = false;
             this.anchor.gameObject.SetActive(true);
         }else{
             this.UnloadResourceFiles();
@@ -1008,13 +1008,13 @@ public class Shop : MenuContents
     private void ButtonLaw1()
     {
 		SoundManager.PlaySE(SoundManager.eSeResource.Decide);
-		if(this.isWavLaw2){
+		if(this.isLaw2Open){
             WebView.Close();
-            this.isWavLaw2 = false;
+            this.isLaw2Open = false;
         }
 
-        if(!this.isWavLaw1){
-            this.isWavLaw1 = true;
+        if(!this.isLaw1Open){
+            this.isLaw1Open = true;
             WebView.Open(URL1, this.backBoard);
             this.anchor.gameObject.SetActive(false);
         }
@@ -1023,13 +1023,13 @@ public class Shop : MenuContents
     private void ButtonLaw2()
     {
 		SoundManager.PlaySE(SoundManager.eSeResource.Decide);
-		if(this.isWavLaw1){
+		if(this.isLaw1Open){
             WebView.Close();
-            this.isWavLaw1 = false;
+            this.isLaw1Open = false;
         }
 
-        if(!this.isWavLaw2){
-            this.isWavLaw2 = true;
+        if(!this.isLaw2Open){
+            this.isLaw2Open = true;
             WebView.Open(URL2, this.backBoard);
             this.anchor.gameObject.SetActive(false);
         }
