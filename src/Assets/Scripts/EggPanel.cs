@@ -45,19 +45,15 @@ public class EggPanel : MonoBehaviour {
 	public int price {
 		get{
 			if (kind == Kind.Pratinum) {
-				string st = lbPriceCube.text.Replace(cube, string.Empty);
-				return int.Parse(st);
+				return int.Parse(lbPriceCube.text.Replace(cube, string.Empty));
 			}
-			string st2 = lbPriceChip.text.Replace(chip, string.Empty);
-			return int.Parse(st2);
+			return int.Parse(lbPriceChip.text.Replace(chip, string.Empty));
 		}
 		set {
 			if (kind == Kind.Pratinum) {
-				string text = value.ToString() + cube;
-				lbPriceCube.text = text;
+				lbPriceCube.text = value.ToString() + cube;
 			} else {
-				string text = value.ToString() + chip;
-				lbPriceChip.text = text;
+				lbPriceChip.text = value.ToString() + chip;
 			}
 		}
 	}

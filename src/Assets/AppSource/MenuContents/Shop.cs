@@ -645,8 +645,7 @@ public class Shop : MenuContents
         // チュートリアル中
         if (m_RunLevelTutorial)
         {
-            Data_levelShop data = levelTabItem.levelData;
-            bool stopLevelTutorial = CheckStopLevelTutorial(data);
+            bool stopLevelTutorial = CheckStopLevelTutorial(levelTabItem.levelData);
             if (stopLevelTutorial)
             {
                 m_LevelTutorial.WillLevelUp();
