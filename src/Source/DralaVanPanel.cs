@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
 using System;
-using Taltenia;
+using Piyo;
 
 public class DralaVanPanel : MonoBehaviour
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Taltenia;
 using UnityEngine;
 using ISoundHandle = SoundManager.ISoundHandle;
 
@@ -65,7 +64,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	/// </summary>
 	private float PanelHideEasing(float rate)
 	{
-		return Taltenia.Easing.easeOutBack(rate);
+		return Piyo.Easing.easeOutBack(rate);
 	}
 
 	/// <summary>

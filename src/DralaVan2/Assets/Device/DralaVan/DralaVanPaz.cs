@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Taltenia;
+using Piyo;
 
 public partial class DralaVanPaz : MonoBehaviour
 {
@@ -100,14 +100,14 @@ public partial class DralaVanPaz : MonoBehaviour
 			}
 
 			seFeverGaugeFlashList[feverCount].Play();
-			yield return StartCoroutine(Taltenia.Coroutine.RateTime(0, 0.25f, (rate) =>
+			yield return StartCoroutine(Piyo.Coroutine.RateTime(0, 0.25f, (rate) =>
 			{
 				feverWhite.alpha = rate;
 			}));
 
 			SetFeverCount(feverCount + (feverCount < newCount ? 1 : -1));
 
-			yield return StartCoroutine(Taltenia.Coroutine.RateTime(0, 0.25f, (rate) =>
+			yield return StartCoroutine(Piyo.Coroutine.RateTime(0, 0.25f, (rate) =>
 			{
 				feverWhite.alpha = 1f - rate;
 			}));
