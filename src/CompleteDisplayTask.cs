@@ -4,7 +4,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 	
 	const int COMP_BOTTON 		= 0;
 	const int COMP_LINE  		= 1;
-	const int COMP_COMBO  		= 2;
+	const int COMP_SCORE  		= 2;
 	const int COMP_ANIMAL 		= 3;
 	const int COMP_FOOD   		= 4;
 	const int COMP_BALL  		= 14;
@@ -82,7 +82,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 			spriteIcon.gameObject.SetActive(true);
 			labelCount.gameObject.SetActive(true);
 			break;
-		case COMP_COMBO:
+		case COMP_SCORE:
 			spriteLongIcon.gameObject.SetActive(true);
 			labelCount.gameObject.SetActive(true);
 			break;
@@ -125,7 +125,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 				}
 			}
 			break;
-		case COMP_COMBO:
+		case COMP_SCORE:
 			spriteLongIcon.spriteName="spanel506_0002";
 			break;
 		case COMP_LINE:
@@ -146,7 +146,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 			labelLine.text=string.Format("{0}",paramX);
 			labelCount.text=string.Format("{0:00}",paramY);
 			break;
-		case COMP_COMBO:
+		case COMP_SCORE:
 			labelCount.text=string.Format("{0}",paramX);
 			break;
 		case COMP_LINE:
@@ -168,7 +168,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 			Transform tfsys=spriteIcon.transform;
 			width=tfnum.localPosition.x-tfsys.localPosition.x+tfsys.localScale.x/2;
 			break;
-		case COMP_COMBO:
+		case COMP_SCORE:
 			Transform tfnum2=labelCount.transform;
 			Transform tfsys2=spriteLongIcon.transform;
 			Vector3 pos=tfsys2.localPosition;
@@ -279,7 +279,7 @@ public class CompleteDisplayTask:MonoBehaviour {
 				}
 			}
 			break;
-		case COMP_COMBO:
+		case COMP_SCORE:
 			paramCount=paz.GetScore();
 			if(oldCount!=paramCount){
 				if(paramX<=paramCount){
