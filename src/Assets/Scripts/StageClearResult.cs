@@ -72,17 +72,17 @@ public class StageClearResult : MonoBehaviour
 
 	IEnumerator ShowCoroutine(int score, int chip, AreaStatus.AreaType areaType)
 	{
-		string buttonSprite = string.Empty;
+		string starSprite = string.Empty;
 		switch (areaType)
 		{
-		case AreaStatus.AreaType.Story: buttonSprite = "result003_0001"; break;
-		case AreaStatus.AreaType.EX:    buttonSprite = "result003_0011"; break;
-		case AreaStatus.AreaType.Event: buttonSprite = "result003_0021"; break;
+		case AreaStatus.AreaType.Story: starSprite = "result003_0001"; break;
+		case AreaStatus.AreaType.EX:    starSprite = "result003_0011"; break;
+		case AreaStatus.AreaType.Event: starSprite = "result003_0021"; break;
 		}
 
 		for (int i = 0; i < 3; i++)
 		{
-			starImages[i].spriteName = buttonSprite;
+			starImages[i].spriteName = starSprite;
 			starImages[i].enabled = false;
 		}
 
