@@ -59,9 +59,9 @@ public class DralaVanUseItem : MonoBehaviour
 			itemButton[i].Setup(mstItems[i], itemNums[i], ItemButtonClickFunc);
 		}
 
-		var inX = -280f;
-		var outX = (itemButton.Length - itemListLength) * -90;
-		m_ListInOut = new ListInOut(itemList.transform, 1.0f, inX, outX);
+		var outX = -280f;
+		var inX = (itemButton.Length - itemListLength) * -90;
+		m_ListInOut = new ListInOut(itemList.transform, 1.0f, outX, inX);
 		m_ListInOut.rateFunc = (float r) => { return inOutCurve.Evaluate(r); };
 	}
 
