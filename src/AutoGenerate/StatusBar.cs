@@ -208,26 +208,26 @@ public class StatusBar : MonoBehaviour, IStatusEvent
 				return	this == null;
 		}
 
-		public void OnApplyStatus( PlayerParameter oldPrameter, PlayerParameter nowPrameter )
+		public void OnApplyStatus( PlayerParameter oldParameter, PlayerParameter nowParameter )
 		{
 				int diff;
 	
-				diff	=	nowPrameter.life - oldPrameter.life;
+				diff	=	nowParameter.life - oldParameter.life;
 				if( diff < 0 )
 				{
 					// ライフを減らしているならそのときの orgLife を渡してモーションを再生するアレ
-					UseLifeMotion( oldPrameter.life, -diff );
+					UseLifeMotion( oldParameter.life, -diff );
 				}
 				else if( diff > 0 )
 				{
 					// ライフを回復しているなら上に同じ orgLife 渡して回復モーションを再生するアレ
-					HealLifeMotion( oldPrameter.life, diff );
+					HealLifeMotion( oldParameter.life, diff );
 				}
 	
-				life		=	nowPrameter.life;
-				SetCube( nowPrameter.cube );
-				SetChip( nowPrameter.chip );
-				healItem	=	nowPrameter.healItem;
+				life		=	nowParameter.life;
+				SetCube( nowParameter.cube );
+				SetChip( nowParameter.chip );
+				healItem	=	nowParameter.healItem;
 		}
 
 		private	void	UseLifeMotion( int oldLife, int use )

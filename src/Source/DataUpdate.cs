@@ -70,7 +70,7 @@ public class DataUpdate : MonoBehaviour
 		{
 			PartytrackBypass.sendEvent(PartytrackBypass.eEvent.download_finish);
 		}
-		downloader.RemovePercnetChangeEvent(UpdateDownloadPercent);
+		downloader.RemovePercentChangeEvent(UpdateDownloadPercent);
 		downloader.gameObject.SetActive(false);
 		StopCoroutine("Wink");
 		ChangeDispEndDownload();

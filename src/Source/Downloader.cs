@@ -68,7 +68,7 @@ public class Downloader : MonoBehaviour
 		dictionary.Add("os_type", Global.deviceCd);
 		dictionary.Add("master_version", Status.instance.masterVersion);
 		dictionary.Add("first_flag", isFirst ? 1 : 0);
-		ServerAccess.Request("download/downloadList", dictionary, SuccessGetList, FaildGetList);
+		ServerAccess.Request("download/downloadList", dictionary, SuccessGetList, FailedGetList);
 	}
 
 	private void SuccessGetList(object obj)
@@ -94,7 +94,7 @@ public class Downloader : MonoBehaviour
 		StartCoroutine(StartDownload());
 	}
 
-	private void FaildGetList(string error)
+	private void FailedGetList(string error)
 	{
 	}
 
@@ -202,7 +202,7 @@ public class Downloader : MonoBehaviour
 		this.m_UpdateDownloadPercent += addEvent;
 	}
 
-	public void RemovePercnetChangeEvent(UpdatePercent removeEvent)
+	public void RemovePercentChangeEvent(UpdatePercent removeEvent)
 	{
 		this.m_UpdateDownloadPercent -= removeEvent;
 	}

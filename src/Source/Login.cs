@@ -22,10 +22,10 @@ public class Login : MonoBehaviour
 	{
 		this.onResult = onResult;
 		isFailed = false;
-		return StartCoroutine(RequestFuncsCoroutin());
+		return StartCoroutine(RequestFuncsCoroutine());
 	}
 
-	private IEnumerator RequestFuncsCoroutin()
+	private IEnumerator RequestFuncsCoroutine()
 	{
 		yield return StartCoroutine(RequestLogin());
 		yield return StartCoroutine(RequestApiBackup());

@@ -1,6 +1,6 @@
 public interface IStatusEvent
 {
-	void OnApplyStatus(PlayerParameter oldPrameter, PlayerParameter nowPrameter);
+	void OnApplyStatus(PlayerParameter oldParameter, PlayerParameter nowParameter);
 	bool IsEnable();
 }
 

@@ -5,7 +5,7 @@ public class NameInputJudge
 	private const int CapsMargin = 32;
 
 	// 特殊空白文字の文字コード.
-	public enum SpaceQaudNum :int {
+	public enum SpaceQuadNum :int {
 	    // 半角スペース.
 		HALF_WIDTH_SPACE_NUM    = 0x0020,
 
@@ -69,7 +69,7 @@ public class NameInputJudge
 		foreach( char work in charArray ){
 			// 特殊文字がスペース以外なら.
 			judge = false;
-			foreach(SpaceQaudNum name in Enum.GetValues(typeof(SpaceQaudNum))){
+			foreach(SpaceQuadNum name in Enum.GetValues(typeof(SpaceQuadNum))){
 			    if(work == (int)name){
 				judge = true;
 					break;

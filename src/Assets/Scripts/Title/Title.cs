@@ -125,7 +125,7 @@ public class Title : MenuContents
 	/// <summary> 起動時演出フラグ </summary>
 	private static bool s_IsAppBeginning = true;
 
-    #region MenuCanntents
+    #region MenuContents
     public override IEnumerator LoadCoroutine()
     {
         return base.LoadCoroutine();

@@ -461,7 +461,7 @@ public class StartScreen : MonoBehaviour
 		}else if (result == FacebookAccess.Result.Inherited) {
 			
 			facebookLoginObj.SetActive(false);
-			StartCoroutine(AppLoginCorotuien());
+			StartCoroutine(AppLoginCoroutine());
 			
 		} else {
 			facebookLoginObj.SetActive(true);
@@ -492,7 +492,7 @@ public class StartScreen : MonoBehaviour
 	/// アプリログイン強制ログイン
 	/// </summary>
 	/// <returns>The to connect coroutine.</returns>
-	private IEnumerator AppLoginCorotuien()
+	private IEnumerator AppLoginCoroutine()
 	{
 		//タッチガード有効化
 		touchGuard.enabled = true;
