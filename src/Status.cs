@@ -224,7 +224,7 @@ public class Status : MonoBehaviour {
 
 	public void ApplyParameter() {
 		eventReceiverList.RemoveAll((o) => {
-			if (o.IsEnable()) {
+			if (o.IsRemoveEvent()) {
 				return true;
 			} else {
 				o.OnApplyStatus(oldPlayerParameter, playerParameter);

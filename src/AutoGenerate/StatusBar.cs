@@ -203,7 +203,7 @@ public class StatusBar : MonoBehaviour, IStatusEvent
 			}
 		}
 
-		public bool IsEnable()
+		public bool IsRemoveEvent()
 		{
 				return	this == null;
 		}

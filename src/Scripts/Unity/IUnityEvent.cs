@@ -1,7 +1,7 @@
 public interface IStatusEvent
 {
 	void OnApplyStatus(PlayerParameter oldParameter, PlayerParameter nowParameter);
-	bool IsEnable();
+	bool IsRemoveEvent();
 }
 
 public interface IUnityEvent

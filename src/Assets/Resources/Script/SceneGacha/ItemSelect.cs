@@ -317,7 +317,7 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 		m_ItemLineList.ForEach(l => l.UpdateItem(nowPrameter.itemList));
 	}
 
-	public bool IsEnable()
+	public bool IsRemoveEvent()
 	{
 		return (this == null);
 	}
