@@ -47,6 +47,6 @@ public class Boot : MonoBehaviour {
 		Sound.SetVolume(Sound.Category.SE, volSe);
 		Global.panelSlideSpeed = (Global.PanelSlideSpeed)PlayerPrefs.GetInt(Global.PlayerPrefsKey.slideSpeed);
 
-        Application.LoadLevel(1);
+        Application.LoadLevel(Scene.StartScreen);
     }
 }

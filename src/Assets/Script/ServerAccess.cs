@@ -65,7 +65,7 @@ public class ServerAccess
 		next_app_version = data.next_app_version;
 		master_version = data.master_version;
 		if( Status.instance.masterVersion != -1 && master_version > Status.instance.masterVersion ) {
-			const int updateScene = 1;
+			const int updateScene = Scene.StartScreen;
 			if( Application.loadedLevel != updateScene ) {
 				SoundManager.StopBGM( DralaVanFade.GetFadeSpeed() );
 				instanceList.Clear();
@@ -79,7 +79,7 @@ public class ServerAccess
 		} else if( data.code == 902 ) {
 			VersionError( data );
 		} else if( data.code == 998 ) {
-			const int maintenanceScene = 7;
+			const int maintenanceScene = Scene.Maintenance;
 			Maintenance.text = data.code_message;
 			if( Application.loadedLevel != maintenanceScene ) {
 				DralaVanFade.StartFadeOut( () => LoadingManager.LoadLevel( maintenanceScene ), 0.25f );

@@ -425,7 +425,7 @@ public class StartScreen : MonoBehaviour
 		{
 			DralaVanFade.StartFadeOut(() => 
 			{
-				LoadingManager.LoadLevel(10);
+				LoadingManager.LoadLevel(Scene.FirstTutorial);
 			}
 			, 0.25f);
 		}
@@ -433,7 +433,7 @@ public class StartScreen : MonoBehaviour
 		{
 			DralaVanFade.StartFadeOut(() => 
 			{
-				LoadingManager.LoadLevel(2);
+				LoadingManager.LoadLevel(Scene.Title);
 			}
 			, 0.25f);
 		}

@@ -74,7 +74,7 @@ public class Opening : MonoBehaviour
 		DralaVanFade.StartFadeOut(delegate {
 			SoundManager.UnLoadBGM(SoundManager.eBgmResource.Title);
 			// Load Scene is Log In
-			LoadingManager.LoadLevel( 4 );
+			LoadingManager.LoadLevel( LoadingManager.eLevelKind.StageSelect );
 		}, 0.25f);
 	}
 
