@@ -59,7 +59,7 @@ public class Downloader : MonoBehaviour
 		m_NowDownloading = new List<DownloadData>();
 		m_EndDownload = end;
 		m_EndDownloadList = string.Empty;
-		if (DralaVanFile.Exists("Download/master_version"))
+		if (DralaVanFile.Exists(CONST_SAVE_VERSION))
 		{
 			yield return LoadMasterVersion();
 		}
@@ -68,7 +68,7 @@ public class Downloader : MonoBehaviour
 		dictionary.Add("os_type", Global.deviceCd);
 		dictionary.Add("master_version", Status.instance.masterVersion);
 		dictionary.Add("first_flag", isFirst ? 1 : 0);
-		ServerAccess.Request("download/downloadList", dictionary, SuccessGetList, FailedGetList);
+		ServerAccess.Request(CONST_GET_DOWNLOAD_LIST_URL, dictionary, SuccessGetList, FailedGetList);
 	}
 
 	private void SuccessGetList(object obj)
@@ -81,13 +81,13 @@ public class Downloader : MonoBehaviour
 		}
 		if (m_UpdateMasterVersion != ServerAccess.master_version)
 		{
-			if (DralaVanFile.Exists("Download/master_version"))
+			if (DralaVanFile.Exists(CONST_SAVE_VERSION))
 			{
-				DralaVanFile.Delete("Download/master_version");
+				DralaVanFile.Delete(CONST_SAVE_VERSION);
 			}
-			if (DralaVanFile.Exists("Download/downloadList"))
+			if (DralaVanFile.Exists(CONST_SAVE_LIST))
 			{
-				DralaVanFile.Delete("Download/downloadList");
+				DralaVanFile.Delete(CONST_SAVE_LIST);
 			}
 		}
 		m_UpdateMasterVersion = ServerAccess.master_version;
@@ -123,7 +123,7 @@ public class Downloader : MonoBehaviour
 			m_EndDownloadList = m_EndDownloadList + ddata.download_url + "\n";
 			yield return DralaVanFile.Start(delegate(DralaVanFile file)
 			{
-				file.SaveText(1, "Download/downloadList", m_EndDownloadList, true);
+				file.SaveText(1, CONST_SAVE_LIST, m_EndDownloadList, true);
 			});
 			m_Progress = (float)(index + 1) / (float)totalDownloads;
 			progressBar.sliderValue = m_Progress;
@@ -138,13 +138,13 @@ public class Downloader : MonoBehaviour
 			Status.instance.masterVersion = m_UpdateMasterVersion;
 		}
 		yield return Status.instance.SaveUserData();
-		if (DralaVanFile.Exists("Download/master_version"))
+		if (DralaVanFile.Exists(CONST_SAVE_VERSION))
 		{
-			DralaVanFile.Delete("Download/master_version");
+			DralaVanFile.Delete(CONST_SAVE_VERSION);
 		}
-		if (DralaVanFile.Exists("Download/downloadList"))
+		if (DralaVanFile.Exists(CONST_SAVE_LIST))
 		{
-			DralaVanFile.Delete("Download/downloadList");
+			DralaVanFile.Delete(CONST_SAVE_LIST);
 		}
 		if (m_EndDownload != null)
 		{
@@ -155,14 +155,14 @@ public class Downloader : MonoBehaviour
 
 	private bool IsResumeDownload()
 	{
-		return DralaVanFile.Exists("Download/downloadList");
+		return DralaVanFile.Exists(CONST_SAVE_LIST);
 	}
 
 	private YieldInstruction ResumeDownload()
 	{
 		return DralaVanFile.Start(delegate(DralaVanFile file)
 		{
-			m_EndDownloadList = file.LoadText(1, "Download/downloadList");
+			m_EndDownloadList = file.LoadText(1, CONST_SAVE_LIST);
 			string[] array = m_EndDownloadList.Split('\n');
 			string[] array2 = array;
 			foreach (string url in array2)
@@ -183,7 +183,7 @@ public class Downloader : MonoBehaviour
 	{
 		return DralaVanFile.Start(delegate(DralaVanFile file)
 		{
-			file.SaveText(1, "Download/master_version", m_UpdateMasterVersion.ToString(), true);
+			file.SaveText(1, CONST_SAVE_VERSION, m_UpdateMasterVersion.ToString(), true);
 		});
 	}
 
@@ -191,7 +191,7 @@ public class Downloader : MonoBehaviour
 	{
 		return DralaVanFile.Start(delegate(DralaVanFile file)
 		{
-			string text = file.LoadText(1, "Download/master_version");
+			string text = file.LoadText(1, CONST_SAVE_VERSION);
 			m_UpdateMasterVersion = int.Parse(text);
 		});
 	}

@@ -106,16 +106,16 @@ public class Login : MonoBehaviour
 		List<DralaVanPaz.BackupApiData> datas = new List<DralaVanPaz.BackupApiData>();
 		yield return DralaVanFile.Start(delegate(DralaVanFile file)
 		{
-			if (DralaVanFile.Exists("Temp/gsae.back"))
+			if (DralaVanFile.Exists(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH))
 			{
-				datas.Add(new DralaVanPaz.BackupApiData("Temp/gsae.back", "game/scoreattack_end", null, delegate(object o)
+				datas.Add(new DralaVanPaz.BackupApiData(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH, "game/scoreattack_end", null, delegate(object o)
 				{
 					Data.SetData(Status.instance, new Data.ScoreAttackEnd(o));
 				}));
 			}
-			if (DralaVanFile.Exists("Temp/gse.back"))
+			if (DralaVanFile.Exists(Global.TEMP_GAME_STORY_END_PARAM_PATH))
 			{
-				datas.Add(new DralaVanPaz.BackupApiData("Temp/gse.back", "game/story_end", null, delegate(object o)
+				datas.Add(new DralaVanPaz.BackupApiData(Global.TEMP_GAME_STORY_END_PARAM_PATH, "game/story_end", null, delegate(object o)
 				{
 					Data.SetData(Status.instance, new Data.StoryEnd(o));
 				}));
