@@ -109,8 +109,7 @@ public class DataUpdate : MonoBehaviour
 				o.SetActive(false);
 			});
 			yield return wait;
-			GameObject[] array = downloadDot;
-			foreach (GameObject dot in array)
+			foreach (GameObject dot in downloadDot)
 			{
 				dot.SetActive(true);
 				yield return wait;

@@ -133,8 +133,7 @@ public class DownloadData
 			relativePath = relativePath.Substring(relativePath.LastIndexOf(wordEnd) + wordEnd.Length);
 		}
 		bool rec = true;
-		string[] array = new string[3] { "ios/", "and/", "common/" };
-		foreach (string deletePrefix in array)
+		foreach (string deletePrefix in new string[3] { "ios/", "and/", "common/" })
 		{
 			if (relativePath.LastIndexOf(deletePrefix) >= 0)
 			{

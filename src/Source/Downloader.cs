@@ -163,9 +163,7 @@ public class Downloader : MonoBehaviour
 		return DralaVanFile.Start(delegate(DralaVanFile file)
 		{
 			m_EndDownloadList = file.LoadText(1, CONST_SAVE_LIST);
-			string[] array = m_EndDownloadList.Split('\n');
-			string[] array2 = array;
-			foreach (string url in array2)
+			foreach (string url in m_EndDownloadList.Split('\n'))
 			{
 				if (!string.IsNullOrEmpty(url))
 				{

@@ -48,8 +48,7 @@ public class Login : MonoBehaviour
 		dictionary["usr_user_id"] = Status.instance.userId;
 		dictionary["user_login_hash"] = Status.instance.loginHash;
 		dictionary["app_version"] = 45;
-		Dictionary<string, object> loginReq = dictionary;
-		ServerAccess.Request("user/login", loginReq, delegate(object o)
+		ServerAccess.Request("user/login", dictionary, delegate(object o)
 		{
 			SuccessLogin(o);
 			isWait = false;
@@ -90,9 +89,7 @@ public class Login : MonoBehaviour
 		AppConfig.healLifeSpendCube = data_login.restorelife_cube_num;
 		Global.scoreattackEventList = data_login.scoreattack_event_list;
 		Global.shopEventList = data_login.shop_event_list;
-		int num = 0;
-		num = PlayerPrefs.GetInt(Global.PlayerPrefsKey.openingSkip);
-		Opening.alreadyPlayed = num == 1;
+		Opening.alreadyPlayed = PlayerPrefs.GetInt(Global.PlayerPrefsKey.openingSkip) == 1;
 		PlayerPrefs.SetInt(Global.PlayerPrefsKey.scoreAttackOpen, data_login.scoreattack_release_flag);
 		PlayerPrefs.Save();
 	}
@@ -137,8 +134,7 @@ public class Login : MonoBehaviour
 		bool isWait = true;
 		Dictionary<string, object> dictionary = new Dictionary<string, object>();
 		dictionary["user_id"] = Status.instance.userId;
-		Dictionary<string, object> itemReq = dictionary;
-		ServerAccess.Request("user/getItemList", itemReq, delegate(object obj)
+		ServerAccess.Request("user/getItemList", dictionary, delegate(object obj)
 		{
 			Status.instance.itemList = (obj as List<object>).Select((object o) => new Data_user_item(o)).ToList();
 			isWait = false;

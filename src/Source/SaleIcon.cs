@@ -44,8 +44,7 @@ public class SaleIcon : MonoBehaviour
 		{
 			yield return wait;
 			dispIndex = (dispIndex + 1) % eventList.Length;
-			int index = eventList[dispIndex].shop_cd - 1;
-			m_Icon.spriteName = READONLY_SALE_ICON_NAMES[index];
+			m_Icon.spriteName = READONLY_SALE_ICON_NAMES[eventList[dispIndex].shop_cd - 1];
 			m_Icon.transform.localScale = Global.GetSpriteDefaultScale(m_Icon);
 		}
 	}

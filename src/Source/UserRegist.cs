@@ -23,8 +23,7 @@ public class UserRegist : MonoBehaviour
 		dictionary["device_cd"] = Global.deviceCd;
 		dictionary["device_name"] = SystemInfo.deviceModel;
 		dictionary["device_version"] = SystemInfo.operatingSystem;
-		Dictionary<string, object> registReq = dictionary;
-		ServerAccess.Request("user/regist", registReq, Success, Failed);
+		ServerAccess.Request("user/regist", dictionary, Success, Failed);
 	}
 
 	private void Success(object obj)

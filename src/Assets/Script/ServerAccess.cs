@@ -44,9 +44,7 @@ public class ServerAccess
 	void localRequest()
 	{
 		var full_url = ( Environment.GetEnvironmentVariable( "GAME_SERVER_URL" ) ?? "https://game-server.example/" ) + url;
-		var success = new Action<WWW>(Success);
-		Func<string,IEnumerator> failed = Failed;
-		Server.Request( full_url, hash, success, failed, true, true, string.Empty );
+		Server.Request( full_url, hash, Success, Failed, true, true, string.Empty );
 	}
 
 	void Success( WWW www )

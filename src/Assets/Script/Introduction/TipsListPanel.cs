@@ -14,8 +14,7 @@ public class TipsListPanel : MonoBehaviour
         }
 
         set {
-            int value2 = value;
-            label.text = value2.ToString ("000");
+            label.text = value.ToString ("000");
         }
     }
 
