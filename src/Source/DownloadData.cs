@@ -132,17 +132,17 @@ public class DownloadData
 		{
 			relativePath = relativePath.Substring(relativePath.LastIndexOf(wordEnd) + wordEnd.Length);
 		}
-		bool rec = true;
+		bool isMaster = true;
 		foreach (string deletePrefix in new string[3] { "ios/", "and/", "common/" })
 		{
 			if (relativePath.LastIndexOf(deletePrefix) >= 0)
 			{
 				relativePath = relativePath.Substring(relativePath.LastIndexOf(deletePrefix) + deletePrefix.Length);
-				rec = false;
+				isMaster = false;
 				break;
 			}
 		}
-		if (rec)
+		if (isMaster)
 		{
 			relativePath = "master/" + relativePath;
 		}

@@ -35,17 +35,17 @@ public class UserRegist : MonoBehaviour
 			return;
 		}
 		Data_base data_base = new Data_base(obj);
-		int data = Data.GetInt(data_base, "usr_user_id");
-		string constructedData = Data.GetString(data_base, "user_name");
-		int data2 = Data.GetInt(data_base, "user_chip");
-		int data3 = Data.GetInt(data_base, "user_cube");
-		string data4 = Data.GetString(data_base, "user_login_hash");
-		Status.instance.userId = data;
-		Status.instance.loginHash = data4;
+		int userId = Data.GetInt(data_base, "usr_user_id");
+		string userName = Data.GetString(data_base, "user_name");
+		int chip = Data.GetInt(data_base, "user_chip");
+		int cube = Data.GetInt(data_base, "user_cube");
+		string loginHash = Data.GetString(data_base, "user_login_hash");
+		Status.instance.userId = userId;
+		Status.instance.loginHash = loginHash;
 		Status.instance.SaveUserData();
-		Status.instance.playerName = constructedData;
-		Status.instance.chip = data2;
-		Status.instance.cube = data3;
+		Status.instance.playerName = userName;
+		Status.instance.chip = chip;
+		Status.instance.cube = cube;
 		PartytrackBypass.sendEvent(PartytrackBypass.eEvent.user_regist_finish);
 		popupInstance.ClosePopup();
 		StartCoroutine("Next");

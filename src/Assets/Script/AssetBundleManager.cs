@@ -51,18 +51,18 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
 	public static YieldInstruction GetAssetBundle( string fname, Action<AssetBundle> callback )
 	{
 		var instance = Instance;
-		var i = new LoadReq();
-		i.fname = fname;
-		i.callback = callback;
-		i.isDone = false;
-		i.wait = instance.StartCoroutine( instance.reqWait( i ) );
+		var req = new LoadReq();
+		req.fname = fname;
+		req.callback = callback;
+		req.isDone = false;
+		req.wait = instance.StartCoroutine( instance.reqWait( req ) );
 
-		instance.m_ReqList.Enqueue( i );
+		instance.m_ReqList.Enqueue( req );
 		if( instance.m_ReqList.Count == 1 ) {
 			instance.m_ReqC = instance.StartCoroutine( instance.GetAssetBundleCoroutine() );
 		}
 
-		return i.wait;
+		return req.wait;
 	}
 
 	IEnumerator GetAssetBundleCoroutine()
