@@ -151,7 +151,7 @@ public class DownloadData
 
 	private bool IsStringData()
 	{
-		return download_cd == 1uL || download_cd == 4;
+		return download_cd == (ulong)eDownloadCd.Json || download_cd == (ulong)eDownloadCd.Text;
 	}
 
 	private static bool IsWithinSaveFolder(string relativePath)
