@@ -218,11 +218,11 @@ public class Title : MenuContents
         {
             m_SpriteOver.gameObject.SetActive(false);
 
-            int num2 = m_NoReadNoticeNum;
+            int rest = m_NoReadNoticeNum;
             for (int i = 0; i < m_NumSprites.Length; ++i)
             {
-                m_NumSprites[i].spriteName = m_NumSpriteNames[num2 % 10];
-                num2 /= 10;
+                m_NumSprites[i].spriteName = m_NumSpriteNames[rest % 10];
+                rest /= 10;
                 m_NumSprites[i].gameObject.SetActive(true);
             }
         }
