@@ -72,10 +72,10 @@ public class AdviseLoginFacebook : DialogBase
     //! Facebook連携実行結果受取
     private void OnFacebookAccessResult(FacebookAccess.Result result)
     {
-        StartCoroutine(ResultCorotuien(result));
+        StartCoroutine(ResultCoroutine(result));
     }
 
-    private IEnumerator ResultCorotuien(FacebookAccess.Result result)
+    private IEnumerator ResultCoroutine(FacebookAccess.Result result)
     {
         if (result == FacebookAccess.Result.Inherited)
         {

@@ -13,9 +13,9 @@ public class CreditDialog : DialogBase
 	[SerializeField]
 	private Transform	backBoard;
 
-	public override YieldInstruction Open ( Action<int> buttonReciever, Action callback = null )
+	public override YieldInstruction Open ( Action<int> buttonReceiver, Action callback = null )
 	{
-		base.Open( buttonReciever, callback );
+		base.Open( buttonReceiver, callback );
 		return StartCoroutine( "WaitAnimation" );
 	}
 

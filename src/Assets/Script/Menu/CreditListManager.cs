@@ -42,27 +42,27 @@ public class CreditListManager : MonoBehaviour
 		{
 			if(credit.occupationName != string.Empty)
 			{
-				creatCreditItem(credit.occupationName, occupationNamePrefab);
+				createCreditItem(credit.occupationName, occupationNamePrefab);
 			}
 			
 			foreach(string name in credit.memberNameList)
 			{
-				creatCreditItem(name, memberNamePrefab);
+				createCreditItem(name, memberNamePrefab);
 			}
 
 			foreach(UISprite sprite in credit.spriteList)
 			{
-				creatCreditItem(sprite);
+				createCreditItem(sprite);
 			}
 
 			bottom -= FontSize;
 		}
 		bottom -= 1;
 
-		creatCreditItem(string.Empty, memberNamePrefab);
+		createCreditItem(string.Empty, memberNamePrefab);
 	}
 
-	private void creatCreditItem(string text, UILabel uiLabelSetting)
+	private void createCreditItem(string text, UILabel uiLabelSetting)
 	{
 		GameObject creditItem		= (GameObject)Instantiate(creditItemPrefab);
 		UILabel label				= (UILabel)Instantiate(uiLabelSetting);
@@ -83,7 +83,7 @@ public class CreditListManager : MonoBehaviour
 		setAlign(label);
 	}
 	
-	private void creatCreditItem(UISprite sprite)
+	private void createCreditItem(UISprite sprite)
 	{
 		bottom					+= FontSize;
 

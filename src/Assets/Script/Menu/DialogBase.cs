@@ -23,9 +23,9 @@ public class DialogBase : MonoBehaviour
 		}
 	}
 
-	public virtual YieldInstruction Open(Action<int> buttonReciever = null, Action callback = null)
+	public virtual YieldInstruction Open(Action<int> buttonReceiver = null, Action callback = null)
 	{
-		m_ButtonAction = buttonReciever;
+		m_ButtonAction = buttonReceiver;
 		isOpen = true;
 		gameObject.SetActive(true);
 		return StartCoroutine(PlayCoroutine("DialogOpen", callback));
