@@ -104,11 +104,11 @@ public class Tutorial : MonoBehaviour
 	
 	protected IEnumerator WindowCloseCoroutine( Animation anim )
 	{
-		const float	coliderLen = 2048.0f;
+		const float	colliderLen = 2048.0f;
 
 		BoxCollider boxcoll = gameObject.AddComponent< BoxCollider >();
 		boxcoll.center = new Vector3(0, 568.0f, -100.0f);
-		boxcoll.size = new Vector3(coliderLen, coliderLen, 0);
+		boxcoll.size = new Vector3(colliderLen, colliderLen, 0);
 
 		// 演出の終了を待ちます
 		while(anim.isPlaying)

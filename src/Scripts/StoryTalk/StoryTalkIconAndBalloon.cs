@@ -7,7 +7,7 @@ public class StoryTalkIconAndBalloon : TalkLineBase
 {
     private const float CONST_LINE_SIZE = 32f;
 
-    private enum eBallonKind
+    private enum eBalloonKind
     {
         NormalS = 0,
         HeartlineS = 1,
@@ -37,7 +37,7 @@ public class StoryTalkIconAndBalloon : TalkLineBase
     [SerializeField]
     private UILabel m_CharNameLabel;
 
-    private eBallonKind m_Kind;
+    private eBalloonKind m_Kind;
 
     private float m_DispTime;
 
@@ -54,29 +54,29 @@ public class StoryTalkIconAndBalloon : TalkLineBase
         Vector2 textSize = m_TextLabel.relativeSize;
 
         int row = (int)textSize.y;
-        switch ((eBallonKind)data.balloon_cd)
+        switch ((eBalloonKind)data.balloon_cd)
         {
-            case eBallonKind.NormalS:
-            case eBallonKind.NormalL:
-                m_Kind = (eBallonKind)(row <= 2 ? eBallonKind.NormalS : eBallonKind.NormalL);
+            case eBalloonKind.NormalS:
+            case eBalloonKind.NormalL:
+                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.NormalS : eBalloonKind.NormalL);
                 break;
-            case eBallonKind.HeartlineS:
-            case eBallonKind.HeartlineL:
-                m_Kind = (eBallonKind)(row <= 2 ? eBallonKind.HeartlineS : eBallonKind.HeartlineL);
+            case eBalloonKind.HeartlineS:
+            case eBalloonKind.HeartlineL:
+                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.HeartlineS : eBalloonKind.HeartlineL);
                 break;
-            case eBallonKind.ShoutS:
-            case eBallonKind.ShoutL:
-                m_Kind = (eBallonKind)(row <= 2 ? eBallonKind.ShoutS : eBallonKind.ShoutL);
+            case eBalloonKind.ShoutS:
+            case eBalloonKind.ShoutL:
+                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.ShoutS : eBalloonKind.ShoutL);
                 break;
-            case eBallonKind.EtcS:
-            case eBallonKind.EtcL:
-                m_Kind = (eBallonKind)(row <= 2 ? eBallonKind.EtcS : eBallonKind.EtcL);
+            case eBalloonKind.EtcS:
+            case eBalloonKind.EtcL:
+                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.EtcS : eBalloonKind.EtcL);
                 break;
         }
-        m_BalloonImage.spriteName = GetBallonBGAtlasName();
+        m_BalloonImage.spriteName = GetBalloonBGSpriteName();
 
         m_BalloonImage.MakePixelPerfect();
-        if (m_Kind == eBallonKind.EtcS || m_Kind == eBallonKind.EtcL)
+        if (m_Kind == eBalloonKind.EtcS || m_Kind == eBalloonKind.EtcL)
         {
             m_BalloonImage.type = UISprite.Type.Sliced;
             Vector3 localScale = m_BalloonImage.transform.localScale;
@@ -98,7 +98,7 @@ public class StoryTalkIconAndBalloon : TalkLineBase
             m_CharNameLabel.transform.localPosition = m_BalloonRoot.transform.localPosition + localScale;
 
             m_FaceIconRoot.SetActive(false);
-            SetupTextBallonColor(data.face_cd);
+            SetupTextBalloonColor(data.face_cd);
         }
         else
         {
@@ -120,7 +120,7 @@ public class StoryTalkIconAndBalloon : TalkLineBase
                 textPos.x = m_BalloonImage.transform.localScale.x / 2 - xyOffset - m_TextLabel.lineWidth;
             }
             m_TextLabel.transform.localPosition = textPos;
-            SetupTextBallonColor(data.face_cd);
+            SetupTextBalloonColor(data.face_cd);
 
             Vector3 localPos = m_FaceIconRoot.transform.localPosition;
             localPos.x = side == 0 ? -250 : 250;
@@ -134,21 +134,21 @@ public class StoryTalkIconAndBalloon : TalkLineBase
         }
     }
 
-    private string GetBallonBGAtlasName()
+    private string GetBalloonBGSpriteName()
     {
         switch (m_Kind)
         {
-            case eBallonKind.NormalS:
+            case eBalloonKind.NormalS:
                 return "story010_0001";
-            case eBallonKind.NormalL:
+            case eBalloonKind.NormalL:
                 return "story010_0002";
-            case eBallonKind.HeartlineS:
+            case eBalloonKind.HeartlineS:
                 return "story012_0001";
-            case eBallonKind.HeartlineL:
+            case eBalloonKind.HeartlineL:
                 return "story012_0002";
-            case eBallonKind.ShoutS:
+            case eBalloonKind.ShoutS:
                 return "story011_0001";
-            case eBallonKind.ShoutL:
+            case eBalloonKind.ShoutL:
                 return "story011_0002";
             default:
                 return "story050_0001";
@@ -159,22 +159,22 @@ public class StoryTalkIconAndBalloon : TalkLineBase
     {
         switch (m_Kind)
         {
-            case eBallonKind.NormalS:
-            case eBallonKind.HeartlineS:
-            case eBallonKind.NormalL:
-            case eBallonKind.HeartlineL:
+            case eBalloonKind.NormalS:
+            case eBalloonKind.HeartlineS:
+            case eBalloonKind.NormalL:
+            case eBalloonKind.HeartlineL:
                 return m_BalloonImage.transform.localScale.y - m_FaceIconImage.transform.localScale.y / 2;
-            case eBallonKind.ShoutS:
-            case eBallonKind.ShoutL:
+            case eBalloonKind.ShoutS:
+            case eBalloonKind.ShoutL:
                 return m_BalloonImage.transform.localScale.y / 2;
             default:
                 return 0;
         }
     }
 
-    private void SetupTextBallonColor(Data_story_getList_main.eFace face)
+    private void SetupTextBalloonColor(Data_story_getList_main.eFace face)
     {
-        if (m_Kind == eBallonKind.EtcS || m_Kind == eBallonKind.EtcL)
+        if (m_Kind == eBalloonKind.EtcS || m_Kind == eBalloonKind.EtcL)
         {
             m_TextLabel.effectStyle = UILabel.Effect.Outline;
             m_TextLabel.color = Color.white;
@@ -230,8 +230,8 @@ public class StoryTalkIconAndBalloon : TalkLineBase
         SoundManager.PlaySE(SoundManager.eSeResource.Talk);
         switch (m_Kind)
         {
-            case eBallonKind.EtcS:
-            case eBallonKind.EtcL:
+            case eBalloonKind.EtcS:
+            case eBalloonKind.EtcL:
                 m_FaceIconRoot.SetActive(false);
                 m_CharNameLabel.gameObject.SetActive(false);
                 break;
@@ -243,16 +243,16 @@ public class StoryTalkIconAndBalloon : TalkLineBase
         }
         switch (m_Kind)
         {
-            case eBallonKind.HeartlineS:
-            case eBallonKind.HeartlineL:
+            case eBalloonKind.HeartlineS:
+            case eBalloonKind.HeartlineL:
                 m_AnimationQueue.Enqueue(new AnimAlpha(this, 0.5f));
                 break;
-            case eBallonKind.ShoutS:
-            case eBallonKind.ShoutL:
+            case eBalloonKind.ShoutS:
+            case eBalloonKind.ShoutL:
                 m_AnimationQueue.Enqueue(new AnimRotation(this));
                 break;
-            case eBallonKind.NormalS:
-            case eBallonKind.NormalL:
+            case eBalloonKind.NormalS:
+            case eBalloonKind.NormalL:
                 m_AnimationQueue.Enqueue(new AnimScaleY(this, 0.125f));
                 break;
             default:
