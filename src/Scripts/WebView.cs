@@ -6,7 +6,7 @@ public class WebView : MonoBehaviour
 {
 	private	static	GameObject					s_Instance;			// WebView用の隠し場所
 	private	static	bool						s_IsWebViewEnable;	// これがオンのときにupdateで自作から呼ばれる
-	private	static	Action<WebMediatorMessage>	s_MessagePros;		
+	private	static	Action<WebMediatorMessage>	s_MessageProc;		
 
 	private void Awake()
 	{
@@ -52,15 +52,15 @@ public class WebView : MonoBehaviour
 	}
 
 	// 受け取り先追加
-	public	static	void	AddMessageProsReceiver(Action<WebMediatorMessage> messageReceiver)
+	public	static	void	AddMessageProcReceiver(Action<WebMediatorMessage> messageReceiver)
 	{
-		s_MessagePros	+=	messageReceiver;
+		s_MessageProc	+=	messageReceiver;
 	}
 
 	// 受け取り先削除
-	public static void RemoveMessageProsReceiver(Action<WebMediatorMessage> messageReceiver)
+	public static void RemoveMessageProcReceiver(Action<WebMediatorMessage> messageReceiver)
 	{
-		s_MessagePros -= messageReceiver;
+		s_MessageProc -= messageReceiver;
 	}
 
 	// ここから先はプライベートorインターナル。
@@ -83,7 +83,7 @@ public class WebView : MonoBehaviour
 			WebMediatorMessage	message	=	WebMediator.PollMessage();
 			if( message != null )
 			{
-				MessagePros( message );
+				MessageProc( message );
 			}
 		}
 	}
@@ -97,11 +97,11 @@ public class WebView : MonoBehaviour
 		}
 	}
 
-	private	void	MessagePros( WebMediatorMessage message	)
+	private	void	MessageProc( WebMediatorMessage message	)
 	{
-		if( s_MessagePros != null )
+		if( s_MessageProc != null )
 		{
-			s_MessagePros( message );
+			s_MessageProc( message );
 		}
 	}
 
