@@ -42,7 +42,7 @@ public static class SceneTable
 			Field<UILabel>(tips, "lbText").transform.parent = popup.transform;
 			Menu<Customize>(manager, "_prefabCustomize");
 			Friend friend = Menu<Friend>(manager, "_prefabFriend");
-			RequestApplyFrend request = Field<GameObject>(friend, "pfAdd").AddComponent<RequestApplyFrend>();
+			RequestApplyFriend request = Field<GameObject>(friend, "pfAdd").AddComponent<RequestApplyFriend>();
 			request.pfNameEdit.AddComponent<PopupContents>();
 			request.pfCheckPopup.AddComponent<PopupContents>();
 			Field<GameObject>(friend, "pfPanel").AddComponent<CheckPopup>().pfCheckText.AddComponent<PopupContents>();

@@ -220,7 +220,7 @@ public class TitleTests
 		StartTitle();
 		MenuManager.instance.ChangeMenuFriend();
 		Game.RunUntil(() => DralaVanFade.IsEndFadeIn());
-		Game.Tap("RequestApplyFrend.OpenNameEdit");
+		Game.Tap("RequestApplyFriend.OpenNameEdit");
 		Assert.NotNull(GameObject.Find("pfNameEdit(Clone)"));
 		Game.Tap("Popup.ButtonOk");
 		Assert.Null(GameObject.Find("pfNameEdit(Clone)"));

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class RequestApplyFrend : MonoBehaviour
+public class RequestApplyFriend : MonoBehaviour
 {
     public GameObject pfNameEdit;
     public GameObject pfCheckPopup;
