@@ -34,11 +34,11 @@ public class Friend : MenuContents
 			CreateFriendPanel(i);
 		}
 		
-		GameObject pfAnimalObj		= JalveTo.InstantiatePrefab( pfAdd
+		GameObject addObj		= JalveTo.InstantiatePrefab( pfAdd
 																	, grid.gameObject.transform
 																	, null
 																	);
-		pfAnimalObj.SetActive(true);
+		addObj.SetActive(true);
 		
 		CreatePanelMargin("Z margin");
 		
@@ -47,21 +47,21 @@ public class Friend : MenuContents
 	}
 	private void CreateFriendPanel( int id )
 	{
-		GameObject pfAnimalObj	= JalveTo.InstantiatePrefab( pfPanel
+		GameObject panelObj	= JalveTo.InstantiatePrefab( pfPanel
 																, grid.gameObject.transform
 																, null
 																);
-		FriendPanel AP_component = pfAnimalObj.GetComponent<FriendPanel>();
+		FriendPanel friendPanel = panelObj.GetComponent<FriendPanel>();
 		
-		AP_component.gameObject.name = id.ToString();
+		friendPanel.gameObject.name = id.ToString();
 	}
 	private void CreatePanelMargin( string name )
 	{
-		GameObject pfAnimalObj	= JalveTo.InstantiatePrefab( pfPanel
+		GameObject marginObj	= JalveTo.InstantiatePrefab( pfPanel
                                 ,   grid.gameObject.transform
                                 ,   name
 																	);
-		JalveTo.MakeMarginPanel( pfAnimalObj );
+		JalveTo.MakeMarginPanel( marginObj );
 
 	}
 
