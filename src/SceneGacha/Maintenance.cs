@@ -56,7 +56,7 @@ public class Maintenance : MonoBehaviour
 		SoundManager.StopBGM(DralaVanFade.GetFadeSpeed());
 		
 		DralaVanFade.StartFadeOut(() => {
-			LoadingManager.LoadLevel((int)SceneKind.Title);
+			LoadingManager.LoadLevel(SceneKind.Title);
 		});
 	}
 	void Update()

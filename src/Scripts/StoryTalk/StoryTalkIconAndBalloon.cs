@@ -58,19 +58,19 @@ public class StoryTalkIconAndBalloon : TalkLineBase
         {
             case eBalloonKind.NormalS:
             case eBalloonKind.NormalL:
-                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.NormalS : eBalloonKind.NormalL);
+                m_Kind = row <= 2 ? eBalloonKind.NormalS : eBalloonKind.NormalL;
                 break;
             case eBalloonKind.HeartlineS:
             case eBalloonKind.HeartlineL:
-                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.HeartlineS : eBalloonKind.HeartlineL);
+                m_Kind = row <= 2 ? eBalloonKind.HeartlineS : eBalloonKind.HeartlineL;
                 break;
             case eBalloonKind.ShoutS:
             case eBalloonKind.ShoutL:
-                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.ShoutS : eBalloonKind.ShoutL);
+                m_Kind = row <= 2 ? eBalloonKind.ShoutS : eBalloonKind.ShoutL;
                 break;
             case eBalloonKind.EtcS:
             case eBalloonKind.EtcL:
-                m_Kind = (eBalloonKind)(row <= 2 ? eBalloonKind.EtcS : eBalloonKind.EtcL);
+                m_Kind = row <= 2 ? eBalloonKind.EtcS : eBalloonKind.EtcL;
                 break;
         }
         m_BalloonImage.spriteName = GetBalloonBGSpriteName();

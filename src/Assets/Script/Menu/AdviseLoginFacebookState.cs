@@ -56,8 +56,7 @@ public class AdviseLoginFacebookState : System.IDisposable
 
     public bool IsContainKey(Keys key)
     {
-        bool b = keys.Contains(key.ToString());
-        return b;
+        return keys.Contains(key.ToString());
     }
 
     public void AddKey(Keys key)
