@@ -46,15 +46,13 @@ public class Tutorial : MonoBehaviour
 
 	public virtual int StepBegin()
 	{
-		const bool FLG = true;
-
 		if (0 <= m_StepCount && m_StepCount < stepList.Length)
 		{
 			stepList[m_StepCount].step.SetActive(true);
 			currentStep = stepList[m_StepCount].step.GetComponent<TutorialStep>();
 
 			// エフェクト用のカメラ表示位置を調整
-			bool isAdjust = (currentStep != null) && (currentStep.isEnableStickAnim == FLG);
+			bool isAdjust = (currentStep != null) && currentStep.isEnableStickAnim;
 			DralaVanPaz.instance.SetEffectCamera(isAdjust);
 
 			if (null != stepList[m_StepCount].anim)
@@ -68,8 +66,7 @@ public class Tutorial : MonoBehaviour
 	public virtual int StepEnd()
 	{
 		// エフェクト用のカメラ表示位置をリセット
-		const bool FLG = true;
-		DralaVanPaz.instance.SetEffectCamera(FLG);
+		DralaVanPaz.instance.SetEffectCamera(true);
 
 		if (0 <= m_StepCount && m_StepCount < stepList.Length)
 		{
