@@ -127,7 +127,7 @@ public class TutorialSetup : MonoBehaviour
 		// ステージ情報が取得できなければスタート画面に戻る
 		if (areaInfoList == null)
 		{
-			LoadingManager.LoadLevel(1);
+			LoadingManager.LoadLevel(Scene.StartScreen);
 			yield break;
 		}
 
@@ -291,7 +291,7 @@ public class TutorialSetup : MonoBehaviour
 		UnloadSound();
 
 		// 遷移
-		LoadingManager.LoadLevel(2);
+		LoadingManager.LoadLevel(Scene.Title);
 	}
 
 	/// <summary>
@@ -369,13 +369,13 @@ public class TutorialSetup : MonoBehaviour
 			{
 				// ストーリー読み込みあり
 				Global.storyBeforeTheStartGame = true;
-				LoadingManager.LoadLevel(9);
+				LoadingManager.LoadLevel(Scene.Story);
 			}
 			else
 			{
 				// ストーリー読み込みなし
 				Global.storyBeforeTheStartGame = false;
-				LoadingManager.LoadLevel(3);
+				LoadingManager.LoadLevel(Scene.Game);
 			}
 		}
 	}
