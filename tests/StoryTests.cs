@@ -132,7 +132,7 @@ public class StoryTests
 		Game.RunUntil(() => Application.loadedLevel == Scene.Title);
 		Assert.Equal("0", Game.Server.LastForm["user/tutorialSkip"]["stage_id"]);
 
-		// a stage given up (DralaVanPaz.GiveUP) skips the rest, every stage cleared or not
+		// a stage given up (DralaVanPaz.GiveUp) skips the rest, every stage cleared or not
 		player = LaunchToStart();
 		for (int i = 1; i <= 3; i++) {
 			player.Stage(100, i).Clear = 1;

@@ -65,7 +65,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 			if(usePanels[usePanels.Count-1].color != usePanels[usePanels.Count-2].color
 			   && !usePanels[usePanels.Count-1].isMighty && !usePanels[usePanels.Count-2].isMighty)
-			{	scoreMultiColorCloss -= addScoreMultiColor;	}
+			{	scoreMultiColorCross -= addScoreMultiColor;	}
 
 			DralaVanPanel removeTarget = usePanels[usePanels.Count-1];
 			removeTarget.PlayScaleAnime(1.0f, 0.3f);
@@ -182,7 +182,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 
 			if(usePanels.Count >= 1 && target.color != usePanels[usePanels.Count - 1].color && !target.isMighty && !usePanels[usePanels.Count - 1].isMighty)
-			{	scoreMultiColorCloss += addScoreMultiColor;	}
+			{	scoreMultiColorCross += addScoreMultiColor;	}
 
 
 			if(usePanels.Count >= 1)
@@ -276,7 +276,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{	aLogLastBonusFlag.Add(0);	}
 
 		// ドラッグ中の色の状態
-		aLogMatagiMalti.Add(scoreMultiColorCloss);
+		aLogMatagiMulti.Add(scoreMultiColorCross);
 	}
 	
 	/// <summary>
@@ -402,7 +402,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			sprite.alpha = 0f;
 		}
 		endFlag = false;
-		scoreMultiColorCloss = 1f;
+		scoreMultiColorCross = 1f;
 		pauseLockCollider.gameObject.SetActive(false);
 		m_WorkGetChip = 0;
 		InitPause();
@@ -415,7 +415,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		aLogGetScore.Clear();
 		aLogLastBonusFlag.Clear();
 		aLogPanelDeleteNum.Clear();
-		aLogMatagiMalti.Clear();
+		aLogMatagiMulti.Clear();
 		aLogAllDeleteBonus.Clear();
 		aLogEatBonus.Clear();
 		EatEndObject.SetActive(false);

@@ -68,8 +68,8 @@ public partial class DralaVanPaz : MonoBehaviour
         sePanelDownDataHeavy = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.ShakeHeavy));
         seNewRecordData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.NewRecord));
         sePanelDeleteAllData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.AllDelete));
-        seBomAppearData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.AppearBomb));
-        seBomData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.UseBomb));
+        seBombAppearData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.AppearBomb));
+        seBombData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.UseBomb));
         sePanelSelectData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.PanelSelect));
         sePanelReturnData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.PanelBack));
         seHurryUpData = AddSoundList(SoundManager.RequestLoadSE(SoundManager.eSeResource.HurryUp));
@@ -504,7 +504,7 @@ public partial class DralaVanPaz : MonoBehaviour
         param["panel_delete_num"] = string.Join(",", aLogPanelDeleteNum.Select(i => string.Empty + i).ToArray());
         param["get_score"] = string.Join(",", aLogGetScore.Select(i => string.Empty + i).ToArray());
         param["last_bonus_flag"] = string.Join(",", aLogLastBonusFlag.Select(i => string.Empty + i).ToArray());
-        param["matagi_malti"] = string.Join(",", aLogMatagiMalti.Select(i => string.Empty + i).ToArray());
+        param["matagi_malti"] = string.Join(",", aLogMatagiMulti.Select(i => string.Empty + i).ToArray());
         param["eat_bonus"] = string.Join(",", aLogEatBonus.Select(i => string.Empty + i).ToArray());
         param["all_delete_bonus"] = string.Join(",", aLogAllDeleteBonus.Select(i => string.Empty + i).ToArray());
         return param;

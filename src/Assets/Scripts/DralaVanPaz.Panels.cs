@@ -961,7 +961,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
         Vector3 basePos = panelRoot.position;
 
-        basePos.y -= CONST_BLOCK_WIDTH_HERF * scale;
+        basePos.y -= CONST_BLOCK_WIDTH_HALF * scale;
 
         for (int x = 0; x < fallSize.GetLength(0); ++x)
         {

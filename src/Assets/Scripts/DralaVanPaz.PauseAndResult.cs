@@ -281,13 +281,13 @@ public partial class DralaVanPaz : MonoBehaviour
             pauseLockCollider.gameObject.SetActive(true);
             ItemManager.ClearItem();
 
-            StartCoroutine(GiveUP(1f));
+            StartCoroutine(GiveUp(1f));
         }
     }
     #endregion
 
     #region アイテム放棄
-    private IEnumerator GiveUP(float wait)
+    private IEnumerator GiveUp(float wait)
     {
         if (Global.gameMode == Global.GameMode.Story)
         {
@@ -554,9 +554,9 @@ public partial class DralaVanPaz : MonoBehaviour
 
     private IEnumerator EndStorySuccessCoroutine()
     {
-        bool isPLayLastBonue = (UnityEngine.Random.Range(0, 1) == 1);
+        bool isPlayLastBonus = (UnityEngine.Random.Range(0, 1) == 1);
 
-        if (isPLayLastBonue)
+        if (isPlayLastBonus)
         {
             stopLastBonusAfterFunc = EndStorySuccessAfterCoroutine;
             yield return StartCoroutine(StartLastBonus());

@@ -161,7 +161,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			}
 		}
 
-		int tempAdd = (int)(GetWorkScore()*scoreMultiColorCloss);
+		int tempAdd = (int)(GetWorkScore()*scoreMultiColorCross);
 
 		StartCoroutine( ShowGetScoreText( tempAdd , localPressPos , 0f ) );
 		AddScore(tempAdd, selectPanelNum, false );
@@ -202,7 +202,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		yield return StartCoroutine( MakeEmptyPanels() );
 
-		scoreMultiColorCloss = 1f;
+		scoreMultiColorCross = 1f;
 
 		ResetWorkScore();
 		m_Combo = 0;
@@ -651,43 +651,43 @@ public partial class DralaVanPaz : MonoBehaviour
 	/// 起点のパネルから置けるパネルを取る関数
 	/// </summary>
 	/// <param name="begin"></param>
-	/// <param name="replacePanles"></param>
-	private void FindCanPutPanels( DralaVanPanel begin , List<DralaVanPanel> replacePanles ) {
+	/// <param name="replacePanels"></param>
+	private void FindCanPutPanels( DralaVanPanel begin , List<DralaVanPanel> replacePanels ) {
 		// もう3つ以上取れているならやることはない。
-		if ( replacePanles.Count >= 3 ) { return; }
+		if ( replacePanels.Count >= 3 ) { return; }
 
-		List<DralaVanPanel> canPutPanles = new List<DralaVanPanel>();
+		List<DralaVanPanel> canPutPanels = new List<DralaVanPanel>();
 		int plus = begin._x % 2 == 0 ? -1 : 0;
-		AddCanPutPanels( begin._x , begin._y - 1 , replacePanles , canPutPanles );
-		AddCanPutPanels( begin._x , begin._y + 1 , replacePanles , canPutPanles );
-		AddCanPutPanels( begin._x - 1 , begin._y + plus + 1 , replacePanles , canPutPanles );
-		AddCanPutPanels( begin._x - 1 , begin._y + plus , replacePanles , canPutPanles );
-		AddCanPutPanels( begin._x + 1 , begin._y + plus + 1 , replacePanles , canPutPanles );
-		AddCanPutPanels( begin._x + 1 , begin._y + plus , replacePanles , canPutPanles );
+		AddCanPutPanels( begin._x , begin._y - 1 , replacePanels , canPutPanels );
+		AddCanPutPanels( begin._x , begin._y + 1 , replacePanels , canPutPanels );
+		AddCanPutPanels( begin._x - 1 , begin._y + plus + 1 , replacePanels , canPutPanels );
+		AddCanPutPanels( begin._x - 1 , begin._y + plus , replacePanels , canPutPanels );
+		AddCanPutPanels( begin._x + 1 , begin._y + plus + 1 , replacePanels , canPutPanels );
+		AddCanPutPanels( begin._x + 1 , begin._y + plus , replacePanels , canPutPanels );
 
 		// 置くパネルの順序を入れ替えておく。
-		canPutPanles = this.ShuffleArray( canPutPanles );
+		canPutPanels = this.ShuffleArray( canPutPanels );
 		
-		foreach ( var panel in canPutPanles ) {
-			replacePanles.Add( panel );
-			FindCanPutPanels( panel , replacePanles );
-			if ( replacePanles.Count >= 3 ) {
+		foreach ( var panel in canPutPanels ) {
+			replacePanels.Add( panel );
+			FindCanPutPanels( panel , replacePanels );
+			if ( replacePanels.Count >= 3 ) {
 				break;
 			}
-			replacePanles.Remove( panel );
+			replacePanels.Remove( panel );
 		}
 	}
 
-	private void AddCanPutPanels( int x , int y , List<DralaVanPanel> replacePanles , List<DralaVanPanel> canPutPanles ) {
+	private void AddCanPutPanels( int x , int y , List<DralaVanPanel> replacePanels , List<DralaVanPanel> canPutPanels ) {
 		if (   x >= 0
 			&& x < 7
 			&& y >= 0
 			&& y < 6
 			&& panels[ x , y ] != null
 			&& !panels[ x , y ].isPositionFix
-			&& replacePanles.All( p=>p != panels[ x , y ] ) ) {
+			&& replacePanels.All( p=>p != panels[ x , y ] ) ) {
 				// 三個用意できていない場合は同じパネルを取ろうとしてしまっている
-				canPutPanles.Add( panels[ x , y ] );
+				canPutPanels.Add( panels[ x , y ] );
 		}
 	}
 
@@ -824,7 +824,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		pressPanel = null;
 		m_Combo = 0;
 		usePanels.Clear();
-		scoreMultiColorCloss = 1f;
+		scoreMultiColorCross = 1f;
 		ResetWorkScore();
 
 		PanelTouchLock( false );

@@ -103,18 +103,18 @@ public partial class DralaVanPaz : MonoBehaviour
 						if(oldTouchPos == Vector2.zero){
 							oldTouchPos = touchPos;
 						}
-						DralaVanPanel[] halwayPanels = GetHalfwayPanels(oldTouchPos, touchPos);
-						foreach(DralaVanPanel panel in halwayPanels){
+						DralaVanPanel[] halfwayPanels = GetHalfwayPanels(oldTouchPos, touchPos);
+						foreach(DralaVanPanel panel in halfwayPanels){
 							MouseOver(panel);
 						}
-						if(halwayPanels.Length <= 0){
+						if(halfwayPanels.Length <= 0){
 							MouseOver(null);
 						}else{
 							// スライド上昇のチェック
 							if(IsPanelSlideEnable()){
 								// 矢印の表示チェック
 								if(!moveArrow.enabled){
-									if(lastPanel == halwayPanels[halwayPanels.Length - 1]){
+									if(lastPanel == halfwayPanels[halfwayPanels.Length - 1]){
 										panelSlideWaitTime += Time.deltaTime;
 										if(panelSlideTargetTime <= panelSlideWaitTime){
 											panelSlideWaitTime = panelSlideTargetTime;
@@ -245,7 +245,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		// ゲーム終了後は使用パネルを初期化しておく。（次にゲーム開始した時に残っていると面倒なのと、最後の表示演出とかが面倒なので。）
 		usePanels.Clear();
-		scoreMultiColorCloss = 1.0f;
+		scoreMultiColorCross = 1.0f;
 
 		if (isLastBonus) {
 			ItemManager.ClearItem ();
@@ -715,9 +715,9 @@ public partial class DralaVanPaz : MonoBehaviour
 		yield return new WaitForSeconds (wait);
 
 		if (pos.x <= CONST_POS_X_LEFT_LIMIT_COUNT_TEXT) {
-			pos = new Vector3 (pos.x + CONST_BLOCK_WIDTH_HERF, pos.y, pos.z);
+			pos = new Vector3 (pos.x + CONST_BLOCK_WIDTH_HALF, pos.y, pos.z);
 		} else if (pos.x >= CONST_POS_X_RIGHT_LIMIT_COUNT_TEXT) {
-			pos = new Vector3 (pos.x - CONST_BLOCK_WIDTH_HERF, pos.y, pos.z);
+			pos = new Vector3 (pos.x - CONST_BLOCK_WIDTH_HALF, pos.y, pos.z);
 		}
 
 		pos = new Vector3 (pos.x, pos.y + 0.1f, pos.z);

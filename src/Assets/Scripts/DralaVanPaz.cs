@@ -26,7 +26,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	/// <summary>
 	/// パネル品の横幅の半分
 	/// </summary>
-	private const float CONST_BLOCK_WIDTH_HERF = 45f;
+	private const float CONST_BLOCK_WIDTH_HALF = 45f;
 	private const float CONST_POS_X_LEFT_LIMIT_COUNT_TEXT = -270f;
 	private const float CONST_POS_X_RIGHT_LIMIT_COUNT_TEXT = 270f;
 	private const int CONST_NUM_LONG_DELETE_CHIP_GET = 20;	//ロングタップな消しの獲得チップ
@@ -376,7 +376,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	public List<int> aLogPanelDeleteNum = new List<int>();
 	List<int> aLogGetScore = new List<int>();
 	List<int> aLogLastBonusFlag = new List<int>();
-	List<float> aLogMatagiMalti = new List<float>();
+	List<float> aLogMatagiMulti = new List<float>();
 	List<int> aLogEatBonus = new List<int>();
 	List<int> aLogAllDeleteBonus = new List<int>();
 	#endregion
@@ -404,7 +404,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	bool isLastBonus;
 	AppConfig.AppConfigData appConfigData;
 
-	float scoreMultiColorCloss = 1f;
+	float scoreMultiColorCross = 1f;
 
 	float addScoreMultiColor
 	{
@@ -694,8 +694,8 @@ public partial class DralaVanPaz : MonoBehaviour
 	private ISoundHandle sePanelDeleteAllData;
 
 	// 落下物出現/爆破
-	private ISoundHandle seBomAppearData;
-	private ISoundHandle seBomData;
+	private ISoundHandle seBombAppearData;
+	private ISoundHandle seBombData;
 
 	// パネル選択
 	private ISoundHandle sePanelSelectData;
