@@ -521,8 +521,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	}
 
 	bool IsSparkAnimalAdd(DralaVanPanel panel) {
-		bool NoDelete = true;
-		return panel.animal != Global.AnimalId.None && panel.specialType == Global.SpecialPanel.None && panel.canDelete == NoDelete;
+		return panel.animal != Global.AnimalId.None && panel.specialType == Global.SpecialPanel.None && panel.canDelete;
 	}
 
 	TutorialStep GetCurrentTutorialStep() {

@@ -46,8 +46,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		if(!CanTutorialSelectPanel(target)) return false;
 
 		// すでにドラッグ中だった場合（隣り合ったパネルでなければならない）
-		bool check = CheckNextPanel(lastPanel, target, 3);
-		if(!check) return false;
+		if(!CheckNextPanel(lastPanel, target, 3)) return false;
 
 		if(target.specialType == Global.SpecialPanel.ChangeColor)
 		{

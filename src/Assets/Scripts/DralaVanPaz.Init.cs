@@ -328,10 +328,8 @@ public partial class DralaVanPaz : MonoBehaviour
         yield return AppConfig.LoadAppConfigData(s => json = s);
         Dictionary<string, object> dec = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
         appConfigData = new AppConfig.AppConfigData(dec);
-        DralaVanRandomPanelSetting<Global.SpecialPanel> setting1 = GetComboBonusPanelSetting(appConfigData.get_combo_bonus_14panel);
-        comboBonusPanelSettingOriginal1 = setting1;
-        DralaVanRandomPanelSetting<Global.SpecialPanel> setting2 = GetComboBonusPanelSetting(appConfigData.get_combo_bonus_21panel);
-        comboBonusPanelSettingOriginal2 = setting2;
+        comboBonusPanelSettingOriginal1 = GetComboBonusPanelSetting(appConfigData.get_combo_bonus_14panel);
+        comboBonusPanelSettingOriginal2 = GetComboBonusPanelSetting(appConfigData.get_combo_bonus_21panel);
 
         AppConfig.SpecialPanelLimitData[] limitData = appConfigData.special_panel_limit_data;
         int[] limits = new int[34];

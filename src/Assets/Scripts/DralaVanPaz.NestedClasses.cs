@@ -926,8 +926,7 @@ public partial class DralaVanPaz : MonoBehaviour
         /// </summary>
         public override bool Check()
         {
-            bool flag = true;
-            return paz.isCheckmate == flag;
+            return paz.isCheckmate;
         }
 
         public override string ToString()

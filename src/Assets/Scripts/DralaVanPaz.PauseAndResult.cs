@@ -10,7 +10,6 @@ public partial class DralaVanPaz : MonoBehaviour
     #region ポーズ機能
     private void StartPause(bool enablePauseMenu)
     {
-        bool isWave = true;
         if (isPause)
         {
             return;
@@ -22,7 +21,7 @@ public partial class DralaVanPaz : MonoBehaviour
             return;
         }
 
-        PanelTouchLock(isWave);
+        PanelTouchLock(true);
         SetEnablePanelBackLights(false);
 
         //入力バグ防止
@@ -31,7 +30,7 @@ public partial class DralaVanPaz : MonoBehaviour
         pauseBase.gameObject.SetActive(true);
 
         pauseButtonNormal.SetActive(!isFirstTutorial);
-        pauseButtonFirstTutorial.SetActive(isFirstTutorial == isWave);
+        pauseButtonFirstTutorial.SetActive(isFirstTutorial);
 
         pauseBase.Play("PauseAnimation");
         pauseBack.Play("PauseBackIn");
