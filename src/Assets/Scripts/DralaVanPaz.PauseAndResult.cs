@@ -293,17 +293,17 @@ public partial class DralaVanPaz : MonoBehaviour
             if (isFirstTutorial)
             {
                 TutorialSetup.s_IsSkipAll = true;
-                LoadLevel((int)Scene.FIRST_TUTOR);
+                LoadLevel(Scene.FIRST_TUTOR);
             }
             else
             {
-                LoadLevel((int)Scene.STAGE_INFO);
+                LoadLevel(Scene.STAGE_INFO);
                 
             }
         }
         else
         {
-            LoadLevel((int)Scene.SCORE_ATTACK_TOP);
+            LoadLevel(Scene.SCORE_ATTACK_TOP);
         }
 
         yield return null;
@@ -358,11 +358,11 @@ public partial class DralaVanPaz : MonoBehaviour
 
         if (storyTalkExist)
         {
-            LoadLevel((int)Scene.MESSAGE);
+            LoadLevel(Scene.MESSAGE);
             return;
         }
 
-        LoadLevel((isFirstTutorial) ? (int)Scene.FIRST_TUTOR : (int)Scene.STAGE_INFO);
+        LoadLevel((isFirstTutorial) ? Scene.FIRST_TUTOR : Scene.STAGE_INFO);
     }
 
     private void PressedBackGameOverStageSelect()
@@ -374,7 +374,7 @@ public partial class DralaVanPaz : MonoBehaviour
         {
             seDecideData.Play();
             Global.isStageRetry = false;
-            LoadLevel((int)Scene.STAGE_INFO);
+            LoadLevel(Scene.STAGE_INFO);
         }
     }
 
@@ -387,7 +387,7 @@ public partial class DralaVanPaz : MonoBehaviour
         {
             seDecideData.Play();
             Global.isStageRetry = true;
-            LoadLevel((int)Scene.STAGE_INFO);
+            LoadLevel(Scene.STAGE_INFO);
         }
     }
 
