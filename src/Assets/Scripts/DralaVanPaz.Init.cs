@@ -397,7 +397,7 @@ public partial class DralaVanPaz : MonoBehaviour
     void OnClickExit()
     {
         seCancelData.Play();
-        LoadLevel(2);
+        LoadLevel(Scene.Title);
     }
 
     void ButtonClick()
@@ -410,7 +410,7 @@ public partial class DralaVanPaz : MonoBehaviour
         switch (Global.gameMode)
         {
             case Global.GameMode.ScoreAttack:
-                LoadLevel(5);
+                LoadLevel(Scene.SCORE_ATTACK_TOP);
                 break;
 
             case Global.GameMode.Story:
