@@ -483,8 +483,8 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		for(int i = 0; i < num; i ++)
 		{
-			int x = idxs[i] % 7;
-			int y = idxs[i] / 7;
+			int x = idxs[i] % CONST_NUM_X;
+			int y = idxs[i] / CONST_NUM_X;
 			if(panels[x, y] != null) panels[x, y].PlayScaleAnime(1f, 0.8f);
 			yield return new WaitForSeconds(0.02f);
 		}

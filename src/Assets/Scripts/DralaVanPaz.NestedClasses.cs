@@ -114,7 +114,7 @@ public partial class DralaVanPaz : MonoBehaviour
         float upOffsetY = x % 2 == 1 ? 0.5f : 0f;
         float downOffsetY = x % 2 == 0 ? 0.5f : 0f;
 
-        for(int offset = 1; offset < Mathf.Max(7, 6); offset++)
+        for(int offset = 1; offset < Mathf.Max(CONST_NUM_X, CONST_NUM_Y); offset++)
         {
             data.selectNo++;
 
@@ -775,18 +775,18 @@ public partial class DralaVanPaz : MonoBehaviour
         public StagePanelsOvers(List<Data.GetStageType.StagePanel> stagePanels, IAppearPanelIds nextAppearObject)
         {
             this.nextAppearObject = nextAppearObject;
-            this.overPanels = new List<int>[7];
-            this.useIndex = new int[7];
+            this.overPanels = new List<int>[CONST_NUM_X];
+            this.useIndex = new int[CONST_NUM_X];
 
             for(int i = 0; i < this.overPanels.Length; i++)
             {
                 this.overPanels[i] = new List<int>();
             }
-            int[] overNum = new int[7];
+            int[] overNum = new int[CONST_NUM_X];
 
             foreach(var nextPanel in stagePanels)
             {
-                if(nextPanel.panel_x < 0 || 7 <= nextPanel.panel_x)
+                if(nextPanel.panel_x < 0 || CONST_NUM_X <= nextPanel.panel_x)
                 {
                     continue;
                 }
@@ -794,7 +794,7 @@ public partial class DralaVanPaz : MonoBehaviour
                 overNum[nextPanel.panel_x] = Mathf.Max(overNum[nextPanel.panel_x], nextPanel.panel_y - 5);
             }
 
-            for(int i = 0; i < 7; i++)
+            for(int i = 0; i < CONST_NUM_X; i++)
             {
                 this.overPanels[i].AddRange(new int[overNum[i]]);
             }
@@ -804,18 +804,18 @@ public partial class DralaVanPaz : MonoBehaviour
                 int x = nextPanel.panel_x;
                 int y = nextPanel.panel_y;
 
-                if(y < 6)
+                if(y < CONST_NUM_Y)
                 {
                     continue;
                 }
 
-                if(x < 0 || 7 <= x)
+                if(x < 0 || CONST_NUM_X <= x)
                 {
                     continue;
                 }
 
                 var list = this.overPanels[x];
-                list[y - 6] = nextPanel.panel_id;
+                list[y - CONST_NUM_Y] = nextPanel.panel_id;
             }
         }
 

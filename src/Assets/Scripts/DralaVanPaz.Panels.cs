@@ -217,7 +217,7 @@ public partial class DralaVanPaz : MonoBehaviour
     /// </summary>
     public DralaVanPanel GetPanel(int x, int y)
     {
-        if(0 <= x && x < 7 && 0 <= y && y < 6)
+        if(0 <= x && x < CONST_NUM_X && 0 <= y && y < CONST_NUM_Y)
         {
             return panels[x, y];
         }
@@ -639,7 +639,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
     void MakePanelStartGame()
     {
-        this.panels = new DralaVanPanel[7, 6];
+        this.panels = new DralaVanPanel[CONST_NUM_X, CONST_NUM_Y];
 
         Action<DralaVanPanel, int, int> InitPanelPosition = (panel, x, y) =>
         {
@@ -657,7 +657,7 @@ public partial class DralaVanPaz : MonoBehaviour
         {
             int x = panelData.panel_x;
             int y = panelData.panel_y;
-            if (y >= 6)
+            if (y >= CONST_NUM_Y)
             {
                 // 最も上に出ないので作成しない。
                 continue;
@@ -720,12 +720,12 @@ public partial class DralaVanPaz : MonoBehaviour
     {
         if (m_PanelBackLights == null)
         {
-            m_PanelBackLights = new UISprite[7, 6];
+            m_PanelBackLights = new UISprite[CONST_NUM_X, CONST_NUM_Y];
             Vector3 scale = m_PanelBackLightPrefab.transform.localScale;
 
-            for (int x = 0; x < 7; ++x)
+            for (int x = 0; x < CONST_NUM_X; ++x)
             {
-                for (int y = 0; y < 6; ++y)
+                for (int y = 0; y < CONST_NUM_Y; ++y)
                 {
                     UISprite light = MonoBehaviour.Instantiate(m_PanelBackLightPrefab) as UISprite;
                     Transform trans = light.transform;
@@ -739,9 +739,9 @@ public partial class DralaVanPaz : MonoBehaviour
             }
         }
 
-        for (int x = 0; x < 7; ++x)
+        for (int x = 0; x < CONST_NUM_X; ++x)
         {
-            for (int y = 0; y < 6; ++y)
+            for (int y = 0; y < CONST_NUM_Y; ++y)
             {
                 string name = panels[x, y] == null ? null : GetPanelBackLightName(panels[x, y]);
                 UISprite light = m_PanelBackLights[x, y];

@@ -1021,9 +1021,9 @@ public partial class DralaVanPaz : MonoBehaviour
         m_Combo = 0;
         appearPanels = new AppearPanelIdLastBonus(containedAnimals.ToArray());
 
-        for (int x = 0; x < 7; x++)
+        for (int x = 0; x < CONST_NUM_X; x++)
         {
-            for (int y = 0; y < 6; y++)
+            for (int y = 0; y < CONST_NUM_Y; y++)
             {
                 //*ステージ戻し関数での再設置と同じように
                 DralaVanPanel panel = CreatePanel(appearPanels.GetNextPanelId(x, y, 0), true);

@@ -424,13 +424,13 @@ public partial class DralaVanPaz : MonoBehaviour
 		}
 		DeleteAllPanels();
 		
-		panels = new DralaVanPanel[ 7 , 6 ];
+		panels = new DralaVanPanel[ CONST_NUM_X , CONST_NUM_Y ];
 		foreach ( var data in Global.stageTypeData.stage_panels ) {
 			
 			int posX = data.panel_x;
 			int posY = data.panel_y;
 
-			if ( posY >= 6 ) {
+			if ( posY >= CONST_NUM_Y ) {
 				continue;
 			}
 
@@ -680,9 +680,9 @@ public partial class DralaVanPaz : MonoBehaviour
 
 	private void AddCanPutPanels( int x , int y , List<DralaVanPanel> replacePanels , List<DralaVanPanel> canPutPanels ) {
 		if (   x >= 0
-			&& x < 7
+			&& x < CONST_NUM_X
 			&& y >= 0
-			&& y < 6
+			&& y < CONST_NUM_Y
 			&& panels[ x , y ] != null
 			&& !panels[ x , y ].isPositionFix
 			&& replacePanels.All( p=>p != panels[ x , y ] ) ) {
@@ -716,7 +716,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		while ( true ) {
 
 			ResetWorkScore();
-			for ( int x = 0 ; x < 7 ; x++ ) {
+			for ( int x = 0 ; x < CONST_NUM_X ; x++ ) {
 				if ( panels[ x , 0 ] == null ) {
 					continue;
 				}
