@@ -69,7 +69,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 	void SetFeverCount(int count)
 	{
-		feverCount = Mathf.Min(count, 5);
+		feverCount = Mathf.Min(count, CONST_START_FEVER_COUNT);
 
 		for (int i = 0; i < sprFeverLeftText.Length; ++i)
 		{
@@ -88,7 +88,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 	IEnumerator SetFeverCountCoroutine(int newCount)
 	{
-		newCount = Mathf.Clamp(newCount, 0, 5);
+		newCount = Mathf.Clamp(newCount, 0, CONST_START_FEVER_COUNT);
 
 		while (feverCount != newCount)
 		{
@@ -210,7 +210,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 			yield return StartCoroutine(SetFeverCountCoroutine(feverCount + 1));
 
-			if (feverCount >= 5) {
+			if (feverCount >= CONST_START_FEVER_COUNT) {
 				StartFever();
 				break;
 			}

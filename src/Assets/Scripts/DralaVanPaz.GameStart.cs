@@ -95,7 +95,7 @@ public partial class DralaVanPaz : MonoBehaviour
 						sparkAnimalCounts[animalIdx]--;
 						if(sparkAnimalCounts[animalIdx] < 0)
 						{
-							sparkAnimalCounts[animalIdx] += 5;
+							sparkAnimalCounts[animalIdx] += CONST_CHANGE_SPARK_NUM;
 							removeTarget.SetPanelStatus(Global.SpecialPanel.None, removeTarget.color, removeTarget.animal, Global.ColorId.None);
 						}
 					}
@@ -162,7 +162,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			{
 				int animalIdx = (int)Global.ToAnimalType(target.animal);
 				sparkAnimalCounts[animalIdx]++;
-				if(sparkAnimalCounts[animalIdx] >= 5)
+				if(sparkAnimalCounts[animalIdx] >= CONST_CHANGE_SPARK_NUM)
 				{
 					sparkAnimalCounts[animalIdx] = 0;
 					target.SetPanelStatus (Global.SpecialPanel.Spark, target.color, target.animal, Global.ColorId.None);
@@ -785,7 +785,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		{
 			isFirstFever = false;
 
-			SetFeverCount(5);
+			SetFeverCount(CONST_START_FEVER_COUNT);
 			StartFever();
 		}
 

@@ -161,7 +161,7 @@ public partial class DralaVanPaz : MonoBehaviour
         this.useLines.Add(instance);
 
         int bef = this.canBackLineLimit;
-        this.canBackLineLimit = Mathf.Max(this.useLines.Count - 5, this.canBackLineLimit);
+        this.canBackLineLimit = Mathf.Max(this.useLines.Count - CONST_CAN_BACK_PANEL_NUM, this.canBackLineLimit);
         if (this.canBackLineLimit > bef)
         {
             DralaVanLine line = this.useLines[this.canBackLineLimit - 1];

@@ -155,7 +155,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			if ( waitFeverGaugeExec != null ) {
 				yield return waitFeverGaugeExec;
 				// フィーバーゲージの実行結果、MAXだったら。
-				if ( feverCount >= 5 ) {
+				if ( feverCount >= CONST_START_FEVER_COUNT ) {
 					StartFever();
 				}
 			}
@@ -772,7 +772,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		}
 
 		// パネルを３こ以上選んでいる場合
-		if ( usePanels.Count >= 3 ) {
+		if ( usePanels.Count >= CONST_MIN_LIMIT_DEL_BLOCK ) {
 			return true;
 		}
 

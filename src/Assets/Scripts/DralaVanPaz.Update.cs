@@ -63,7 +63,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			}
 
 			// フィーバー時の背景を進ませる
-			if (5 <= feverCount) {
+			if (CONST_START_FEVER_COUNT <= feverCount) {
 				FeverWave ();
 				FlashFeverBack ();
 			}
