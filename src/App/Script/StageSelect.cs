@@ -245,7 +245,7 @@ public class StageSelect : MonoBehaviour
             while (waitFlag) yield return null;
         }
 
-        yield return areaSelectWindow.Init(areaStatusList, Status.instance.totalStar, nextRewardStar, OnAreaSeleted, OnClickAreaSelectBack);
+        yield return areaSelectWindow.Init(areaStatusList, Status.instance.totalStar, nextRewardStar, OnAreaSelected, OnClickAreaSelectBack);
 
         // コマンドで指定されたエリアタブに切り替える。
         string[] areaTab;
@@ -736,12 +736,12 @@ public class StageSelect : MonoBehaviour
     /// <summary>
     /// エリア選択時
     /// </summary>
-    private void OnAreaSeleted(int index, UIAtlas areaAtlas, string spriteName)
+    private void OnAreaSelected(int index, UIAtlas areaAtlas, string spriteName)
     {
-        StartCoroutine(AreaSeletedCoroutine(index, areaAtlas, spriteName));
+        StartCoroutine(AreaSelectedCoroutine(index, areaAtlas, spriteName));
     }
 
-    private IEnumerator AreaSeletedCoroutine(int index, UIAtlas areaAtlas, string spriteName)
+    private IEnumerator AreaSelectedCoroutine(int index, UIAtlas areaAtlas, string spriteName)
     {
         // 未解放の場合
         if (areaStatusList[index].isLocked)
@@ -797,7 +797,7 @@ public class StageSelect : MonoBehaviour
 
     private IEnumerator ChangeAreaCoroutine(int index)
     {
-        ButtonStgaeSetting(index);
+        ButtonStageSetting(index);
 
         labelAreaName.text = areaStatusList[index].name;
 
@@ -849,7 +849,7 @@ public class StageSelect : MonoBehaviour
         });
     }
 
-    private void ButtonStgaeSetting(int areaIndex)
+    private void ButtonStageSetting(int areaIndex)
     {
         bool wasClear = false;
 
@@ -1114,17 +1114,17 @@ public class StageSelect : MonoBehaviour
     private void DispNextReward()
     {
         nextRewardObj.SetActive(true);
-        StartCoroutine("LoopNextRewardCoroiutine");
+        StartCoroutine("LoopNextRewardCoroutine");
     }
 
     private void HideNextReward()
     {
-        StopCoroutine("LoopNextRewardCoroiutine");
+        StopCoroutine("LoopNextRewardCoroutine");
         nextRewardObj.SetActive(false);
     }
 
     #region テロップ
-    private IEnumerator LoopNextRewardCoroiutine()
+    private IEnumerator LoopNextRewardCoroutine()
     {
         float labelWidth = nextRewardLabel.transform.localScale.x * nextRewardLabel.relativeSize.x;
 
