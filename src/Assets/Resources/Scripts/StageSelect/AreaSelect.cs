@@ -473,15 +473,15 @@ public class ButtonArea : MonoBehaviour {
 		Master = 3,					//コンプリート
 	};
 	
-	private struct DispEvetntTimeState
+	private struct DispEventTimeState
 	{
-		public ButtonArea.DispEvetntTimeType type;
+		public ButtonArea.DispEventTimeType type;
 		public int time;
 		public DateTime disappearTime;
 		public bool dispEventTime;
 	};
 	
-	private enum DispEvetntTimeType
+	private enum DispEventTimeType
 	{
 		NotSet = 0,
 		Days = 1,
@@ -501,7 +501,7 @@ public class ButtonArea : MonoBehaviour {
 		public string disappear_date;
 	};
 	
-	private ButtonArea.DispEvetntTimeState dispState;
+	private ButtonArea.DispEventTimeState dispState;
 	
 	[SerializeField]
 	private GameObject eventTimeSprite;
@@ -529,7 +529,7 @@ public class ButtonArea : MonoBehaviour {
 	
 	void Awake(){
 		dispState.dispEventTime = false;
-		dispState.type = DispEvetntTimeType.NotSet;
+		dispState.type = DispEventTimeType.NotSet;
 		dispState.time = 0;
 	}
 	
@@ -633,28 +633,28 @@ public class ButtonArea : MonoBehaviour {
 				time += 1;
 			}
 			str = "あと" + time.ToString() + "日";
-			dispState.type = DispEvetntTimeType.Days;
+			dispState.type = DispEventTimeType.Days;
 			dispState.time = time;
 		}
 		else if(span.Hours > 0) {
 			str = "あと" + span.Hours.ToString() + "時間";
-			dispState.type = DispEvetntTimeType.Hours;
+			dispState.type = DispEventTimeType.Hours;
 			dispState.time = span.Hours;
 		}
 		else if(span.Minutes > 0){
 			str = "あと" + span.Minutes.ToString() + "分";
-			dispState.type = DispEvetntTimeType.Minutes;
+			dispState.type = DispEventTimeType.Minutes;
 			dispState.time = span.Minutes;
 		}
 		else if(span.Seconds > 0){
 			str = "あと1分";
-			dispState.type = DispEvetntTimeType.Seconds;
+			dispState.type = DispEventTimeType.Seconds;
 			dispState.time = 1;
 		}
 		else{
 			str = "終了しました";
 			clickCollider.enabled = false;
-			dispState.type = DispEvetntTimeType.EndEvent;
+			dispState.type = DispEventTimeType.EndEvent;
 			dispState.time = 0;
 		}
 
@@ -667,16 +667,16 @@ public class ButtonArea : MonoBehaviour {
 		int nowTime = 0;
 		switch(dispState.type)
 		{
-		case DispEvetntTimeType.Days:
+		case DispEventTimeType.Days:
 			nowTime = span.Days;
 			break;
-		case DispEvetntTimeType.Hours:
+		case DispEventTimeType.Hours:
 			nowTime = span.Hours;
 			break;
-		case DispEvetntTimeType.Minutes:
+		case DispEventTimeType.Minutes:
 			nowTime = span.Minutes;
 			break;
-		case DispEvetntTimeType.Seconds:
+		case DispEventTimeType.Seconds:
 			nowTime = span.Seconds;
 			break;
 		default:
@@ -685,7 +685,7 @@ public class ButtonArea : MonoBehaviour {
 		if(dispState.time != nowTime){
 			redraw = true;
 		}
-		if(dispState.type == DispEvetntTimeType.NotSet){
+		if(dispState.type == DispEventTimeType.NotSet){
 			redraw = true;
 		}
 
