@@ -286,8 +286,7 @@ public class AreaSelect : MonoBehaviour {
 	/// <returns><c>true</c> if this instance is new area; otherwise, <c>false</c>.</returns>
 	public bool IsNewArea()
 	{
-		bool ret = true;
-		return (tabStoryNewSprite.enabled == ret);
+		return tabStoryNewSprite.enabled;
 	}
 	
 	/// <summary>
