@@ -201,7 +201,7 @@ public class StageInfo : MonoBehaviour
 		this.areaStatus = areaStatus;
 
 		//制限
-		if (stageInfoStatus.stageRestric == 0)
+		if (stageInfoStatus.stageRestrict == 0)
 		{
 			restrictIcon.spriteName = "stageselect001_0106";
 			restrictTextSprite.spriteName = "stageselect001_0104";
@@ -215,7 +215,7 @@ public class StageInfo : MonoBehaviour
 		restrictIcon.transform.localScale = Global.GetSpriteDefaultScale(restrictIcon);
 		restrictTextSprite.transform.localScale = Global.GetSpriteDefaultScale(restrictTextSprite);
 
-		numTurnOrTime.text = string.Format("{0:#,0}", stageInfoStatus.stageRestricCount);
+		numTurnOrTime.text = string.Format("{0:#,0}", stageInfoStatus.stageRestrictCount);
 
 		// 達成条件
 		for (int i = 0; i < stageInfoStatus.completeStatus.Length; i++)
@@ -578,8 +578,8 @@ public class StageInfoStatus
 	public StageInfoStatus(Data.Data_stageInfo stageInfo, Data.Data_getAreaInfo areaInfo, string mainImagePath)
 	{
 		stageID = stageInfo.stage_id;
-		stageRestric = stageInfo.stage_restrict;
-		stageRestricCount = stageInfo.stage_restrict_count;
+		stageRestrict = stageInfo.stage_restrict;
+		stageRestrictCount = stageInfo.stage_restrict_count;
 		starScore = new int[]{stageInfo.star_1_score,stageInfo.star_2_score,stageInfo.star_3_score};
 		clearStatus = areaInfo.clear_cd;
 		highScore = areaInfo.highscore;
@@ -618,11 +618,11 @@ public class StageInfoStatus
 	/// <summary>
 	/// 制限情報
 	/// </summary>
-	public int stageRestric { get; set; }
+	public int stageRestrict { get; set; }
 	/// <summary>
 	/// 制限値
 	/// </summary>
-	public int stageRestricCount { get; set; }
+	public int stageRestrictCount { get; set; }
 	/// <summary>
 	/// 達成条件
 	/// </summary>

@@ -63,7 +63,7 @@ public static class Global
 		{
 			if( stageInfoStatus != null )
 			{
-				switch( stageInfoStatus.stageRestric )
+				switch( stageInfoStatus.stageRestrict )
 				{
 				case 0: return Global.RestricType.Turn;
 				case 1: return Global.RestricType.Time;
@@ -304,7 +304,7 @@ public static class Global
 			{
 				return 1.0f;
 			}
-			return stageInfoStatus.stageRestricCount;
+			return stageInfoStatus.stageRestrictCount;
 		}
 	}
 	
