@@ -17,8 +17,8 @@ public class AreaStatus
 		this.areaData = areaData;
 
 		// ステージ数を求める
-		int resultStageNum = 15;
-		const int loopNum = 15;
+		int resultStageNum = StageSelect.MAX_STAGE;
+		const int loopNum = StageSelect.MAX_STAGE;
 		for ( int stageNum = 0; stageNum < loopNum; stageNum++ ) {
 			string findPath = string.Format("StageInfo_A{0:D3}_S{1:D3}*", id, stageNum + 1);
 
