@@ -72,7 +72,7 @@ public class ItemLine : MonoBehaviour
 		}
 	}
 
-	public float Getheight()
+	public float GetHeight()
 	{
 		int rows = (( itemButtonList.Count -1 ) / itemButtonGrid.maxPerLine ) + 1;
 		return rows * itemPosBGGrid.cellHeight;

@@ -148,13 +148,13 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 			itemLineObject.transform.parent		= itemListPanel;
 			itemLineObject.transform.localScale	= Vector3.one;
 			itemLineObject.transform.localPosition= nextLine;
-			nextLine				+= Vector3.down * (itemLineObject.Getheight() + interval);
+			nextLine				+= Vector3.down * (itemLineObject.GetHeight() + interval);
 			m_ItemLineList.Add(itemLineObject);
 		}
 
 		if(m_ItemLineList.Count > 0) {
 			dragCollider.size		= new Vector3(dragCollider.size.x, Mathf.Abs(nextLine.y), dragCollider.size.z);
-			var pos					= m_ItemLineList[0].transform.localPosition.y - dragCollider.size.y/2 + m_ItemLineList[0].Getheight()/2;
+			var pos					= m_ItemLineList[0].transform.localPosition.y - dragCollider.size.y/2 + m_ItemLineList[0].GetHeight()/2;
 			dragCollider.center		= new Vector3(dragCollider.center.x, pos, dragCollider.center.z);
 		}
 
