@@ -41,24 +41,24 @@ public class ItemLine : MonoBehaviour
 		foreach ( mst_item mst in mstItems )
 		{
 			//生成及び、親オブジェクトの登録
-			ButtonItemSelect bf = (Instantiate (buttonItemSelectPrefab) as GameObject).GetComponent<ButtonItemSelect>();
-			bf.transform.parent = itemButtonGrid.transform;
-			bf.transform.localScale = bf.transform.lossyScale;
+			ButtonItemSelect button = (Instantiate (buttonItemSelectPrefab) as GameObject).GetComponent<ButtonItemSelect>();
+			button.transform.parent = itemButtonGrid.transform;
+			button.transform.localScale = button.transform.lossyScale;
 
 			uint	itemNum	=	0;
-			Data_user_item ud
+			Data_user_item userItem
 				=	userItems.FirstOrDefault( u => u.mst_item_id == mst.mst_item_id );
 
-			if( ud != null)
+			if( userItem != null)
 			{
-				itemNum	=	ud.item_num;
+				itemNum	=	userItem.item_num;
 			}
-			bf.Initialize(mst, itemNum, this, iconAtlas, OnItemButtonPush);
+			button.Initialize(mst, itemNum, this, iconAtlas, OnItemButtonPush);
 
-			itemButtonList.Add(bf);
-			if ( bf.checkStatus == ButtonItemSelect.ButtonStatus.CHECKED )
+			itemButtonList.Add(button);
+			if ( button.checkStatus == ButtonItemSelect.ButtonStatus.CHECKED )
 			{
-				lastClickButton = bf;
+				lastClickButton = button;
 			}
 		}
 
