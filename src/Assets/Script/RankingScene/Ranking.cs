@@ -326,7 +326,7 @@ public class Ranking : MonoBehaviour
     /// <summary>
     /// タイトルシーンに移行
     /// </summary>
-    void BactToTitle()
+    void BackToTitle()
     {
         foreach (var sound in soundList)
         {
@@ -463,7 +463,7 @@ public class Ranking : MonoBehaviour
             () => {
                 StatusBar.Access( bar => bar.PlayOut() );
                 bottomAnimalsAnime.Play( "BottomAnimalsOut" );
-                DralaVanFade.StartFadeOut( BactToTitle, 0.25f );
+                DralaVanFade.StartFadeOut( BackToTitle, 0.25f );
 				SoundManager.StopBGM( DralaVanFade.GetFadeSpeed() );
             }
         ));
