@@ -35,7 +35,7 @@ public abstract class RankingTabBase : MonoBehaviour {
 
 	protected YieldInstruction Init(System.Action<RankingItemOfficial> clickProfileCallBack, System.Action callBack = null) {
 		this.clickProfileCallBack = clickProfileCallBack;
-		return base.StartCoroutine(InitCroutine(() => {
+		return base.StartCoroutine(InitCoroutine(() => {
 			if(callBack != null) {
 				callBack();
 			}
@@ -43,11 +43,11 @@ public abstract class RankingTabBase : MonoBehaviour {
 		}));
 	}
 
-	protected virtual IEnumerator InitCroutine(System.Action callBack = null) {
+	protected virtual IEnumerator InitCoroutine(System.Action callBack = null) {
 		yield break;
 	}
 
-	protected void SetTouchGardEnable(bool enable) {
+	protected void SetTouchGuardEnable(bool enable) {
 		this.touchGardCollider.enabled = enable;
 	}
 

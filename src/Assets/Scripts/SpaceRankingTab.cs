@@ -12,8 +12,8 @@ public class SpaceRankingTab : RankingTabBase {
 	private readonly int ITEM_LIST_NUM = 100;
 	protected virtual int weekOffset { get { return 0; } }
 
-	protected override IEnumerator InitCroutine(System.Action callBack = null) {
-		SetTouchGardEnable(true);
+	protected override IEnumerator InitCoroutine(System.Action callBack = null) {
+		SetTouchGuardEnable(true);
 
 		bool waitFlag = true;
 		Dictionary<string, object> hash = new Dictionary<string, object>();
@@ -40,7 +40,7 @@ public class SpaceRankingTab : RankingTabBase {
 
 		if(callBack != null) callBack();
 
-		SetTouchGardEnable(false);
+		SetTouchGuardEnable(false);
 	}
 
 	private void Success(object obj) {
