@@ -11,7 +11,7 @@ public class RankingItemOfficial : MonoBehaviour {
 	[SerializeField] private UITexture playerIcon;
 	[SerializeField] private UILabel rankLabel;
 	private System.Action<RankingItemOfficial> clickProfileCallBack;
-	private float commnetWidth;
+	private float commentWidth;
 
 	private readonly float COMMENT_SCROLL_SPEED = 120F;
 
@@ -66,14 +66,14 @@ public class RankingItemOfficial : MonoBehaviour {
 
 		commentLabel.transform.parent = commentZoneTransform;
 		commentLabel.transform.localPosition = Vector3.zero;
-		commnetWidth = this.commentLabel.transform.localScale.x * this.commentLabel.relativeSize.x;
+		commentWidth = this.commentLabel.transform.localScale.x * this.commentLabel.relativeSize.x;
 	}
 
 	private void LateUpdate() {
 		// コメントの流れるような動きを作る
 		float move = (UnityEngine.Time.deltaTime * COMMENT_SCROLL_SPEED);
 		this.commentLabel.transform.localPosition += (Vector3.left * move);
-		float commentTailZoneX = this.commentLabel.transform.localPosition.x + commnetWidth;
+		float commentTailZoneX = this.commentLabel.transform.localPosition.x + commentWidth;
 		float commentZoneX = this.commentZoneRange.transform.localPosition.x;
 		if(commentTailZoneX < commentZoneX) {
 			float commentHeadPositionMax = this.commentZoneRange.transform.localPosition.x + this.commentZoneRange.transform.localScale.x;

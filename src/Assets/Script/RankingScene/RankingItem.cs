@@ -56,9 +56,9 @@ public class RankingItem : MonoBehaviour
             backGroundScale.y = myBackGroundHeight;
             this.backGroundSprite.transform.localScale = backGroundScale;
 
-            Vector3 basckboadScale = backBoardSprite.transform.localScale; ;
-            basckboadScale.y = myBackGroundHeight;
-            this.backBoardSprite.transform.localScale = basckboadScale;
+            Vector3 backBoardScale = backBoardSprite.transform.localScale; ;
+            backBoardScale.y = myBackGroundHeight;
+            this.backBoardSprite.transform.localScale = backBoardScale;
         }
         else
         {
