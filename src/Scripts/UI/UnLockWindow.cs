@@ -90,9 +90,9 @@ public class UnLockWindow : MonoBehaviour
 
     private int m_AreaIndex;
 
-    private readonly Color32 READONLY_BUTTON_ENABLE_COLER = new Color32(255,255,255,255);
+    private readonly Color32 READONLY_BUTTON_ENABLE_COLOR = new Color32(255,255,255,255);
 
-    private readonly Color32 READONLY_BUTTON_DISABLE_COLER = new Color32(123,123,123,255);
+    private readonly Color32 READONLY_BUTTON_DISABLE_COLOR = new Color32(123,123,123,255);
 
     private const string CONST_DIFFICULTY_SPRITE_FORMAT = "unlock001_{0:D4}";
 
@@ -295,7 +295,7 @@ public class UnLockWindow : MonoBehaviour
         m_ForceUnlockButton.gameObject.SetActive(hasForceUnlockButton ? true : false);
         m_ForceUnlockButton.transform.localPosition = hasNormalUnlockButton ? m_LeftButtonTransform.localPosition : m_CenterButtonTransform.localPosition;
         m_NormalUnLockButton.isEnabled = m_IsClearAllRequirement;
-        Color32 normalUnlockButtonColor = m_IsClearAllRequirement ? READONLY_BUTTON_ENABLE_COLER : READONLY_BUTTON_DISABLE_COLER; 
+        Color32 normalUnlockButtonColor = m_IsClearAllRequirement ? READONLY_BUTTON_ENABLE_COLOR : READONLY_BUTTON_DISABLE_COLOR; 
         foreach (var e in m_NormalUnLockSprites) e.color = normalUnlockButtonColor;
 
         return m_Dialog.Open(OnClickButton, openCallBack);
