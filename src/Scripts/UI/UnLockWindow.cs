@@ -177,11 +177,11 @@ public class UnLockWindow : MonoBehaviour
 
     private void SuccessUnLock(object obj)
     {
-        Data_Unlock data_Unlock = new Data_Unlock(obj); 
-        if (data_Unlock.result == 1)
+        Data_Unlock unlockData = new Data_Unlock(obj); 
+        if (unlockData.result == 1)
         {
-            Status.instance.chip = data_Unlock.user_chip;
-            Status.instance.cube = data_Unlock.user_cube;
+            Status.instance.chip = unlockData.user_chip;
+            Status.instance.cube = unlockData.user_cube;
             Status.instance.ApplyParameter();
             if (this.m_UnLockCallBack != null)
             {
@@ -189,7 +189,7 @@ public class UnLockWindow : MonoBehaviour
             }
             m_AreaStatus.SetUnlockFlag(true);
         }
-        else if (data_Unlock.result == -2)
+        else if (unlockData.result == -2)
         {
             this.twoSelectionDialogLabel.text = string.Empty;
             this.leadShopObj.SetActive(true);
@@ -210,7 +210,7 @@ public class UnLockWindow : MonoBehaviour
                 });
             }, null);
         }
-        else if (data_Unlock.result == -3)
+        else if (unlockData.result == -3)
         {
             this.OpenMessageDialog("チップが足りません");
         }
