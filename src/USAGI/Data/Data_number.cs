@@ -4,11 +4,11 @@ public class Data_number
 	public string name { get; private set; }
 	public string sprite { get; private set; }
 	
-	public Data_number(ulong i,string n,string s)
+	public Data_number(ulong id,string name,string sprite)
 	{
-		id = i;
-		name = n;
-		sprite = s;
+		this.id = id;
+		this.name = name;
+		this.sprite = sprite;
 	}
 
 }
