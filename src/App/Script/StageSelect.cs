@@ -394,7 +394,7 @@ public class StageSelect : MonoBehaviour
         {
             SoundManager.StopBGM(DralaVanFade.GetFadeSpeed());
             isBackStage = false;
-            LoadingManager.LoadLevel(2);
+            LoadingManager.LoadLevel(Scene.Title);
             waitFlag = false;
         }, 0.25f);
 
@@ -678,12 +678,12 @@ public class StageSelect : MonoBehaviour
         if (Global.stageInfoStatus.isExistStory)
         {
             Global.storyBeforeTheStartGame = true;
-            LoadingManager.LoadLevel(9);
+            LoadingManager.LoadLevel(Scene.Story);
         }
         else
         {
             Global.storyBeforeTheStartGame = false;
-            LoadingManager.LoadLevel(3);
+            LoadingManager.LoadLevel(Scene.Game);
         }
     }
 

@@ -296,7 +296,7 @@ public class Ranking : MonoBehaviour
         Global.storyBeforeTheStartGame = false;
 
         // ゲームメインシーンに移行
-        LoadingManager.LoadLevel( 3 );
+        LoadingManager.LoadLevel( Scene.Game );
     }
 
     /// <summary>
@@ -334,7 +334,7 @@ public class Ranking : MonoBehaviour
         }
         soundList.Clear();
 
-        LoadingManager.LoadLevel( 2 );
+        LoadingManager.LoadLevel( Scene.Title );
     }
 
     //==== ボタン
