@@ -312,9 +312,9 @@ public class ItemSelect: MonoBehaviour, IStatusEvent
 		useItemNumLabel.text = m_TempItemList.Count + "";
 	}
 
-	public void OnApplyStatus(PlayerParameter oldPrameter, PlayerParameter nowPrameter)
+	public void OnApplyStatus(PlayerParameter oldParameter, PlayerParameter nowParameter)
 	{
-		m_ItemLineList.ForEach(l => l.UpdateItem(nowPrameter.itemList));
+		m_ItemLineList.ForEach(l => l.UpdateItem(nowParameter.itemList));
 	}
 
 	public bool IsRemoveEvent()
