@@ -547,7 +547,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
         int oldChip = Status.instance.chip;
 
-        apiList.Add(new BackupApiData("Temp/gsae.back", "game/scoreattack_end", MakeScoreAttackEndParam(),
+        apiList.Add(new BackupApiData(Global.TEMP_GAME_SCOREATTACK_END_PARAM_PATH, "game/scoreattack_end", MakeScoreAttackEndParam(),
             delegate (object o) { Data.SetData(Status.instance, new Data.ScoreAttackEnd(o)); }));
         yield return StartCoroutine(SaveBackupApiDataCoroutine(apiList));
         yield return StartCoroutine(ExecBackupApiCoroutine(apiList));

@@ -1104,7 +1104,7 @@ public partial class DralaVanPaz : MonoBehaviour
         int oldChip = Status.instance.chip;
         apiList.Add(
             new BackupApiData(
-                    "Temp/gse.back",
+                    Global.TEMP_GAME_STORY_END_PARAM_PATH,
                     "game/story_end",
                     MakeStoryEndParam(isClear),
                     (o) =>
