@@ -31,7 +31,7 @@ public class RankingItemOfficial : MonoBehaviour {
 		this.clickProfileCallBack = clickProfileCallBack;
 
 		if(rankNumber > 3) {
-			rankSprite.spriteName = "ranking001_0000";	
+			rankSprite.spriteName = RankingItem.NULL_RANK_SPRITE_NAME;	
 			rankLabel.text = rankNumber.ToString();
 		} else {
 			rankSprite.spriteName =  "ranking001_02" + rankNumber.ToString("00");

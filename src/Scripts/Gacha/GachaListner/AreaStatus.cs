@@ -20,7 +20,7 @@ public class AreaStatus
 		int resultStageNum = StageSelect.MAX_STAGE;
 		const int loopNum = StageSelect.MAX_STAGE;
 		for ( int stageNum = 0; stageNum < loopNum; stageNum++ ) {
-			string findPath = string.Format("StageInfo_A{0:D3}_S{1:D3}*", id, stageNum + 1);
+			string findPath = string.Format(StageSelect.STAGE_INFO_PATH_FORMAT, id, stageNum + 1);
 
 			// ステージギミックファイルが0件だったらそのステージはまだ数えない
 			string[] stageFiles
