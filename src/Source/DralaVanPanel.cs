@@ -516,16 +516,16 @@ public class DralaVanPanel : MonoBehaviour
 		{
 		case Global.SpecialPanel.TimePanel:
 			spriteRightTop.enabled = true;
-			switch (Global.restricType)
+			switch (Global.restrictType)
 			{
-			case Global.RestricType.Time:
+			case Global.RestrictType.Time:
 				spriteRightTop.spriteName = Global.rightTopIcons.Find(s =>
 				{
 					return s.id == 1;
 				}).sprite;
 				break;
 
-			case Global.RestricType.Turn:
+			case Global.RestrictType.Turn:
 				spriteRightTop.spriteName = Global.rightTopIcons.Find(s =>
 				{
 					return s.id == 2;

@@ -49,7 +49,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		if (isGameStart && gameTime > 0.0f) {
 			checkDeleteSpecialPanel = true;
 			if (panel.specialType == Global.SpecialPanel.TimePanel) {
-				if (restricType == Global.RestricType.TYPE_PLAY) {
+				if (restricType == Global.RestrictType.TYPE_PLAY) {
 					SetGameTime(gameTime + 3.0f);
 					StartCoroutine(GetTimeCountShow(3, pos, wait));
 				} else {

@@ -504,7 +504,7 @@ public partial class DralaVanPaz : MonoBehaviour
 		yield return new WaitForSeconds(0.7f);
 		countDownReady.gameObject.SetActive(true);
 		countDownReady.Play();
-		if(Global.gameMode == Global.GameMode.Story && restricType == Global.RestricType.Time)
+		if(Global.gameMode == Global.GameMode.Story && restricType == Global.RestrictType.Time)
 		{
 			countDownReadyTime.gameObject.SetActive(true);
 			countDownReadyTime.Play();
@@ -675,12 +675,12 @@ public partial class DralaVanPaz : MonoBehaviour
 		#region 初期化
 		SetScore(0);
 
-		restricType = Global.restricType;
+		restricType = Global.restrictType;
 		
-		gameTimeMax = Global.restricCount;
+		gameTimeMax = Global.restrictCount;
 		if(ItemManager.CheckItem(ItemManager.ItemType.SpearCounter))
 		{
-			gameTimeMax += (restricType==Global.RestricType.Time?10:3);
+			gameTimeMax += (restricType==Global.RestrictType.Time?10:3);
 		}
 		SetGameTime(gameTimeMax);
 
@@ -688,11 +688,11 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		switch(restricType)
 		{
-		case Global.RestricType.Turn:
+		case Global.RestrictType.Turn:
 			sprTurnMark.spriteName = "main100_0008";
 			
 			break;
-		case Global.RestricType.Time:
+		case Global.RestrictType.Time:
 			sprTurnMark.spriteName = "main100_0007";
 			break;
 		}

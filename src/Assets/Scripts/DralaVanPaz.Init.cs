@@ -217,7 +217,7 @@ public partial class DralaVanPaz : MonoBehaviour
         MakeSuccessCheck(Global.stageInfoStatus.completeStatus);
 
 
-        restricType = Global.restricType;
+        restricType = Global.restrictType;
         MakeEndCheck(restricType, Global.stageInfoStatus.completeStatus);
 
         if (Global.gameMode == Global.GameMode.ScoreAttack)

@@ -467,15 +467,15 @@ public partial class DralaVanPaz : MonoBehaviour
 		this.successCheck = gameCheckAnd;
 	}
 
-	private void MakeEndCheck(Global.RestricType restricType, StageInfoStatus.CompleteStatus[] completeStatusList)
+	private void MakeEndCheck(Global.RestrictType restrictType, StageInfoStatus.CompleteStatus[] completeStatusList)
 	{
 		GameCheckOr gameCheckOr = new GameCheckOr();
-		switch (restricType)
+		switch (restrictType)
 		{
-			case Global.RestricType.Time:
+			case Global.RestrictType.Time:
 				gameCheckOr.AddCheck(new TimeLimit(this, Global.timelimit));
 				break;
-			case Global.RestricType.Turn:
+			case Global.RestrictType.Turn:
 				gameCheckOr.AddCheck(new TurnLimit(this, Global.turnlimit));
 				break;
 		}

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using SpecialPanel = Global.SpecialPanel;
 using ColorId = Global.ColorId;
 using AnimalId = Global.AnimalId;
-using RestricType = Global.RestricType;
+using RestrictType = Global.RestrictType;
 using static Data;
 
 /// <summary>
@@ -862,7 +862,7 @@ public partial class DralaVanPaz : MonoBehaviour
         InitCalcIgnoreIds();
 
         float appearTime = this.playGameTime;
-        if (this.restricType == RestricType.Turn)
+        if (this.restricType == RestrictType.Turn)
         {
             ++appearTime;
         }

@@ -1000,7 +1000,7 @@ public partial class DralaVanPaz : MonoBehaviour
         }
 
 
-        restricType = Global.RestricType.Time;
+        restricType = Global.RestrictType.Time;
         float newGameTime = 10 + countOkawariPanelDelete * 1;
         gameTimeMax = newGameTime;
         endCheck = new TimeLimit(this, newGameTime);

@@ -233,7 +233,7 @@ public partial class DralaVanPaz : MonoBehaviour
 
 		// 次プレイ
 		switch ( restricType ) {
-		case Global.RestricType.Turn:
+		case Global.RestrictType.Turn:
 			SetGameTime( gameTime - 1f );
 			playGameTime++;
 			break;

@@ -30,7 +30,7 @@ public partial class DralaVanPaz : MonoBehaviour
 			if (isTimeStop) {
 				CheckTimeStart ();
 			}
-			if (restricType == Global.RestricType.Time) {
+			if (restricType == Global.RestrictType.Time) {
 
 				if (isGameStart && (gameTime > 0)) {
 					if(IsActiveTimeCount()){
@@ -58,7 +58,7 @@ public partial class DralaVanPaz : MonoBehaviour
 						}
 					}
 				}
-			} else if (restricType == Global.RestricType.Turn) {
+			} else if (restricType == Global.RestrictType.Turn) {
 
 			}
 

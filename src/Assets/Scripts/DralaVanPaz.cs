@@ -889,7 +889,7 @@ public partial class DralaVanPaz : MonoBehaviour
 	float panelRootMoveTime;
 
 	#region パネル移動や消去など
-	public Global.RestricType restricType;
+	public Global.RestrictType restricType;
 
 	public bool isGameStart;
 

@@ -57,7 +57,7 @@ public static class Global
 		LENGTH
 	}
 
-	public static Global.RestricType restricType
+	public static Global.RestrictType restrictType
 	{
 		get
 		{
@@ -65,11 +65,11 @@ public static class Global
 			{
 				switch( stageInfoStatus.stageRestrict )
 				{
-				case 0: return Global.RestricType.Turn;
-				case 1: return Global.RestricType.Time;
+				case 0: return Global.RestrictType.Turn;
+				case 1: return Global.RestrictType.Time;
 				}
 			}
-			return (RestricType)( -1 );
+			return (RestrictType)( -1 );
 		}
 	}
 	public static int selectAreaId { get; set; }
@@ -84,7 +84,7 @@ public static class Global
 	public static Data.GetStageType stageTypeData { get; set; }
 	public static bool isStageRetry { get; set; }
 
-	public enum RestricType
+	public enum RestrictType
 	{
 		Time,
 		Turn,
@@ -288,15 +288,15 @@ public static class Global
 
 	public static float timelimit
 	{
-		get { return restricCount; }
+		get { return restrictCount; }
 	}
 
 	public static float turnlimit
 	{
-		get { return restricCount; }
+		get { return restrictCount; }
 	}
 
-	public static float restricCount
+	public static float restrictCount
 	{
 		get
 		{
